@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// Follows the mouse while obj is pressed and, on the first frame after release, throws itself with
+/// an impulse.
+/// </summary>
+public class HoldableObject : MonoBehaviour {
+	
+	private Transform tr;
+	public Button4 obj;
+	bool readyToRelease;
+	Vector2 prevSpeed;
+	Vector2 speed;
+			// Use this for initialization
+	void Start () {
+		tr = transform;
+	}
+	
+		// Update is called once per frame
+	void Update () {
+		if (obj.state==ButtonState.pressed) {
+			readyToRelease = true;
+			var mpos = Input.mousePosition;
+			// Z 10 sets the depth from the camera at which the mouse point is placed in the world.
+			mpos.z = 10;
+			tr.localPosition = Camera.main.ScreenToWorldPoint(mpos);
+			prevSpeed = speed;
+			speed = new Vector2(tr.localPosition.x, tr.localPosition.y);
+			Debug.Log("x speed = "+(speed.x-prevSpeed.x)+"   y Speed = "+(speed.y-prevSpeed.y));
+		}
+		
+		if (obj.state!=ButtonState.pressed&&readyToRelease) {
+			readyToRelease = false;
+			// The throw uses the last per-frame movement times 3, so it depends on frame rate.
+			Vector3 force = new Vector3((speed.x-prevSpeed.x)*3, (speed.y-prevSpeed.y)*3);
+			rigidbody.AddForce(force, ForceMode.Impulse);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+
+/// <summary>
+/// Object that carries layout item data.
+/// </summary>
+public interface ILayoutItem {
+    LayoutItemData Data {get;set;}
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+using System;
+
+public class ToonBoomSound : MonoBehaviour
+{
+	public ToonBoomAnimation anim;
+	public AudioSource audioSource;
+	public MGSData soundData;
+	public SoundInfo[] infos;
+	/// <summary>
+	/// One shared key object serves every lookup.
+	/// </summary>
+	static SoundInfo soundInfoToSearch=new SoundInfo();
+
+	[Serializable]
+	public class SoundInfo : IComparable<SoundInfo>
+	{
+		public int id;
+		public int soundId;
+		public int randomRange;
+		public int CompareTo(SoundInfo other){
+			return this.id-other.id;
+		}
+	}
+
+	void Start(){
+		anim.onAnimEvent += delegate(int id) {
+			soundInfoToSearch.id=id;
+			// infos must be sorted by id (see sortInfos). An event id not in the list plays
+			// nothing.
+			int index= Array.BinarySearch(this.infos,soundInfoToSearch);
+			if(index>=0){
+				soundData.setClip(audioSource,infos[index].soundId );
+				audioSource.Play();
+			}
+		};
+
+	}
+	public void sortInfos(){
+		Array.Sort(infos);
+	}
+
+}

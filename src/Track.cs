@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no behaviour of its own; both callbacks are empty.
+/// </summary>
+public class Track : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+}

@@ -125,7 +125,7 @@ public static class CommonCollections
 	/// Returns a new array one longer with element at index, which must be 0..length. A null array
 	/// counts as empty.
 	/// </summary>
-	public static T[] insert<T>(T[] a, int index, T element){
+	public static T[] insert<T>(this T[] a, int index, T element){
 		T[] result = new T[a != null ? a.Length + 1 : 1];
 		result[index] = element;
 		for (int i = 0; i < index; i++){
@@ -137,7 +137,7 @@ public static class CommonCollections
 		return result;
 	}
 
-	public static T[] add<T>(T[] a, T element){
+	public static T[] add<T>(this T[] a, T element){
 		return insert(a, a == null ? 0 : a.Length, element);
 	}
 
@@ -145,7 +145,7 @@ public static class CommonCollections
 	/// Deleting the last element returns null rather than an empty array, matching getLength, which
 	/// treats null as length 0.
 	/// </summary>
-	public static T[] delete<T>(T[] a, int index){
+	public static T[] delete<T>(this T[] a, int index){
 		T[] result = new T[a.Length - 1];
 		
 		for (int i = 0; i < index; i++){
@@ -160,7 +160,7 @@ public static class CommonCollections
 		return result;
 	}
 
-	public static int getLength(Array a){
+	public static int getLength<T>(this T[] a){
 		return a != null ? a.Length : 0;
 	}
 	

@@ -68,6 +68,7 @@ public class MGCash<K>
 	public K pop(){
 		LinkedListNode<object> tmp = linkedList.First;
 		linkedList.RemoveFirst();
+		hash.Remove(tmp.Value);
 		return (K)tmp.Value;
 	}
 }

@@ -128,7 +128,7 @@ public static class MonoBehaviourExtension
 	public static void DestroyObj(this MonoBehaviour mb,Object o) {
         Object.Destroy(o);
 	}
-	public static void DestroyObj(Object o) {
+	public static void DestroyObj(this Object o) {
         Object.Destroy(o);
 	}
 	public static void setColor(this ParticleAnimator pa,Color c,bool setAlpha = false) {

@@ -1,0 +1,338 @@
+// Stand-in for Unity's rendering: Mesh, Material, Shader, Texture, renderers and Graphics hold
+// what is set and give it back; Graphics.DrawMesh records each call for the frame. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class Mesh : Object
+	{
+		private Vector3[] m_Vertices = new Vector3[0];
+		private Vector2[] m_Uv = new Vector2[0];
+		private Vector2[] m_Uv2 = new Vector2[0];
+		private Vector3[] m_Normals = new Vector3[0];
+		private Vector4[] m_Tangents = new Vector4[0];
+		private Color[] m_Colors = new Color[0];
+		private BoneWeight[] m_BoneWeights = new BoneWeight[0];
+		private Matrix4x4[] m_Bindposes = new Matrix4x4[0];
+		private List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
+
+		public Bounds bounds { get; set; }
+
+		public Mesh() { name = ""; }
+
+		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = copy(value); } }
+		public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = copy(value); } }
+		public Vector2[] uv2 { get { return (Vector2[])m_Uv2.Clone(); } set { m_Uv2 = copy(value); } }
+		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = copy(value); } }
+		public Vector4[] tangents { get { return (Vector4[])m_Tangents.Clone(); } set { m_Tangents = copy(value); } }
+		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = copy(value); } }
+		public Color32[] colors32
+		{
+			get { return Array.ConvertAll(m_Colors, c => (Color32)c); }
+			set { m_Colors = value == null ? new Color[0] : Array.ConvertAll(value, c => (Color)c); }
+		}
+		public BoneWeight[] boneWeights { get { return (BoneWeight[])m_BoneWeights.Clone(); } set { m_BoneWeights = copy(value); } }
+		public Matrix4x4[] bindposes { get { return (Matrix4x4[])m_Bindposes.Clone(); } set { m_Bindposes = copy(value); } }
+		public int vertexCount { get { return m_Vertices.Length; } }
+
+		public int subMeshCount
+		{
+			get { return m_SubMeshes.Count; }
+			set
+			{
+				while (m_SubMeshes.Count < value) m_SubMeshes.Add(new int[0]);
+				while (m_SubMeshes.Count > Math.Max(value, 1)) m_SubMeshes.RemoveAt(m_SubMeshes.Count - 1);
+			}
+		}
+
+		public int[] triangles
+		{
+			get
+			{
+				List<int> all = new List<int>();
+				foreach (int[] s in m_SubMeshes) all.AddRange(s);
+				return all.ToArray();
+			}
+			set
+			{
+				if (!valid(value)) return;
+				m_SubMeshes = new List<int[]> { copy(value) };
+			}
+		}
+		public int[] GetTriangles(int submesh) { return (int[])m_SubMeshes[submesh].Clone(); }
+		public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
+		public void SetTriangles(int[] tris, int submesh)
+		{
+			if (!valid(tris)) return;
+			subMeshCount = Math.Max(subMeshCount, submesh + 1);
+			m_SubMeshes[submesh] = copy(tris);
+		}
+
+		private bool valid(int[] tris)
+		{
+			if (tris == null) return true;
+			if (tris.Length % 3 != 0) {
+				Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3.");
+				return false;
+			}
+			foreach (int i in tris) {
+				if (i < 0 || i >= m_Vertices.Length) {
+					Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices.");
+					return false;
+				}
+			}
+			return true;
+		}
+
+		private static T[] copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
+
+		public void Clear() { Clear(true); }
+		public void Clear(bool keepVertexLayout)
+		{
+			m_Vertices = new Vector3[0]; m_Uv = new Vector2[0]; m_Uv2 = new Vector2[0]; m_Normals = new Vector3[0];
+			m_Tangents = new Vector4[0]; m_Colors = new Color[0]; m_BoneWeights = new BoneWeight[0];
+			m_SubMeshes = new List<int[]> { new int[0] };
+			bounds = new Bounds();
+		}
+		public void RecalculateBounds()
+		{
+			if (m_Vertices.Length == 0) { bounds = new Bounds(); return; }
+			Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
+			foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
+			bounds = b;
+		}
+		public void RecalculateNormals()
+		{
+			Vector3[] n = new Vector3[m_Vertices.Length];
+			int[] t = triangles;
+			for (int i = 0; i + 2 < t.Length; i += 3) {
+				Vector3 f = Vector3.Cross(m_Vertices[t[i + 1]] - m_Vertices[t[i]], m_Vertices[t[i + 2]] - m_Vertices[t[i]]);
+				n[t[i]] += f; n[t[i + 1]] += f; n[t[i + 2]] += f;
+			}
+			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
+			m_Normals = n;
+		}
+		public void MarkDynamic() { }
+		public void Optimize() { }
+		public void UploadMeshData(bool markNoLogerReadable) { }
+	}
+
+	[Serializable]
+	public struct BoneWeight
+	{
+		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
+		public float weight0, weight1, weight2, weight3;
+	}
+
+	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public TextureWrapMode wrapMode { get; set; }
+		public int anisoLevel { get; set; } = 1;
+	}
+
+	public sealed class Texture2D : Texture
+	{
+		private Color[] pixels;
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			this.width = width;
+			this.height = height;
+			this.format = format;
+			pixels = new Color[width * height];
+		}
+		public TextureFormat format { get; private set; }
+
+		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
+		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
+		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
+		public void SetPixels(Color[] c) { pixels = (Color[])c.Clone(); }
+		public void Apply() { }
+		public void Apply(bool updateMipmaps) { }
+		public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
+	}
+
+	public sealed class Shader : Object
+	{
+		private static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+
+		/// <summary>Every shader name is found: the stand-in has no shader files to miss.</summary>
+		public static Shader Find(string name)
+		{
+			Shader s;
+			if (!shaders.TryGetValue(name, out s)) shaders[name] = s = new Shader { name = name };
+			return s;
+		}
+	}
+
+	public class Material : Object
+	{
+		private readonly Dictionary<string, object> props = new Dictionary<string, object>();
+
+		public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
+		public Material(Material source)
+		{
+			shader = source.shader;
+			name = source.name;
+			renderQueue = source.renderQueue;
+			foreach (var p in source.props) props[p.Key] = p.Value;
+		}
+		public Material(string contents) { shader = Shader.Find(contents); }
+
+		public Shader shader { get; set; }
+		public int renderQueue { get; set; } = 2000;
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+
+		private T get<T>(string key, T def) { object v; return props.TryGetValue(key, out v) ? (T)v : def; }
+		public bool HasProperty(string name) { return props.ContainsKey(name); }
+		public Color GetColor(string name) { return get(name, Color.white); }
+		public void SetColor(string name, Color c) { props[name] = c; }
+		public float GetFloat(string name) { return get(name, 0f); }
+		public void SetFloat(string name, float f) { props[name] = f; }
+		public int GetInt(string name) { return (int)get(name, 0f); }
+		public void SetInt(string name, int v) { props[name] = (float)v; }
+		public Vector4 GetVector(string name) { return get(name, Vector4.zero); }
+		public void SetVector(string name, Vector4 v) { props[name] = v; }
+		public Texture GetTexture(string name) { return get<Texture>(name, null); }
+		public void SetTexture(string name, Texture t) { props[name] = t; }
+		public Vector2 GetTextureScale(string name) { return get(name + "_ST_scale", Vector2.one); }
+		public void SetTextureScale(string name, Vector2 s) { props[name + "_ST_scale"] = s; }
+		public Vector2 GetTextureOffset(string name) { return get(name + "_ST_offset", Vector2.zero); }
+		public void SetTextureOffset(string name, Vector2 o) { props[name + "_ST_offset"] = o; }
+		public void CopyPropertiesFromMaterial(Material m) { foreach (var p in m.props) props[p.Key] = p.Value; }
+	}
+
+	public class Renderer : Component
+	{
+		[SerializeField] private Material[] m_Materials = new Material[0];
+		[NonSerialized] private bool instanced;
+
+		public bool enabled { get; set; } = true;
+		public bool castShadows { get; set; } = true;
+		public bool receiveShadows { get; set; } = true;
+		public int sortingOrder { get; set; }
+		public int sortingLayerID { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+
+		public Material sharedMaterial
+		{
+			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
+			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; instanced = false; }
+		}
+		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); instanced = false; } }
+
+		/// <summary>As in Unity, the first read gives this renderer its own copies of its materials.</summary>
+		public Material material
+		{
+			get { instance(); return sharedMaterial; }
+			set { sharedMaterial = value; instanced = true; }
+		}
+		public Material[] materials { get { instance(); return sharedMaterials; } set { sharedMaterials = value; instanced = true; } }
+
+		private void instance()
+		{
+			if (instanced) return;
+			instanced = true;
+			for (int i = 0; i < m_Materials.Length; i++) {
+				if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]) { name = m_Materials[i].name + " (Instance)" };
+			}
+		}
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Transform[] bones = new Transform[0];
+		public Mesh sharedMesh;
+		public Transform rootBone;
+		public SkinQuality quality;
+		public bool updateWhenOffscreen;
+		public Bounds localBounds;
+	}
+
+	public sealed class MeshFilter : Component
+	{
+		[SerializeField] private Mesh m_Mesh;
+		[NonSerialized] private bool instanced;
+
+		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; instanced = false; } }
+		/// <summary>As in Unity, reading mesh gives this filter its own copy of a shared mesh.</summary>
+		public Mesh mesh
+		{
+			get
+			{
+				if (!instanced && m_Mesh != null) {
+					Mesh m = (Mesh)Instantiate(m_Mesh);
+					m.name = m_Mesh.name + " Instance";
+					m_Mesh = m;
+				}
+				if (m_Mesh == null) m_Mesh = new Mesh();
+				instanced = true;
+				return m_Mesh;
+			}
+			set { m_Mesh = value; instanced = true; }
+		}
+	}
+
+	public static class Graphics
+	{
+		public struct DrawCall
+		{
+			public Mesh mesh;
+			public Matrix4x4 matrix;
+			public Material material;
+			public int layer;
+		}
+
+		// stand-in: the meshes asked to be drawn this frame (cleared at the start of each frame).
+		public static readonly List<DrawCall> drawn = new List<DrawCall>();
+
+		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer)
+		{
+			drawn.Add(new DrawCall { mesh = mesh, matrix = matrix, material = material, layer = layer });
+		}
+		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera)
+		{
+			DrawMesh(mesh, matrix, material, layer);
+		}
+		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex)
+		{
+			DrawMesh(mesh, matrix, material, layer);
+		}
+		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer)
+		{
+			DrawMesh(mesh, Matrix4x4.TRS(position, rotation, Vector3.one), material, layer);
+		}
+	}
+
+	/// <summary>Editor gizmos: nothing is drawn.</summary>
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawWireSphere(Vector3 center, float radius) { }
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawRay(Vector3 from, Vector3 direction) { }
+		public static void DrawIcon(Vector3 center, string name) { }
+	}
+}

@@ -4,14 +4,14 @@ using System;
 
 namespace UnityEngine
 {
-	public sealed class AudioClip : Object
+	public sealed partial class AudioClip : Object
 	{
 		public float length { get; set; } = 1f;
 		// stand-in: clips are made by name, as the host has no audio files.
 		public static AudioClip Create(string name, float length) { return new AudioClip { name = name, length = length }; }
 	}
 
-	public sealed class AudioSource : Behaviour
+	public sealed partial class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1f;
@@ -45,7 +45,7 @@ namespace UnityEngine
 		public static void PlayClipAtPoint(AudioClip c, Vector3 position) { Console.WriteLine("[Audio] play " + (c == null ? "(no clip)" : c.name) + " at " + position); }
 	}
 
-	public sealed class ParticleSystem : Component
+	public sealed partial class ParticleSystem : Component
 	{
 		public float startSpeed = 5f;
 		public float startLifetime = 5f;
@@ -89,7 +89,7 @@ namespace UnityEngine
 namespace UnityEngine
 {
 	/// <summary>The legacy particle animator: holds its colour keys.</summary>
-	public sealed class ParticleAnimator : Component
+	public sealed partial class ParticleAnimator : Component
 	{
 		public Color[] colorAnimation = new Color[5];
 	}

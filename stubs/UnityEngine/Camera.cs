@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
-	public class Camera : Behaviour
+	public partial class Camera : Behaviour
 	{
 		public bool orthographic;
 		public float orthographicSize = 5f;
@@ -109,7 +109,7 @@ namespace UnityEngine
 
 	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
 
-	public static class Screen
+	public static partial class Screen
 	{
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public class Component : Object
+	public partial class Component : Object
 	{
 		[NonSerialized] private GameObject go;
 
@@ -63,7 +63,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Behaviour : Component
+	public partial class Behaviour : Component
 	{
 		[SerializeField] private bool m_Enabled = true;
 		[NonSerialized] internal bool awoken;
@@ -119,7 +119,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class MonoBehaviour : Behaviour
+	public partial class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		[NonSerialized] internal readonly List<KeyValuePair<string, float>> invokes = new List<KeyValuePair<string, float>>();

@@ -7,7 +7,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public static class Time
+	public static partial class Time
 	{
 		private static readonly Stopwatch clock = Stopwatch.StartNew();
 		private static float frameDelta;
@@ -37,7 +37,7 @@ namespace UnityEngine
 		}
 	}
 
-	public static class Debug
+	public static partial class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message == null ? "Null" : message.ToString()); }
 		public static void Log(object message, Object context) { Log(message); }
@@ -56,7 +56,7 @@ namespace UnityEngine
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-	public static class Application
+	public static partial class Application
 	{
 		private static string dataPath;
 
@@ -87,7 +87,7 @@ namespace UnityEngine
 		public static void Quit() { Console.WriteLine("[Application.Quit]"); }
 	}
 
-	public static class Random
+	public static partial class Random
 	{
 		private static System.Random rng = new System.Random(1);
 
@@ -105,7 +105,7 @@ namespace UnityEngine
 		}
 	}
 
-	public static class Resources
+	public static partial class Resources
 	{
 		private static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
@@ -146,7 +146,7 @@ namespace UnityEngine
 		public static void UnloadUnusedAssets() { }
 	}
 
-	public class ScriptableObject : Object
+	public partial class ScriptableObject : Object
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(Type type)
@@ -172,23 +172,23 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Class | AttributeTargets.Struct)]
-	public sealed class SerializeField : Attribute { }
+	public sealed partial class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
+	public sealed partial class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class DisallowMultipleComponent : Attribute { }
+	public sealed partial class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute { }
+	public sealed partial class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+	public sealed partial class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+	public sealed partial class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+	public sealed partial class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+	public sealed partial class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
+	public sealed partial class RequireComponent : Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type t) { m_Type0 = t; }

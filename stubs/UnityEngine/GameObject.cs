@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class GameObject : Object
+	public sealed partial class GameObject : Object
 	{
 		private static readonly List<GameObject> roots = new List<GameObject>();
 		[NonSerialized] internal readonly List<Component> components = new List<Component>();

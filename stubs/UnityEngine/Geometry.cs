@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
 	[Serializable]
-	public struct Rect : IEquatable<Rect>
+	public partial struct Rect : IEquatable<Rect>
 	{
 		private float m_XMin, m_YMin, m_Width, m_Height;
 
@@ -44,7 +44,7 @@ namespace UnityEngine
 	}
 
 	[Serializable]
-	public struct Bounds
+	public partial struct Bounds
 	{
 		private Vector3 m_Center;
 		private Vector3 m_Extents;
@@ -73,7 +73,7 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents); }
 	}
 
-	public struct Ray
+	public partial struct Ray
 	{
 		private Vector3 m_Origin;
 		private Vector3 m_Direction;
@@ -86,7 +86,7 @@ namespace UnityEngine
 		public override string ToString() { return string.Format("Origin: {0}, Dir: {1}", m_Origin, m_Direction); }
 	}
 
-	public struct Plane
+	public partial struct Plane
 	{
 		private Vector3 m_Normal;
 		private float m_Distance;
@@ -117,7 +117,7 @@ namespace UnityEngine
 		}
 	}
 
-	public static class GeometryUtility
+	public static partial class GeometryUtility
 	{
 		/// <summary>The six frustum planes (left, right, bottom, top, near, far), normals inward.</summary>
 		public static Plane[] CalculateFrustumPlanes(Camera camera)

@@ -16,7 +16,7 @@ namespace UnityEngine
 
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 
-	public struct Touch
+	public partial struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
@@ -25,7 +25,7 @@ namespace UnityEngine
 		public int tapCount { get; set; }
 	}
 
-	public static class Input
+	public static partial class Input
 	{
 		private class State { public bool held; public int downFrame = -1; public int upFrame = -1; }
 		private static readonly Dictionary<KeyCode, State> keys = new Dictionary<KeyCode, State>();

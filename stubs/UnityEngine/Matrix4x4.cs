@@ -5,7 +5,7 @@ using System;
 namespace UnityEngine
 {
 	[Serializable]
-	public struct Matrix4x4 : IEquatable<Matrix4x4>
+	public partial struct Matrix4x4 : IEquatable<Matrix4x4>
 	{
 		public float m00, m10, m20, m30;
 		public float m01, m11, m21, m31;

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public static class Player
+	public static partial class Player
 	{
 		private static readonly List<Behaviour> behaviours = new List<Behaviour>();
 		private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
@@ -109,17 +109,17 @@ namespace UnityEngine
 		public static event Action ResetHooks;
 	}
 
-	public class YieldInstruction { }
+	public partial class YieldInstruction { }
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed partial class WaitForSeconds : YieldInstruction
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
+	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
+	public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 
-	public abstract class CustomYieldInstruction : IEnumerator
+	public abstract partial class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
 		public object Current { get { return null; } }
@@ -127,7 +127,7 @@ namespace UnityEngine
 		public void Reset() { }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed partial class Coroutine : YieldInstruction
 	{
 		internal readonly IEnumerator routine;
 		internal readonly string methodName;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class Mesh : Object
+	public sealed partial class Mesh : Object
 	{
 		private Vector3[] m_Vertices = new Vector3[0];
 		private Vector2[] m_Uv = new Vector2[0];
@@ -119,7 +119,7 @@ namespace UnityEngine
 	}
 
 	[Serializable]
-	public struct BoneWeight
+	public partial struct BoneWeight
 	{
 		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
 		public float weight0, weight1, weight2, weight3;
@@ -129,7 +129,7 @@ namespace UnityEngine
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
 
-	public class Texture : Object
+	public partial class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
@@ -138,7 +138,7 @@ namespace UnityEngine
 		public int anisoLevel { get; set; } = 1;
 	}
 
-	public sealed class Texture2D : Texture
+	public sealed partial class Texture2D : Texture
 	{
 		private Color[] pixels;
 
@@ -161,7 +161,7 @@ namespace UnityEngine
 		public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
 	}
 
-	public sealed class Shader : Object
+	public sealed partial class Shader : Object
 	{
 		private static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
 
@@ -174,7 +174,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Material : Object
+	public partial class Material : Object
 	{
 		private readonly Dictionary<string, object> props = new Dictionary<string, object>();
 
@@ -214,7 +214,7 @@ namespace UnityEngine
 		public void CopyPropertiesFromMaterial(Material m) { foreach (var p in m.props) props[p.Key] = p.Value; }
 	}
 
-	public class Renderer : Component
+	public partial class Renderer : Component
 	{
 		[SerializeField] private Material[] m_Materials = new Material[0];
 		[NonSerialized] private bool instanced;
@@ -253,11 +253,11 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshRenderer : Renderer { }
+	public partial class MeshRenderer : Renderer { }
 
 	public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
 
-	public class SkinnedMeshRenderer : Renderer
+	public partial class SkinnedMeshRenderer : Renderer
 	{
 		public Transform[] bones = new Transform[0];
 		public Mesh sharedMesh;
@@ -267,7 +267,7 @@ namespace UnityEngine
 		public Bounds localBounds;
 	}
 
-	public sealed class MeshFilter : Component
+	public sealed partial class MeshFilter : Component
 	{
 		[SerializeField] private Mesh m_Mesh;
 		[NonSerialized] private bool instanced;
@@ -291,7 +291,7 @@ namespace UnityEngine
 		}
 	}
 
-	public static class Graphics
+	public static partial class Graphics
 	{
 		public struct DrawCall
 		{
@@ -323,7 +323,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Editor gizmos: nothing is drawn.</summary>
-	public static class Gizmos
+	public static partial class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public enum Space { World = 0, Self = 1 }
 
-	public class Transform : Component, IEnumerable
+	public partial class Transform : Component, IEnumerable
 	{
 		[NonSerialized] internal readonly List<Transform> children = new List<Transform>();
 		[NonSerialized] private Transform parentTr;

@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
 	[Serializable]
-	public struct Vector2 : IEquatable<Vector2>
+	public partial struct Vector2 : IEquatable<Vector2>
 	{
 		public float x;
 		public float y;
@@ -82,7 +82,7 @@ namespace UnityEngine
 	}
 
 	[Serializable]
-	public struct Vector3 : IEquatable<Vector3>
+	public partial struct Vector3 : IEquatable<Vector3>
 	{
 		public float x;
 		public float y;
@@ -169,7 +169,7 @@ namespace UnityEngine
 	}
 
 	[Serializable]
-	public struct Vector4 : IEquatable<Vector4>
+	public partial struct Vector4 : IEquatable<Vector4>
 	{
 		public float x;
 		public float y;

@@ -8,6 +8,13 @@ using UnityEngine;
 
 namespace Host
 {
+	/// <summary>No objects: the frame loop alone.</summary>
+	public class EmptyScene : Scene
+	{
+		public override void Build(string[] args) { }
+		public override void AfterFrames(int frames) { Console.WriteLine("t=" + Time.time.ToString("F3")); }
+	}
+
 	/// <summary>Plays the Unity player's part: builds one scene in code, then reads commands
 	/// from standard input and runs frames of 1/60 s.</summary>
 	public static class Program
@@ -31,10 +38,9 @@ namespace Host
 				Console.WriteLine("scenes:" + (scenes.Count == 0 ? " (none)" : ""));
 				foreach (var s in scenes.OrderBy(p => p.Key))
 					Console.WriteLine("  " + s.Value.GetCustomAttribute<SceneAttribute>().Usage);
-				Console.WriteLine("commands: frames N, quit");
-				return args.Length == 0 ? 0 : 1;
+				if (args.Length > 0) return 1;
 			}
-			Scene scene = (Scene)Activator.CreateInstance(scenes[args[0]]);
+			Scene scene = args.Length == 0 ? new EmptyScene() : (Scene)Activator.CreateInstance(scenes[args[0]]);
 			scene.Build(args.Skip(1).ToArray());
 			Console.WriteLine("commands: frames N, quit" + (scene.Commands == "" ? "" : ", " + scene.Commands));
 			Run(scene, Console.In);

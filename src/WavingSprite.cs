@@ -71,10 +71,10 @@ public class WavingSprite : Sprite {
             colors[ind + 1] = color;
             colors[ind + 2] = color;
             colors[ind + 3] = color;
-            uv[ind] = new Vector2(currentFrame.topLeft.x, v);
-            uv[ind + 1] = new Vector2(currentFrame.bottomRight.x, v);
-            uv[ind + 2] = new Vector2(currentFrame.bottomRight.x, v - vStep);
-            uv[ind + 3] = new Vector2(currentFrame.topLeft.x, v - vStep);
+            uv[ind] = Sheet.multiplyUv(new Vector2(currentFrame.topLeft.x, v));
+            uv[ind + 1] = Sheet.multiplyUv(new Vector2(currentFrame.bottomRight.x, v));
+            uv[ind + 2] = Sheet.multiplyUv(new Vector2(currentFrame.bottomRight.x, v - vStep));
+            uv[ind + 3] = Sheet.multiplyUv(new Vector2(currentFrame.topLeft.x, v - vStep));
             part++;
             index++;
             y += yStep;

@@ -37,11 +37,13 @@ public class WavyBackgroundSprite : Sprite {
             return index;
         }
         Vector2 topLeft = frame.topLeft;
-        // Pulls the UVs in by one unit on each side, so neighbouring atlas frames do not bleed
+        // Pulls the UVs in by one pixel on each side, so neighbouring atlas frames do not bleed
         // into the strip.
         topLeft.x++;
         Vector2 bottomRight = frame.bottomRight;
         bottomRight.x--;
+        topLeft = Sheet.multiplyUv(topLeft);
+        bottomRight = Sheet.multiplyUv(bottomRight);
         Vector3 scale = thisTransform.lossyScale;
         Vector3 position = thisTransform.position;
         for (int pictures = PictureCount, i = 0; i < pictures; i++) {

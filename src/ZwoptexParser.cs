@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -62,32 +63,31 @@ public class ZwoptexParser {
 								innerKeyValue = node2.InnerText;
 								break;
 							default:
-								// float.Parse uses the current culture, so a decimal comma locale
-								// can reject "1.5" or read it differently.
+								// Numbers use a decimal point whatever the current culture.
 								switch(innerKeyValue){
 				                    case "x":
-       									att.xPos = float.Parse(node2.InnerText);
+       									att.xPos = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
 				                        break;					
    			         				case "y":
-       									att.yPos = float.Parse(node2.InnerText);
+       									att.yPos = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
 				                        break;
 				                    case "width":
-                                        att.width = float.Parse(node2.InnerText);
+                                        att.width = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 				                    case "height":
-                                        att.height = float.Parse(node2.InnerText);
+                                        att.height = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 				                    case "offsetX":
-                                        att.offsetX = float.Parse(node2.InnerText);
+                                        att.offsetX = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 			                    	case "offsetY":
-                                        att.offsetY = float.Parse(node2.InnerText);
+                                        att.offsetY = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 					                case "originalWidth":
-                                        att.originalWidth = float.Parse(node2.InnerText);
+                                        att.originalWidth = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 					                case "originalHeight":
-                                        att.originalHeight = float.Parse(node2.InnerText);
+                                        att.originalHeight = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 									default:
 										// Clearing the key makes any later value without its own

@@ -218,10 +218,9 @@ public class MGRope : MonoBehaviour
         // and then count 0 or a NaN point.
         var normal = diff / length;
 
-        // Counts how many whole pieces fit, with 0.5 added to the length before dividing, so a gap
-        // can round up by one piece. Example: length 1.2, pieceLength 0.5 gives (1.7/0.5)=3
-        // points, so the last point lands 0.3 past the end anchor.
-        int count = (int)((length + 0.5f) / pieceLength);
+        // Rounds to the nearest whole number of pieces. Example: length 1.2, pieceLength 0.5 gives
+        // 2 points, so the last point lands 0.2 short of the end anchor.
+        int count = (int)(length / pieceLength + 0.5f);
         var diffPerPiece = normal * pieceLength;
         for (int i = 0; i < count; i++)
         {

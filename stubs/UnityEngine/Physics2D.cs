@@ -1,8 +1,9 @@
 // Stand-in for Unity's 2D physics (Box2D): bodies hold what is set, and each fixed step (Player.PhysicsStep)
-// integrates velocity from forces, gravity and drag and moves the simulated, non-kinematic bodies;
-// MovePosition moves a body at the next step (a dynamic one gets the velocity that takes it there). Joints and colliders (Joints2D.cs, Colliders2D.cs) are data, except
-// that a slider motor drives its body along the slider. Physics2D keeps the gravity and the layer collision matrix.
-// Trigger and collision messages are sent by the host scene or a test.
+// integrates velocity from forces, gravity and drag and moves the simulated, non-kinematic bodies; MovePosition
+// moves a body at the next step (a dynamic one gets the velocity that takes it there). Joints and colliders
+// (Joints2D.cs, Colliders2D.cs) are data, except that a slider motor drives its body along the slider. Physics2D
+// keeps the gravity and the layer collision matrix. Trigger and collision messages are sent by the host scene or a
+// test.
 using System;
 using System.Collections.Generic;
 

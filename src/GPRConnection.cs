@@ -45,6 +45,7 @@ public class GPRConnection
         deviceInfo.model = SystemInfo.deviceModel;
         sem = new Semaphore(0, 10);
         thread = new Thread(new ThreadStart(run));
+        thread.IsBackground = true;
         thread.Start();
     }
 
@@ -85,7 +86,8 @@ public class GPRConnection
             }
             catch (Exception e)
             {
-                _state = State.needToGetIPFromLink;
+                if (link != null)
+                    _state = State.needToGetIPFromLink;
                 UnityEngine.Debug.Log(ip + " " + link);
                 UnityEngine.Debug.Log(e);
             }
@@ -115,7 +117,7 @@ public class GPRConnection
         if (_state == State.needToGetIPFromLink)
         {
             _state = State.fetchingIp;
-            doAsync(() => { }, false);
+            doAsync(() => { while (_state == State.fetchingIp) Thread.Sleep(10); }, false);
             fetchIp(link);
         }
 
@@ -141,7 +143,7 @@ public class GPRConnection
                 if (ip == null || ip.Length == 0 || ip.Length > 17)
                 {
                     _state = State.needToGetIPFromLink;
-                    ip = link;
+                    this.ip = link;
                 }
                 else
                 {
@@ -194,9 +196,10 @@ public class GPRConnection
     private GamePlayList fetchGamePlayListSync(int deviceId)
     {
         GamePlayList gpl = null;
-        TcpClient client = new TcpClient(ip, PORT);
+        TcpClient client = new TcpClient();
         try
         {
+            client.Connect(ip, PORT);
             BinaryWriter binW = new BinaryWriter(client.GetStream());
             BinaryReader binR = new BinaryReader(client.GetStream());
             binW.Write(C_GAMEPLAY_LIST_REQUEST_2);
@@ -242,9 +245,10 @@ public class GPRConnection
     {
         GamePlayInfo gpi = new GamePlayInfo();
         gpi.Id = -1;
-        TcpClient client = new TcpClient(ip, PORT);
+        TcpClient client = new TcpClient();
         try
         {
+            client.Connect(ip, PORT);
             BinaryWriter binW = new BinaryWriter(client.GetStream());
             BinaryReader binR = new BinaryReader(client.GetStream());
             binW.Write(C_GAMEPLAY_REQUEST);
@@ -290,9 +294,10 @@ public class GPRConnection
     private DeviceInfoList fetchDeviceListSync()
     {
         DeviceInfoList list = null;
-        TcpClient client = new TcpClient(ip, PORT);
+        TcpClient client = new TcpClient();
         try
         {
+            client.Connect(ip, PORT);
             BinaryWriter binW = new BinaryWriter(client.GetStream());
             BinaryReader binR = new BinaryReader(client.GetStream());
             binW.Write(C_DEVICE_LIST_REQUEST);

@@ -37,6 +37,7 @@ namespace Host
 		private void connect(string game)
 		{
 			if (Connection != null && game == Game) return;
+			if (Recorder != null) Recorder.endRecording();
 			Game = game;
 			Connection = Link == null ? GPRConnection.constructWithServerIP("127.0.0.1", Port, game)
 				: GPRConnection.constructWithIpLink(Link, Port, game);

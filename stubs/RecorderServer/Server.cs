@@ -44,8 +44,8 @@ namespace RecorderServer
 					TcpClient c = listener.AcceptTcpClient();
 					new Thread(() => serve(c)) { IsBackground = true }.Start();
 				}
-			} catch (SocketException) {
-			} catch (ObjectDisposedException) {
+			} catch (Exception) {
+				// Stop() ends the listener
 			}
 		}
 
@@ -64,8 +64,8 @@ namespace RecorderServer
 					else
 						answer(BitConverter.ToInt32(first, 0), r, w);
 					w.Flush();
-				} catch (Exception e) when (e is IOException || e is EndOfStreamException) {
-					log("connection dropped: " + e.Message);
+				} catch (Exception e) {
+					log("request dropped: " + e.Message);
 				}
 			}
 		}

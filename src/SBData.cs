@@ -242,6 +242,7 @@ public class SBData : ScriptableObject
 
             }
 
+            group.name = name;
             group.pos = pos;
             group.rot = rot;
             group.realRot = realRot;

@@ -121,7 +121,12 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void clear() { assets.Clear(); }
+		internal static void clear()
+		{
+			// A reset scene forgets its assets, and whatever still holds one sees it destroyed.
+			foreach (Object o in assets.Values) if (!ReferenceEquals(o, null)) o.destroyNow();
+			assets.Clear();
+		}
 
 		public static Object Load(string path)
 		{

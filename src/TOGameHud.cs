@@ -133,6 +133,9 @@ public class TOGameHud : TOMenuPanel
     {
         bounceCount = 0;
         _paused = false;
+        // A "Life Lost" phase left by a pause and restart must not resume in the new level.
+        _gameState = GameState.Normal;
+        readyText.gameObject.SetActive(false);
         refreshBallCount();
     }
 

@@ -175,7 +175,11 @@ public class TOPlatform : Button4
         }
         for (int i = 0; i < balls.Count; i++)
         {
-            balls[i].update();
+            var ball = balls[i];
+            ball.update();
+            // A ball that killed itself left the list, and the next one moved into its index.
+            if (i < balls.Count && balls[i] != ball)
+                i--;
         }
     }
 

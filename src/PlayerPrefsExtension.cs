@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Booleans in player prefs, stored as the ints 1 and 0.
+/// </summary>
+public static class PlayerPrefsExtension
+{
+	public static bool GetBool(string key, bool defaultValue)
+	{
+		return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0;
+	}
+
+	public static void SetBool(string key, bool value)
+	{
+		PlayerPrefs.SetInt(key, value ? 1 : 0);
+	}
+}

@@ -36,9 +36,6 @@ namespace Host
 		/// so they stay out of the scene) and the data asset.</summary>
 		public void BuildData(string plist)
 		{
-			// A data asset of an earlier build in this process (tests) is dropped, so Shared loads this one.
-			SBData old = SBData.Shared;
-			if (old) UnityEngine.Object.DestroyImmediate(old);
 			for (int i = 0; i < 3; i++) {
 				Sheets[i] = SpritesScene.BuildSheet(plist);
 				Sheets[i].name = SheetNames[i] + " sheet";

@@ -396,8 +396,6 @@ public class MGWater : MonoBehaviour
 	
 	public void reConstruct()
 	{
-		tr.RemoveAllChildren();
-		
 		// Indexing throws if the resource ID is missing, unlike the tryGetElement lookups.
 		var data = MGWaterData.Shared.waterInfos[waterResourceID];
 
@@ -419,6 +417,8 @@ public class MGWater : MonoBehaviour
 		
 		if(pieceCount > 2)
 		{
+			tr.RemoveAllChildren();
+
 			float pieceDistance = width / pieceCount;
 			
 			float x = 0f;

@@ -121,7 +121,8 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void clear() { assets.Clear(); }
+		// What was registered goes with the world it was registered in, so a static cache of it loads afresh.
+		internal static void clear() { foreach (Object o in assets.Values) if (o) o.destroyNow(); assets.Clear(); }
 
 		public static Object Load(string path)
 		{

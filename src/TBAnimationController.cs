@@ -89,7 +89,7 @@ public class TBAnimationController : MonoBehaviour, ITBAnimationOwner {
 	}
 	
 	void playAnim (AnimStateList g, bool crossFade = false) {
-		ToonBoomAnimation.Mode s = isOnce(g.playMode) ? ToonBoomAnimation.Mode.Once : ToonBoomAnimation.Mode.Foward;
+		ToonBoomAnimation.Mode s = isOnce(g.playMode) ? ToonBoomAnimation.Mode.Once : ToonBoomAnimation.Mode.Loop;
 		AnimState state;
 		if (isWeighted(g.playMode)) {
 			// Weights must be cumulative and ascending; the last one is the total. With weights

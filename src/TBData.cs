@@ -328,7 +328,7 @@ public class TBData : ScriptableObject
 					{
 						if (simple) 
 						{
-							node.unitySprites = new Sprite[node.frames.Length];
+							node.unitySprites = new UnityEngine.Sprite[node.frames.Length];
 						}
 						else
 						{
@@ -421,7 +421,7 @@ public class TBData : ScriptableObject
 		//frames:
 		[SerializeField] public Frame[] frames;
 		[SerializeField] public string[] frameNames;
-		[SerializeField] public Sprite[] unitySprites;
+		[SerializeField] public UnityEngine.Sprite[] unitySprites;
 
 		[SerializeField] internal Vector2[] pivots; //pivot for each frame
 		[SerializeField] internal Vector2 pivot;	//pivot of a drawing in general

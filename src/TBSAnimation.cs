@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ToonBoomNode;
+using static ToonBoomNode;
 using Extensions;
 using System;
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 
 using ToomBoomToUnity;
-using ToonBoomNode;
+using static ToonBoomNode;
 
 using Object = UnityEngine.Object;
 
@@ -125,7 +125,7 @@ public class TBSNode : MonoBehaviour
 			TBData.NodeData nd = nodeData;
 			Coordinates[] crds = nd.coordinates;
 			ToonBoomNode.DrawingKeyFrame[] frs = nd.keyFrames;
-			Sprite[] sprs = nd.unitySprites;
+			UnityEngine.Sprite[] sprs = nd.unitySprites;
 
 			CoordinatesStruct c0;
 			if (fadeProgress < 1.0f) 

@@ -2,7 +2,7 @@ using System;
 
 using UnityEngine;
 
-using ToonBoomSound;
+using static ToonBoomSound;
 
 public class TBSSound : MonoBehaviour
 {

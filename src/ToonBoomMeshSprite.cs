@@ -1,5 +1,5 @@
 using UnityEngine;
-using SpriteSheet;
+using static SpriteSheet;
 /// <summary>
 /// Draws a single mesh with the node's current matrix instead of adding sprite quads.
 /// </summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using ToomBoomToUnity;
-using SpriteSheet;
+using static SpriteSheet;
 
 /// <summary>
 /// Base node of the sprite tree. The children list mirrors the Transform hierarchy, and curmat is

@@ -314,8 +314,6 @@ public class TBData : ScriptableObject
 		/// </summary>
 		internal void initFrames() {
 			SpriteSheet ss = SpriteSheetManager.Singelton.getSheet(sheetIndex);
-			bool folse = false;
-
 			if (simple) {
 			}
 			for (int i =0; i< nodes.Length;i++) {
@@ -324,16 +322,13 @@ public class TBData : ScriptableObject
 				if (node.drawable) 
 				{
 					node.frames = new Frame[node.frameNames.Length+1];
-					if (folse) 
+					if (simple) 
 					{
-						if (simple) 
-						{
-							node.unitySprites = new UnityEngine.Sprite[node.frames.Length];
-						}
-						else
-						{
-							node.unitySprites = null;
-						}
+						node.unitySprites = new UnityEngine.Sprite[node.frames.Length];
+					}
+					else
+					{
+						node.unitySprites = null;
 					}
 					node.frames[0] = new Frame();
 					if (simple) 
@@ -345,17 +340,15 @@ public class TBData : ScriptableObject
 						if (fn==null || fn.Length <= 0) 
 						{
 							node.frames[j+1] = new Frame();
-							if (folse && simple) 
-							{
-							}
 						}
 						else 
 						{
 							node.frames[j+1] = new Frame(ss.getFrame(fn));
 							// Moves the sheet anchor by the per-drawing pivot computed in refresh.
 							node.frames[j+1].anchor -= node.pivots[j];
-							if (folse && simple) 
+							if (simple) 
 							{
+								node.unitySprites[j+1] = node.frames[j+1].generateUnitySprite(ss);
 							}
 						}
 					}
@@ -377,10 +370,10 @@ public class TBData : ScriptableObject
 			for (int n=0; n<nodes.Length;n++) 
 			{
 				var nn = nodes[n];
-				if (nn.pivots == null || nn.pivots.Length<nn.frameNames.Length) 
+				if (nn.pivots == null || nn.pivots.Length<nn.frameNames.getLength()) 
 				{
 					res = true;
-					nn.pivots = new Vector2[nn.frameNames.Length];
+					nn.pivots = new Vector2[nn.frameNames.getLength()];
 					for (int i=0;i<nn.pivots.Length;i++) 
 					{
 						nn.pivots[i] = new Vector2(0,0);
@@ -462,9 +455,9 @@ public class TBData : ScriptableObject
 				_shared = (TBData)Resources.Load(Path.Combine(assetFolder + "/",assetName));
 				if (_shared) {
 					_shared.ensureInitialization();
-				}
-				foreach (var p in _shared._animations) {
-					p.Value.initFrames();
+					foreach (var p in _shared._animations) {
+						p.Value.initFrames();
+					}
 				}
 			}
 			return _shared;

@@ -333,6 +333,11 @@ public class TBSAnimation : TBSNode, ITBAnimation
 					myFrame = currentState.startFrame + time;
 					break;
 
+				case ToonBoomAnimation.Mode.BackwardLoop:
+					time = (time%currentState.frameCount);
+					myFrame = currentState.endFrame - time;
+					break;
+
 				case ToonBoomAnimation.Mode.LoopNoInterpolate:
 					time = (time%currentState.frameCount);
 					myFrame = currentState.startFrame + time;

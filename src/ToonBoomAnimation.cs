@@ -288,7 +288,7 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 		ui.frame=(int)frame;
 		ui.interpolate=frame-ui.frame;
 		ui.mul=ui.interpolate*ui.interpolate-ui.interpolate;
-		base.update(ui, Tr.localToWorldMatrix, new Vector2(0,0));
+		base.update(ui, Tr.localToWorldMatrix, new Vector2(0,0), 1.1f, extraZ, Vector2.zero);
 	}
 	
 	void nextState(Queue<State> stateQueue, ref float time ){

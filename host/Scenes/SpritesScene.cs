@@ -83,7 +83,10 @@ namespace Host
 		{
 			public SpriteSheet Sheet;
 
-			void OnGUI()
+			void OnGUI() { Print(Sheet); }
+
+			/// <summary>What the sheet drew in the last frame (also used by the toonboom scene).</summary>
+			public static void Print(SpriteSheet Sheet)
 			{
 				if (!Graphics.drawn.Exists(d => d.mesh == Sheet.mesh)) {
 					Console.WriteLine("frame " + Time.frameCount + ": sheet " + Sheet.Index + " drew nothing");

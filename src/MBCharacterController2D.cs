@@ -53,6 +53,7 @@ public class MBCharacterController2D : MonoBehaviour, ITBAnimationOwner {
         _state = State.Standing;
     }
     void FixedUpdate() {
+        updateIsOnGround();
     }
     /// <summary>
     /// The cast length is feetRadius scaled by local x scale only, so non-uniform scale is ignored.

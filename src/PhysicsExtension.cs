@@ -10,9 +10,9 @@ public static class PhysicsExtension
 	{
 		var angle = rb.rotation;
 		var rad = angle*Mathf.Deg2Rad;
-		rad = Mathf2.normalizeRad(rad);
 		
 		rad -= targetRad;
+		rad = Mathf2.normalizeRad(rad);
 		
 		float threshold = 70f*Mathf.Deg2Rad;
 		

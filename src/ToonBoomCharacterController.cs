@@ -186,7 +186,7 @@ public class ToonBoomCharacterController:MonoBehaviour{
 			else if(anim.currentState==null){
 				playAnim(walkAnims, walkAnimSpeed);
 			}
-			else if(walkStartAnim.index<0 || anim.currentState!=anim[walkStartAnim.index]){
+			else if(walkStartAnim.index<0 || !anim.currentState.Equals(anim[walkStartAnim.index])){
 				// Speed follows actual velocity times the clip's base speed, floored at 0.01 so it
 				// never stops or reverses.
 				anim.currentState.speed=Mathf.Max(0.01f, walkAnimSpeed*lastAnimDefaultSpeed);

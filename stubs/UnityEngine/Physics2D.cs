@@ -1,5 +1,6 @@
 // Stand-in for Unity's 2D physics (Box2D): bodies hold what is set, and each fixed step (Player.PhysicsStep)
-// integrates velocity from forces, gravity and drag and moves the simulated, non-kinematic bodies; MovePosition
+// integrates velocity from forces, gravity and drag (and the turn from torque, Physics2D.Character.cs) and moves the
+// simulated, non-kinematic bodies; MovePosition
 // moves a body at the next step (a dynamic one gets the velocity that takes it there). Joints and colliders
 // (Joints2D.cs, Colliders2D.cs) are data, except that a slider motor drives its body along the slider. Physics2D
 // keeps the gravity and the layer collision matrix. Trigger and collision messages are sent by the host scene or a
@@ -16,7 +17,7 @@ namespace UnityEngine
 		public float drag;
 		public bool isKinematic;
 		public bool simulated = true;
-		/// <summary>Unity 4's name for freezing the rotation (this stand-in turns no body on its own).</summary>
+		/// <summary>Unity 4's name for freezing the rotation.</summary>
 		public bool fixedAngle;
 		[NonSerialized] private Vector2 force;
 		[NonSerialized] private Vector2 moveTarget;
@@ -59,6 +60,7 @@ namespace UnityEngine
 				velocity += (Physics2D.gravity + force / mass) * dt;
 				velocity *= 1f / (1f + dt * drag);
 			}
+			spin(dt);
 			force = Vector2.zero;
 		}
 
@@ -72,6 +74,7 @@ namespace UnityEngine
 		internal void skipStep()
 		{
 			force = Vector2.zero;
+			torque = 0;
 			moving = false;
 		}
 	}

@@ -78,11 +78,9 @@ namespace Host
 
 		/// <summary>Plays the missing import tool's part: a new TBData holding the export, marked
 		/// simple so that the simple path gets Unity sprites, registered under Resources
-		/// "ToonBoom/cash" in place of any database an earlier scene loaded. Returns the animation id.</summary>
+		/// "ToonBoom/cash". Returns the animation id.</summary>
 		public static int Import(string name, string xml, int sheetIndex)
 		{
-			TBData old = TBData.shared;
-			if (old) UnityEngine.Object.DestroyImmediate(old);
 			TBData data = TBData.construct();
 			var info = new TBData.AnimationInfo(name, xml, sheetIndex);
 			info.simple = true;

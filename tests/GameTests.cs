@@ -13,7 +13,7 @@ namespace Tests
 		public GameTests() { FreshStart(); }
 
 		/// <summary>What a new process starts with: no engine state, no game singletons.</summary>
-		private static void FreshStart()
+		internal static void FreshStart()
 		{
 			Player.Reset();
 			foreach (Type t in new[] { typeof(TOProgress), typeof(TOIAP), typeof(TOSound) })

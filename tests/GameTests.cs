@@ -35,7 +35,7 @@ namespace Tests
 			Resources.Register("Trioo/Shared/values", go);
 		}
 
-		private static string Output(Action a)
+		internal static string Output(Action a)
 		{
 			TextWriter old = Console.Out;
 			StringWriter w = new StringWriter();

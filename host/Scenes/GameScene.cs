@@ -14,8 +14,6 @@ namespace Host
 	[Scene("game", "game [data folder, default Data/game beside the host: levels.txt, atlas.plist]")]
 	public partial class GameScene : Scene
 	{
-		/// <summary>Frames run after a press: every screen change and popup fade takes 0.3 s.</summary>
-		public const int PressFrames = 20;
 		public TOPlatform Platform;
 		public TOBackgroundMusic Music;
 		public GameObject UI;
@@ -69,8 +67,8 @@ namespace Host
 
 		public override void AfterFrames(int frames) { PrintState(); }
 
-		/// <summary>Clicks the visible button with that name or label (the topmost if several), then lets the
-		/// screen change finish.</summary>
+		/// <summary>Clicks the visible button with that name or label (the topmost if several), then runs frames
+		/// until the screen settles: every screen change and popup fade is an ActionEventAdapter.</summary>
 		public void Press(string name)
 		{
 			UIButton b = Buttons().LastOrDefault(x => string.Equals(x.name, name, StringComparison.OrdinalIgnoreCase)
@@ -81,7 +79,8 @@ namespace Host
 				Console.WriteLine(Describe(b) + " does not respond");
 			} else {
 				b.SendMessage("OnClick");
-				Player.Run(PressFrames, Program.FrameTime);
+				var actions = (List<IAction>)typeof(ActionManager).GetField("actions", Private).GetValue(ActionManager.SharedInstance);
+				for (int i = 0; i == 0 || i < 120 && actions.Any(a => a is ActionEventAdapter); i++) Player.Step(Program.FrameTime);
 			}
 		}
 

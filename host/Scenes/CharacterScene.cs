@@ -10,7 +10,8 @@ namespace Host
 	/// and a walker: a ToonBoomCharacterController over an animation imported as the toonboom scene does. The
 	/// stand-ins have no contact solver to hold bodies on the floor, so the world has no gravity; the lift pushes
 	/// the body up and its feet pull it back. Box2D's part is played here: after each physics step both bodies get
-	/// OnCollisionStay2D with the contact normal set by `contact` (the floor's top, (0, 1), to start with).</summary>
+	/// OnCollisionStay2D with the contact normal set by `contact` (the floor's top, (0, 1), to start with). `tilt x`
+	/// sets the device acceleration to (x, -1, 0); the mouse is in screen pixels (1280x720).</summary>
 	[Scene("character", "character <export.xml> <atlas.plist> [lift=2]")]
 	public class CharacterScene : Scene
 	{
@@ -18,8 +19,6 @@ namespace Host
 		public Rigidbody2D Body;
 		public MGFeet Feet;
 		public IsOnGroundCalculater Ground = new IsOnGroundCalculater();
-		public MGTiltToGravity Tilt;
-		public ConstantForce2D Lift;
 		public MBCharacterController2D Owner;
 		public Button4 Button;
 		public HoldableObject Held;
@@ -55,9 +54,8 @@ namespace Host
 			Feet.checkDistance = 0.5f;
 			Feet.minGroundNormalY = 0.7f;
 			Feet.layerMask = 1;
-			Tilt = MGTiltToGravity.construct(Body, 30, 5, 2);
-			Lift = Body.gameObject.AddComponent<ConstantForce2D>();
-			Lift.force = new Vector3(0, args.Length > 2 ? float.Parse(args[2], CultureInfo.InvariantCulture) : 2);
+			MGTiltToGravity.construct(Body, 30, 5, 2);
+			Body.gameObject.AddComponent<ConstantForce2D>().force = new Vector3(0, args.Length > 2 ? float.Parse(args[2], CultureInfo.InvariantCulture) : 2);
 			Owner = Body.gameObject.AddComponent<MBCharacterController2D>();
 			Owner.feetPos = new Vector2(0, -0.5f);
 			Owner.feetRadius = 0.5f;
@@ -99,7 +97,7 @@ namespace Host
 			Walker.idleAnims = new[] { state(3, 0.5f), state(4, 1) };
 			Walker.walkForcePoint = new Vector2(0.6f, -0.5f);
 			Walker.minGroundNormalY = 0.7f;
-			Walker.power = 10;
+			Walker.power = 25;
 			Walker.returnIfEmpty = true;
 			Walker.setCenterOfMass = true;
 			Walker.centerOfMass = new Vector2(0, -0.5f);
@@ -107,6 +105,7 @@ namespace Host
 			Player.PhysicsStep += sendContacts;
 			Player.ResetHooks += detach;
 			for (int i = 0; i < Anim.StateCount; i++) Console.WriteLine("clip " + i + ": " + describe(Anim[i]));
+			Console.WriteLine("held object on screen at " + v((Vector2)Camera.main.WorldToScreenPoint(held.transform.position)));
 			AfterFrames(0);
 		}
 

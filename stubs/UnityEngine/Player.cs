@@ -101,6 +101,7 @@ namespace UnityEngine
 			Resources.clear();
 			Camera.resetMain();
 			Input.reset();
+			Random.seed = 1;
 			Graphics.drawn.Clear();
 			if (ResetHooks != null) ResetHooks();
 		}

@@ -275,8 +275,8 @@ public class TileLayer : MonoBehaviour
         //prazdno z leva
         emptyX = 0;
         bool found = false;
-        // Stops at the first column holding any tile. In an all-empty layer every column counts,
-        // and both emptyX and emptyTopX equal the width.
+        // Stops at the first column holding any tile. In an all-empty layer every column counts
+        // here and none from the right, so the layer trims to 0x0.
         for (int x = 0; x < _layerSize.x && !found; x++)
         {
             for (int y = 0; y < _layerSize.y; y++)
@@ -296,7 +296,7 @@ public class TileLayer : MonoBehaviour
         //prazdno z desna
         emptyTopX = 0;
         found = false;
-        for (int x = _layerSize.x - 1; x >= 0 && !found; x--)
+        for (int x = _layerSize.x - 1; x >= emptyX && !found; x--)
         {
             for (int y = 0; y < _layerSize.y; y++)
             {
@@ -336,7 +336,7 @@ public class TileLayer : MonoBehaviour
         //prazdno z gore
         emptyTopY = 0;
         found = false;
-        for (int y = _layerSize.y - 1; y >= 0 && !found; y--)
+        for (int y = _layerSize.y - 1; y >= emptyY && !found; y--)
         {
             for (int x = emptyX; x < _layerSize.x - emptyTopX; x++)
             {

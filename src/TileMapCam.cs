@@ -26,10 +26,8 @@ public sealed class TileMapCam : MonoBehaviour
                 if (!shared)
                 {
                     shared = main.gameObject.AddComponent<TileMapCam>();
-                    // _tr is only set when the component is added here, so a component already
-                    // present on the camera keeps a null transform.
-                    shared._tr = shared.transform;
                 }
+                shared._tr = shared.transform;
                 shared.mainCam = main;
             }
             return shared;

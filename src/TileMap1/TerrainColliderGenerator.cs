@@ -151,13 +151,12 @@ namespace TileMap1
                         else if (th.vertical == NodeType.None)
                         {
                             searching = false;
-                            addCollider(start, end, layer, colliders, terrain,
+                            addCollider(start, end ?? new int2(x - 1, y), layer, colliders, terrain,
                                 HandleType.Horizontal, ths, expandDir, colliderIndexes, openEdges);
                         }
                         else if (th.vertical == NodeType.EndOpen)
                         {
-                            end.x = x;
-                            end.y = y;
+                            end = new int2(x, y);
                         }
                         else if (th.vertical.isStart())
                         {
@@ -165,13 +164,14 @@ namespace TileMap1
                             if (incr != increasing)
                             {
                                 searching = false;
-                                addCollider(start, end, layer, colliders, terrain,
+                                addCollider(start, end ?? new int2(x - 1, y), layer, colliders, terrain,
                                     HandleType.Horizontal, ths, expandDir, colliderIndexes, openEdges);
                                 increasing = incr;
                                 terrain = th.terrain;
                                 searching = true;
                                 start.x = x;
                                 start.y = y;
+                                end = null;
                                 // Increasing tiles grow toward larger y (Down). The others grow
                                 // toward smaller y (Up).
                                 expandDir = increasing ? ExpandDirection.Down : ExpandDirection.Up;
@@ -185,6 +185,7 @@ namespace TileMap1
                         searching = true;
                         start.x = x;
                         start.y = y;
+                        end = null;
                         expandDir = increasing ? ExpandDirection.Down : ExpandDirection.Up;
                     }
                 }
@@ -215,27 +216,27 @@ namespace TileMap1
                         else if (th.horisontal == NodeType.None)
                         {
                             searching = false;
-                            addCollider(start, end, layer, colliders, terrain,
+                            addCollider(start, end ?? new int2(x, y - 1), layer, colliders, terrain,
                                 HandleType.Vertical, ths, expandDir, colliderIndexes, openEdges);
                         }
                         else if (th.horisontal == NodeType.EndOpen)
                         {
-                            end.x = x;
-                            end.y = y;
+                            end = new int2(x, y);
                         }
-                        else if (th.vertical.isStart())
+                        else if (th.horisontal.isStart())
                         {
-                            bool incr = th.horisontal.hasIncreasingExpand();
+                            bool incr = th.vertical.hasIncreasingExpand();
                             if (incr != increasing)
                             {
                                 searching = false;
-                                addCollider(start, end, layer, colliders, terrain, 
-                                    HandleType.Horizontal, ths, expandDir, colliderIndexes, openEdges);
+                                addCollider(start, end ?? new int2(x, y - 1), layer, colliders, terrain, 
+                                    HandleType.Vertical, ths, expandDir, colliderIndexes, openEdges);
                                 increasing = incr;
                                 terrain = th.terrain;
                                 searching = true;
                                 start.x = x;
                                 start.y = y;
+                                end = null;
                                 expandDir = increasing ? ExpandDirection.Right : ExpandDirection.Left;
                             }
                         }
@@ -247,6 +248,7 @@ namespace TileMap1
                         searching = true;
                         start.x = x;
                         start.y = y;
+                        end = null;
                         // Increasing tiles grow toward larger x (Right). The others grow toward
                         // smaller x (Left).
                         expandDir = increasing ? ExpandDirection.Right : ExpandDirection.Left;

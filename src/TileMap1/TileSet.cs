@@ -39,6 +39,7 @@ namespace TileMap1
             {
                 tex = value;
                 Material.mainTexture = tex;
+                Material.mainTextureScale = new Vector2(1.0F / tex.width, -1.0F / tex.height);
                 refreshCount2D();
             }
         }
@@ -133,7 +134,7 @@ namespace TileMap1
             {
                 if (!material)
                 {
-                    setMatrialByType(matType);
+                    setMatrialByType(materialType);
                 }
 
                 return material;
@@ -152,6 +153,8 @@ namespace TileMap1
             res.id = tileSets.addElement(res);
             res.Tex = Tex;
             res.TileSize = TileSize.clone();
+            res.Margin = Margin;
+            res.StartOffset = StartOffset;
             res.name = name;
 
             return res;

@@ -191,7 +191,9 @@ namespace UnityEngine
 			if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return v;
 			if (engine) return v;
 			if (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract) {
-				object n = t.IsValueType ? v : Activator.CreateInstance(t, true);
+				// Like Unity's serialiser, a class without a parameterless constructor is made without one.
+				object n = t.IsValueType ? v : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 				if (t.IsValueType) return v;
 				copyFields(v, n, map);
 				return n;

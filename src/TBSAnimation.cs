@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ToonBoomNode;
+using static ToonBoomNode;
 using Extensions;
 using System;
 
@@ -331,6 +331,11 @@ public class TBSAnimation : TBSNode, ITBAnimation
 					// Loop wraps time before sampling, so the state never leaves the queue.
 					time = (time%currentState.frameCount);
 					myFrame = currentState.startFrame + time;
+					break;
+
+				case ToonBoomAnimation.Mode.BackwardLoop:
+					time = (time%currentState.frameCount);
+					myFrame = currentState.endFrame - time;
 					break;
 
 				case ToonBoomAnimation.Mode.LoopNoInterpolate:

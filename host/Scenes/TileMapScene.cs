@@ -32,7 +32,6 @@ namespace Host
 		{
 			OpenEdges = openEdges;
 			// What the missing editor does: a fresh shared asset under Resources/TileMap/cash.
-			if (Common.getSharedData()) UnityEngine.Object.DestroyImmediate(Common.getSharedData());
 			Resources.Register(Common.SharedDataAssetFolder + "/" + Common.SharedDataAssetName, Common.generateSharedData());
 			Set = TileSet.newSet();
 			var grid = new List<string>();

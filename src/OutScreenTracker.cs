@@ -24,7 +24,7 @@ public partial class OutScreenTracker : MonoBehaviour
 	#region
 	private float stopTrackingDistance;
 	private bool destroyWhenFinished;
-	private float maxDistance;
+	private float maxDistance = float.PositiveInfinity;
 
 	private bool destroyReady = true;
 	private float time;

@@ -134,19 +134,25 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TestScriptsLogTheSpriteSheetManagerOnceOneExists()
+		public void TestScriptsLogTheManagerOnceItExistsAndTestJumpsToTheOrigin()
 		{
 			var log = new StringWriter();
 			TextWriter stdout = Console.Out;
 			Console.SetOut(log);
+			CameraScene scene;
 			try {
-				build();
+				scene = build();
 				Frames(1);
 			} finally {
 				Console.SetOut(stdout);
 			}
 			string manager = "sprite sheet manager (SpriteSheetManager)";
-			Assert.Equal(new[] { "Null", manager, manager, manager }, log.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+			Assert.Equal(new[] { "Null", manager, manager, manager, "5", "10" }, log.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+			Frames(60);
+			Assert.Equal(1.5f, scene.TestScript.transform.position.x, 2);
+			Frames(70);
+			Assert.Equal(0f, scene.TestScript.transform.position.magnitude, 5);
+			Assert.Equal(1f, scene.TestScript.mc.m10, 5);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -7,8 +8,9 @@ namespace Host
 	/// <summary>A main camera (perspective, 20 units back) with TargetCamera following a target and
 	/// HorizontalSizedCamera keeping 10 units of half-width (90 degrees wide); an OutScreenTracker on a
 	/// second target at (60, 20, 0); TrackerTest2 with its capsule prefab; an FPSDisplayer; Test1 built
-	/// before the SpriteSheetManager and Test2 after it. `target` moves the followed target with a JumpTo
-	/// over 1 s.</summary>
+	/// before the SpriteSheetManager and Test2 after it; Test on an object at (3, 2, 0), holding the
+	/// Coordinates a saved scene would give it (position (1, 2, 0), scale (1, 1), rotation 90). `target`
+	/// moves the followed target with a JumpTo over 1 s.</summary>
 	[Scene("camera", "camera [speedRate=0.1] [rotRate=0.1]")]
 	public class CameraScene : Scene
 	{
@@ -19,6 +21,7 @@ namespace Host
 		public Transform Tracked;
 		public OutScreenTracker Tracker;
 		public TrackerTest2 TrackerDemo;
+		public Test TestScript;
 
 		public override string Commands
 		{
@@ -60,6 +63,12 @@ namespace Host
 			new GameObject("test1").AddComponent<Test1>();
 			new GameObject("sprite sheet manager").AddComponent<SpriteSheetManager>();
 			new GameObject("test2").AddComponent<Test2>();
+
+			var testGo = new GameObject("test");
+			testGo.transform.position = new Vector3(3, 2, 0);
+			TestScript = testGo.AddComponent<Test>();
+			var coordinates = new ToomBoomToUnity.Coordinates { position = new Vector3(1, 2, 0), scale = Vector2.one, rotation = 90 };
+			typeof(Test).GetField("c", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(TestScript, coordinates);
 		}
 
 		public override bool Command(string[] words)
@@ -100,6 +109,9 @@ namespace Host
 				+ " fieldOfView " + Cam.fieldOfView.ToString("F2") + " visible width at 20: " + edge.magnitude.ToString("F2"));
 			Console.WriteLine("  " + describe("tracker", Tracker));
 			Console.WriteLine("  " + describe("TrackerTest2's tracker", TrackerDemo ? TrackerDemo.transform.parent.GetComponent<OutScreenTracker>() : null));
+			Console.WriteLine("  test object at " + TestScript.transform.position.ToString("F2") + ", m translation "
+				+ ((Vector3)TestScript.m.GetColumn(3)).ToString("F2") + ", mc columns " + ((Vector3)TestScript.mc.GetColumn(0)).ToString("F2")
+				+ " " + ((Vector3)TestScript.mc.GetColumn(1)).ToString("F2") + " " + ((Vector3)TestScript.mc.GetColumn(3)).ToString("F2"));
 			foreach (var shown in GUI.Shown) Console.WriteLine("  GUI " + shown.Key + ": " + shown.Value.Replace("\n", " | "));
 		}
 

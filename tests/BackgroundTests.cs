@@ -10,12 +10,7 @@ namespace Tests
 	{
 		/// <summary>host/Data/background/layout.txt: group_0 at z 4 (gradient, hero.png, prefab at z -6),
 		/// group_1 at (1,-1,0) turned 90, scale (2,1), colour (1,.5,.25,1) (white.png at z -3 and 3, prefab at z 2).</summary>
-		static string data(string file)
-		{
-			string dir = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(dir, "host/Data", file))) dir = Path.GetDirectoryName(dir);
-			return Path.Combine(dir, "host/Data", file);
-		}
+		static string data(string file) { return DataFile(file); }
 
 		static BackgroundScene build()
 		{

@@ -13,14 +13,7 @@ namespace Tests
 	{
 		/// <summary>host/Data/sprites/atlas.plist: hero.png (2,4) 64x32 offset (0,-1.5), white.png
 		/// (70,2) 8x8, texture 512x256.</summary>
-		static readonly string Atlas = atlas();
-
-		static string atlas()
-		{
-			string dir = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(dir, "host/Data/sprites/atlas.plist"))) dir = Path.GetDirectoryName(dir);
-			return Path.Combine(dir, "host/Data/sprites/atlas.plist");
-		}
+		static readonly string Atlas = DataFile("sprites/atlas.plist");
 
 		static T sheet<T>() where T : SpriteSheet
 		{

@@ -20,6 +20,9 @@ namespace Tests
 			Application.SetPersistentDataPath(DataPath);
 		}
 
+		/// <summary>A file of host/Data, as copied beside the tests.</summary>
+		protected static string DataFile(string path) { return Path.Combine(AppContext.BaseDirectory, "Data", path); }
+
 		/// <summary>Runs N frames of 1/60 s.</summary>
 		protected static void Frames(int n) { Player.Run(n, 1f / 60f); }
 

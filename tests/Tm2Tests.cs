@@ -12,9 +12,7 @@ namespace Tests
 		/// and grass.plist, which lacks grass_north_middle_2.png and grass_east_middle_0.png.</summary>
 		static Tm2Scene build(StringWriter log = null)
 		{
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "host/Data/tm2"))) dir = Path.GetDirectoryName(dir);
-			dir = Path.Combine(dir, "host/Data/tm2");
+			string dir = DataFile("tm2");
 			var scene = new Tm2Scene();
 			TextWriter stdout = Console.Out;
 			Console.SetOut(log ?? new StringWriter());

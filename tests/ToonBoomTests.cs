@@ -12,12 +12,7 @@ namespace Tests
 	/// from frame 0 and arm-2 (pivot 30 px left of its centre) from frame 3.</summary>
 	public class ToonBoomTests : EngineTest
 	{
-		static string data(string file)
-		{
-			string dir = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(dir, "host/Data/toonboom", file))) dir = Path.GetDirectoryName(dir);
-			return Path.Combine(dir, "host/Data/toonboom", file);
-		}
+		static string data(string file) { return DataFile("toonboom/" + file); }
 
 		static ToonBoomScene scene(params string[] clips)
 		{

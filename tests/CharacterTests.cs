@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -7,15 +5,13 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The character scene: floor top at y -0.5 from x -5 to 5; the body (unit box) at x 2 with feet, a
-	/// lift of 2 and tilt push up to 2 units/s; the walker at x -2 with power 10; the held object at (0, 2).</summary>
+	/// lift of 2 and tilt push up to 2 units/s; the walker at x -2 with power 25; the held object at (0, 2).</summary>
 	public class CharacterTests : EngineTest
 	{
 		static CharacterScene scene()
 		{
-			string dir = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(dir, "host/Data/toonboom/export.xml"))) dir = Path.GetDirectoryName(dir);
 			var s = new CharacterScene();
-			s.Build(new[] { Path.Combine(dir, "host/Data/toonboom/export.xml"), Path.Combine(dir, "host/Data/toonboom/atlas.plist") });
+			s.Build(new[] { DataFile("toonboom/export.xml"), DataFile("toonboom/atlas.plist") });
 			return s;
 		}
 
@@ -120,7 +116,7 @@ namespace Tests
 			Assert.InRange(minX, -5, -4.3f);
 			run(s, "walk 0");
 			Frames(30);
-			while (s.Anim.currentState == null) Frames(1);
+			for (int i = 0; i < 60 && s.Anim.currentState == null; i++) Frames(1);
 			Assert.True(s.Anim.currentState.Equals(s.Anim[3]) || s.Anim.currentState.Equals(s.Anim[4]));
 		}
 

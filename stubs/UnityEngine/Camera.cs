@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public partial class Camera : Behaviour
 	{
 		public bool orthographic;
@@ -15,9 +13,6 @@ namespace UnityEngine
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 		public float depth;
-		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		private float aspectValue = -1;
 
@@ -29,8 +24,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera[] allCameras { get { return all().ToArray(); } }
-		public static Camera current { get { return main; } }
 
 		private static List<Camera> all()
 		{
@@ -39,14 +32,12 @@ namespace UnityEngine
 			r.Sort((a, b) => a.depth.CompareTo(b.depth));
 			return r;
 		}
-		internal static void resetMain() { }
 
 		public float aspect
 		{
 			get { return aspectValue > 0 ? aspectValue : pixelWidth / (float)pixelHeight; }
 			set { aspectValue = value; }
 		}
-		public void ResetAspect() { aspectValue = -1; }
 
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
@@ -107,16 +98,9 @@ namespace UnityEngine
 		public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
 	public static partial class Screen
 	{
-		public static int width { get; private set; } = 1280;
-		public static int height { get; private set; } = 720;
-		public static float dpi { get { return 160f; } }
-		public static bool fullScreen { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static int sleepTimeout { get; set; }
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		public static int width { get; } = 1280;
+		public static int height { get; } = 720;
 	}
 }

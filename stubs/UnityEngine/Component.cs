@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: Awake/OnEnable/Start/OnDisable/
-// OnDestroy as Unity calls them, coroutines, SendMessage, Invoke.
+// OnDestroy as Unity calls them, coroutines, SendMessage.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,38 +16,21 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go == null ? null : go.transform; } }
 		public override string name { get { return go == null ? base.name : go.name; } set { if (go != null) go.name = value; else base.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
-		public Component GetComponent(string type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return go.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			go.BroadcastMessage(methodName, value, options);
-		}
 
 		public Renderer renderer { get { return go.renderer; } }
-		public Collider collider { get { return go.collider; } }
 		public Collider2D collider2D { get { return go.collider2D; } }
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
 		public Rigidbody2D rigidbody2D { get { return go.rigidbody2D; } }
-		public Camera camera { get { return go.camera; } }
-		public AudioSource audio { get { return go.audio; } }
-		public ParticleSystem particleSystem { get { return go.particleSystem; } }
 
 		internal override void destroyNow()
 		{
@@ -80,7 +63,6 @@ namespace UnityEngine
 				if (value) wake(); else disableIfLive();
 			}
 		}
-		public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
 
 		/// <summary>Live: awake, enabled, and in an active part of the scene.</summary>
 		internal bool isLive { get { return liveEnabled && !destroyed; } }
@@ -122,11 +104,8 @@ namespace UnityEngine
 	public partial class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-		[NonSerialized] internal readonly List<KeyValuePair<string, float>> invokes = new List<KeyValuePair<string, float>>();
 
 		public bool useGUILayout { get; set; } = true;
-
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -136,45 +115,18 @@ namespace UnityEngine
 			c.advance();
 			return c;
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = Messages.find(GetType(), methodName);
-			object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
-			return StartCoroutine((IEnumerator)m.Invoke(this, args));
-		}
 		public void StopCoroutine(Coroutine c)
 		{
 			if (c == null) return;
 			c.finished = true;
 			coroutines.Remove(c);
 		}
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in coroutines.ToArray()) if (c.routine == routine) StopCoroutine(c);
-		}
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in coroutines.ToArray()) if (c.methodName == methodName) StopCoroutine(c);
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in coroutines.ToArray()) StopCoroutine(c);
 		}
 
-		public void Invoke(string methodName, float time) { invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time)); }
-		public void CancelInvoke() { invokes.Clear(); }
-		public void CancelInvoke(string methodName) { invokes.RemoveAll(p => p.Key == methodName); }
-		public bool IsInvoking(string methodName) { return invokes.Exists(p => p.Key == methodName); }
-
 		internal override void deactivated() { StopAllCoroutines(); }
-
-		internal void tickInvokes()
-		{
-			foreach (var p in invokes.ToArray()) {
-				if (p.Value <= Time.time && invokes.Remove(p)) Messages.invoke(this, p.Key, null);
-			}
-		}
 	}
 
 	/// <summary>Finds Unity's messages by name on a class and its base classes, private ones

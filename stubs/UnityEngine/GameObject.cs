@@ -17,10 +17,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool shell)
 		{
 			this.name = name;
@@ -65,7 +61,6 @@ namespace UnityEngine
 		{
 			get { return activeSelfValue && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); }
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		/// <summary>True when this object belongs to the running scene, not to a prefab asset.</summary>
 		internal bool inScene { get { return !tr.root.gameObject.isAsset && !destroyed; } }
@@ -86,7 +81,7 @@ namespace UnityEngine
 			components.Add(c);
 			foreach (object a in type.GetCustomAttributes(typeof(RequireComponent), true)) {
 				RequireComponent rc = (RequireComponent)a;
-				foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				foreach (Type t in new[] { rc.m_Type0, rc.m_Type1 })
 					if (t != null && GetComponent(t) == null) AddComponent(t);
 			}
 			if (c is Behaviour) ((Behaviour)c).wake();
@@ -97,11 +92,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-			return null;
-		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
 			return null;
 		}
 		public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
@@ -142,11 +132,8 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public bool CompareTag(string t) { return tag == t; }
-
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -156,31 +143,11 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject g in hierarchy()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject g in sceneObjects()) if (g.activeInHierarchy && g.name == name) return g;
-			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject g in sceneObjects()) if (g.activeInHierarchy && g.tag == tag) return g;
-			return null;
-		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		internal override void destroyNow()
 		{

@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.Input: holds the state the host or a test sets (keys, mouse, touches,
-// acceleration). A key or button set down counts as "Down" for the next frame only.
-using System;
+// Stand-in for UnityEngine.Input: holds the state the host or a test sets (keys, mouse,
+// acceleration; there are no touches). A key or button set down counts as "Down" for the next
+// frame only.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,24 +20,17 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static partial class Input
 	{
-		private class State { public bool held; public int downFrame = -1; public int upFrame = -1; }
+		private class State { public bool held; public int downFrame = -1; }
 		private static readonly Dictionary<KeyCode, State> keys = new Dictionary<KeyCode, State>();
-		private static readonly List<Touch> touchList = new List<Touch>();
-		private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
 		public static Vector3 mousePosition { get; private set; }
 		public static Vector3 acceleration { get; private set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static int touchCount { get { return touchList.Count; } }
-		public static Touch[] touches { get { return touchList.ToArray(); } }
-		public static Touch GetTouch(int index) { return touchList[index]; }
+		public static Touch[] touches { get { return new Touch[0]; } }
 
 		private static State state(KeyCode k)
 		{
@@ -48,44 +41,21 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode k) { return state(k).held; }
 		public static bool GetKeyDown(KeyCode k) { return state(k).downFrame == Time.frameCount; }
-		public static bool GetKeyUp(KeyCode k) { return state(k).upFrame == Time.frameCount; }
-		public static bool GetKey(string name) { return GetKey(parse(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(parse(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(parse(name)); }
 		public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
-		public static bool GetMouseButtonUp(int b) { return GetKeyUp(KeyCode.Mouse0 + b); }
-		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0; }
-		public static float GetAxisRaw(string name) { return GetAxis(name); }
-		public static bool GetButton(string name) { return GetAxis(name) != 0; }
-
-		private static KeyCode parse(string name)
-		{
-			switch (name) {
-				case "left": return KeyCode.LeftArrow;
-				case "right": return KeyCode.RightArrow;
-				case "up": return KeyCode.UpArrow;
-				case "down": return KeyCode.DownArrow;
-				case "space": return KeyCode.Space;
-				default: return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
-			}
-		}
 
 		// stand-in: the host and tests set the input state with these.
 		public static void SetKey(KeyCode k, bool down)
 		{
 			State s = state(k);
 			if (down && !s.held) s.downFrame = Time.frameCount + 1;
-			if (!down && s.held) s.upFrame = Time.frameCount + 1;
 			s.held = down;
 		}
 		public static void SetMouse(Vector3 position, bool down) { mousePosition = position; SetKey(KeyCode.Mouse0, down); }
 		public static void SetAcceleration(Vector3 a) { acceleration = a; }
-		public static void SetAxis(string name, float value) { axes[name] = value; }
-		public static void SetTouches(params Touch[] t) { touchList.Clear(); touchList.AddRange(t); }
 		internal static void reset()
 		{
-			keys.Clear(); touchList.Clear(); axes.Clear(); mousePosition = Vector3.zero; acceleration = Vector3.zero;
+			keys.Clear(); mousePosition = Vector3.zero; acceleration = Vector3.zero;
 		}
 	}
 }

@@ -15,9 +15,6 @@ namespace UnityEngine
 		private string objName = "";
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID() { return instanceId; }
 
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
@@ -48,18 +45,10 @@ namespace UnityEngine
 
 		internal virtual void destroyNow() { destroyed = true; }
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type)
 		{
 			Object[] all = FindObjectsOfType(type);
 			return all.Length > 0 ? all[0] : null;
-		}
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			Object[] all = FindObjectsOfType(typeof(T));
-			T[] r = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
-			return r;
 		}
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -75,17 +64,6 @@ namespace UnityEngine
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation);
-		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Instantiate(original);
-			Transform t = o is GameObject ? ((GameObject)o).transform : o is Component ? ((Component)o).transform : null;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
 		public static Object Instantiate(Object original)
 		{
 			if (ReferenceEquals(original, null)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -97,8 +75,6 @@ namespace UnityEngine
 			return Cloner.cloneAsset(original);
 		}
 	}
-
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
 
 	/// <summary>Copies objects the way Unity's serialiser does: public and [SerializeField] fields
 	/// only, references into the copied hierarchy pointed at the copies.</summary>

@@ -1,5 +1,5 @@
 // stand-in: Unity's player loop. Player.Step runs one frame as Unity orders it: pending Starts,
-// FixedUpdate with the physics step (fixed 0.02 s steps), Update, Invoke and coroutines,
+// FixedUpdate with the physics step (fixed 0.02 s steps), Update, coroutines,
 // LateUpdate, OnGUI, then the end-of-frame destroys. Only the host (and tests) call it.
 using System;
 using System.Collections;
@@ -15,9 +15,6 @@ namespace UnityEngine
 
 		/// <summary>Physics engines stand-ins hook their fixed step here (argument: the step's length).</summary>
 		public static event Action<float> PhysicsStep;
-
-		/// <summary>Called on every GUI pass (the host uses it to read what OnGUI drew).</summary>
-		public static bool RunOnGUI = true;
 
 		internal static void register(Behaviour b) { behaviours.Add(b); }
 
@@ -44,11 +41,10 @@ namespace UnityEngine
 			foreach (Behaviour b in live()) {
 				MonoBehaviour mb = b as MonoBehaviour;
 				if (mb == null) continue;
-				mb.tickInvokes();
 				foreach (Coroutine c in mb.coroutines.ToArray()) c.tick();
 			}
 			call("LateUpdate");
-			if (RunOnGUI) call("OnGUI");
+			call("OnGUI");
 			endOfFrame();
 		}
 
@@ -99,7 +95,6 @@ namespace UnityEngine
 			fixedAccumulator = 0;
 			Time.reset();
 			Resources.clear();
-			Camera.resetMain();
 			Input.reset();
 			Random.seed = 1;
 			Graphics.drawn.Clear();
@@ -131,7 +126,6 @@ namespace UnityEngine
 	public sealed partial class Coroutine : YieldInstruction
 	{
 		internal readonly IEnumerator routine;
-		internal readonly string methodName;
 		private readonly MonoBehaviour owner;
 		internal bool finished;
 		private object waitingFor;

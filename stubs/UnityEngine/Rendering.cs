@@ -9,13 +9,12 @@ namespace UnityEngine
 	{
 		private Vector3[] m_Vertices = new Vector3[0];
 		private Vector2[] m_Uv = new Vector2[0];
-		private Vector2[] m_Uv2 = new Vector2[0];
 		private Vector3[] m_Normals = new Vector3[0];
 		private Vector4[] m_Tangents = new Vector4[0];
 		private Color[] m_Colors = new Color[0];
 		private BoneWeight[] m_BoneWeights = new BoneWeight[0];
 		private Matrix4x4[] m_Bindposes = new Matrix4x4[0];
-		private List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
+		private int[] m_Triangles = new int[0];
 
 		public Bounds bounds { get; set; }
 
@@ -23,50 +22,17 @@ namespace UnityEngine
 
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = copy(value); } }
 		public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = copy(value); } }
-		public Vector2[] uv2 { get { return (Vector2[])m_Uv2.Clone(); } set { m_Uv2 = copy(value); } }
 		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = copy(value); } }
 		public Vector4[] tangents { get { return (Vector4[])m_Tangents.Clone(); } set { m_Tangents = copy(value); } }
 		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = copy(value); } }
-		public Color32[] colors32
-		{
-			get { return Array.ConvertAll(m_Colors, c => (Color32)c); }
-			set { m_Colors = value == null ? new Color[0] : Array.ConvertAll(value, c => (Color)c); }
-		}
 		public BoneWeight[] boneWeights { get { return (BoneWeight[])m_BoneWeights.Clone(); } set { m_BoneWeights = copy(value); } }
 		public Matrix4x4[] bindposes { get { return (Matrix4x4[])m_Bindposes.Clone(); } set { m_Bindposes = copy(value); } }
 		public int vertexCount { get { return m_Vertices.Length; } }
 
-		public int subMeshCount
-		{
-			get { return m_SubMeshes.Count; }
-			set
-			{
-				while (m_SubMeshes.Count < value) m_SubMeshes.Add(new int[0]);
-				while (m_SubMeshes.Count > Math.Max(value, 1)) m_SubMeshes.RemoveAt(m_SubMeshes.Count - 1);
-			}
-		}
-
 		public int[] triangles
 		{
-			get
-			{
-				List<int> all = new List<int>();
-				foreach (int[] s in m_SubMeshes) all.AddRange(s);
-				return all.ToArray();
-			}
-			set
-			{
-				if (!valid(value)) return;
-				m_SubMeshes = new List<int[]> { copy(value) };
-			}
-		}
-		public int[] GetTriangles(int submesh) { return (int[])m_SubMeshes[submesh].Clone(); }
-		public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
-		public void SetTriangles(int[] tris, int submesh)
-		{
-			if (!valid(tris)) return;
-			subMeshCount = Math.Max(subMeshCount, submesh + 1);
-			m_SubMeshes[submesh] = copy(tris);
+			get { return (int[])m_Triangles.Clone(); }
+			set { if (valid(value)) m_Triangles = copy(value); }
 		}
 
 		private bool valid(int[] tris)
@@ -87,12 +53,11 @@ namespace UnityEngine
 
 		private static T[] copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
 
-		public void Clear() { Clear(true); }
-		public void Clear(bool keepVertexLayout)
+		public void Clear()
 		{
-			m_Vertices = new Vector3[0]; m_Uv = new Vector2[0]; m_Uv2 = new Vector2[0]; m_Normals = new Vector3[0];
+			m_Vertices = new Vector3[0]; m_Uv = new Vector2[0]; m_Normals = new Vector3[0];
 			m_Tangents = new Vector4[0]; m_Colors = new Color[0]; m_BoneWeights = new BoneWeight[0];
-			m_SubMeshes = new List<int[]> { new int[0] };
+			m_Triangles = new int[0];
 			bounds = new Bounds();
 		}
 		public void RecalculateBounds()
@@ -102,20 +67,7 @@ namespace UnityEngine
 			foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
 			bounds = b;
 		}
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			int[] t = triangles;
-			for (int i = 0; i + 2 < t.Length; i += 3) {
-				Vector3 f = Vector3.Cross(m_Vertices[t[i + 1]] - m_Vertices[t[i]], m_Vertices[t[i + 2]] - m_Vertices[t[i]]);
-				n[t[i]] += f; n[t[i + 1]] += f; n[t[i + 2]] += f;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			m_Normals = n;
-		}
 		public void MarkDynamic() { }
-		public void Optimize() { }
-		public void UploadMeshData(bool markNoLogerReadable) { }
 	}
 
 	[Serializable]
@@ -125,40 +77,25 @@ namespace UnityEngine
 		public float weight0, weight1, weight2, weight3;
 	}
 
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
 
 	public partial class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public sealed partial class Texture2D : Texture
 	{
 		private Color[] pixels;
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		public Texture2D(int width, int height)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 			pixels = new Color[width * height];
 		}
-		public TextureFormat format { get; private set; }
-
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] c) { pixels = (Color[])c.Clone(); }
-		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
 	}
 
 	public sealed partial class Shader : Object
@@ -186,7 +123,6 @@ namespace UnityEngine
 			renderQueue = source.renderQueue;
 			foreach (var p in source.props) props[p.Key] = p.Value;
 		}
-		public Material(string contents) { shader = Shader.Find(contents); }
 
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = 2000;
@@ -196,22 +132,14 @@ namespace UnityEngine
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
 		private T get<T>(string key, T def) { object v; return props.TryGetValue(key, out v) ? (T)v : def; }
-		public bool HasProperty(string name) { return props.ContainsKey(name); }
 		public Color GetColor(string name) { return get(name, Color.white); }
 		public void SetColor(string name, Color c) { props[name] = c; }
-		public float GetFloat(string name) { return get(name, 0f); }
-		public void SetFloat(string name, float f) { props[name] = f; }
-		public int GetInt(string name) { return (int)get(name, 0f); }
-		public void SetInt(string name, int v) { props[name] = (float)v; }
-		public Vector4 GetVector(string name) { return get(name, Vector4.zero); }
-		public void SetVector(string name, Vector4 v) { props[name] = v; }
 		public Texture GetTexture(string name) { return get<Texture>(name, null); }
 		public void SetTexture(string name, Texture t) { props[name] = t; }
 		public Vector2 GetTextureScale(string name) { return get(name + "_ST_scale", Vector2.one); }
 		public void SetTextureScale(string name, Vector2 s) { props[name + "_ST_scale"] = s; }
 		public Vector2 GetTextureOffset(string name) { return get(name + "_ST_offset", Vector2.zero); }
 		public void SetTextureOffset(string name, Vector2 o) { props[name + "_ST_offset"] = o; }
-		public void CopyPropertiesFromMaterial(Material m) { foreach (var p in m.props) props[p.Key] = p.Value; }
 	}
 
 	public partial class Renderer : Component
@@ -220,20 +148,13 @@ namespace UnityEngine
 		[NonSerialized] private bool instanced;
 
 		public bool enabled { get; set; } = true;
-		public bool castShadows { get; set; } = true;
-		public bool receiveShadows { get; set; } = true;
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
 		public Material sharedMaterial
 		{
 			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
 			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; instanced = false; }
 		}
-		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); instanced = false; } }
 
 		/// <summary>As in Unity, the first read gives this renderer its own copies of its materials.</summary>
 		public Material material
@@ -241,7 +162,6 @@ namespace UnityEngine
 			get { instance(); return sharedMaterial; }
 			set { sharedMaterial = value; instanced = true; }
 		}
-		public Material[] materials { get { instance(); return sharedMaterials; } set { sharedMaterials = value; instanced = true; } }
 
 		private void instance()
 		{
@@ -263,32 +183,14 @@ namespace UnityEngine
 		public Mesh sharedMesh;
 		public Transform rootBone;
 		public SkinQuality quality;
-		public bool updateWhenOffscreen;
 		public Bounds localBounds;
 	}
 
 	public sealed partial class MeshFilter : Component
 	{
 		[SerializeField] private Mesh m_Mesh;
-		[NonSerialized] private bool instanced;
 
-		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; instanced = false; } }
-		/// <summary>As in Unity, reading mesh gives this filter its own copy of a shared mesh.</summary>
-		public Mesh mesh
-		{
-			get
-			{
-				if (!instanced && m_Mesh != null) {
-					Mesh m = (Mesh)Instantiate(m_Mesh);
-					m.name = m_Mesh.name + " Instance";
-					m_Mesh = m;
-				}
-				if (m_Mesh == null) m_Mesh = new Mesh();
-				instanced = true;
-				return m_Mesh;
-			}
-			set { m_Mesh = value; instanced = true; }
-		}
+		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
 	}
 
 	public static partial class Graphics
@@ -308,14 +210,6 @@ namespace UnityEngine
 		{
 			drawn.Add(new DrawCall { mesh = mesh, matrix = matrix, material = material, layer = layer });
 		}
-		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera)
-		{
-			DrawMesh(mesh, matrix, material, layer);
-		}
-		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex)
-		{
-			DrawMesh(mesh, matrix, material, layer);
-		}
 		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer)
 		{
 			DrawMesh(mesh, Matrix4x4.TRS(position, rotation, Vector3.one), material, layer);
@@ -328,11 +222,6 @@ namespace UnityEngine
 		public static Color color { get; set; } = Color.white;
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
-		public static void DrawIcon(Vector3 center, string name) { }
 	}
 }

@@ -59,8 +59,5 @@ namespace UnityEngine
 
 	public partial class GUIElement : Behaviour { }
 
-	public partial class GUIText : GUIElement
-	{
-		public string text;
-	}
+	public partial class GUIText : GUIElement { }
 }

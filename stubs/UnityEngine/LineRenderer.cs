@@ -13,7 +13,5 @@ namespace UnityEngine
 			}
 			positions[index] = position;
 		}
-
-		public Vector3 GetPosition(int index) { return positions[index]; }
 	}
 }

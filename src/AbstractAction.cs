@@ -44,12 +44,6 @@ public abstract class AbstractAction : IAction
 
 	public override object Pocket { get; set; }
 
-	public object pocket
-	{
-		get { return Pocket; }
-		set { Pocket = value; }
-	}
-
 	public override void stop()
 	{
 		stopped = true;

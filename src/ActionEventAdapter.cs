@@ -14,10 +14,6 @@ public class ActionEventAdapter : AbstractAction
 		this.onUpdate = onUpdate;
 	}
 
-	public ActionEventAdapter(float time, IActionAdapterListener listener) : this(time, listener.Update)
-	{
-	}
-
 	public override void Update(float deltaTime, float progress)
 	{
 		if (onUpdate != null) {

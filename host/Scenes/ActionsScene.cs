@@ -53,7 +53,7 @@ namespace Host
 		public override void AfterFrames(int frames)
 		{
 			Console.WriteLine("t=" + Time.time.ToString("F3") + " rotation z=" + Turned.localEulerAngles.z.ToString("F2")
-				+ " stoppable finished=" + Stoppable.IsFinished);
+				+ " stoppable stopped=" + Stoppable.stopped);
 		}
 	}
 }

@@ -140,6 +140,8 @@ namespace UnityEngine
 		private static bool serialized(FieldInfo f)
 		{
 			if (f.IsInitOnly || f.IsNotSerialized || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
+			// Unity does not serialise delegates or plain object fields.
+			if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(object)) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 

@@ -38,9 +38,10 @@ namespace UnityEngine
 			}
 			call("Update");
 			runStarts();
-			foreach (Behaviour b in live()) {
+			// Coroutines run on while their object is active, even with the script disabled.
+			foreach (Behaviour b in behaviours.ToArray()) {
 				MonoBehaviour mb = b as MonoBehaviour;
-				if (mb == null) continue;
+				if (mb == null || mb.destroyed || !mb.gameObject.activeInHierarchy) continue;
 				foreach (Coroutine c in mb.coroutines.ToArray()) c.tick();
 			}
 			call("LateUpdate");

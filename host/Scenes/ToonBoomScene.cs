@@ -23,7 +23,7 @@ namespace Host
 
 		public override string Commands
 		{
-			get { return "play <clip>, crossfade <clip>, pose <clip> <0..1>, event <frame> <id> (an event with its own sound)"; }
+			get { return "play <clip>, crossfade <clip>, pose <clip> <0..1>, event <frame> <id> (an event with its own sound), idle (idle controllers over every clip)"; }
 		}
 
 		public override void Build(string[] args)
@@ -117,11 +117,38 @@ namespace Host
 				SimpleSound.infos = SimpleSound.infos.add(sound);
 				SimpleSound.sortInfos();
 				break;
+			case "idle":
+				Idle();
+				break;
 			default:
 				return false;
 			}
 			show();
 			return true;
+		}
+
+		/// <summary>Stops both paths and hands them to the idle controllers, whose idle group holds
+		/// every clip: a ToonBoomAnimationController picks at random on the sheet path, a
+		/// TBAnimationController by weight (clip i weighs i+1) on the simple path, each time the
+		/// clip playing ends.</summary>
+		public void Idle()
+		{
+			var states = new ToonBoomCharacterController.AnimState[Anim.StateCount];
+			var weighted = new TBAnimationController.AnimState[Anim.StateCount];
+			float total = 0;
+			for (int i = 0; i < states.Length; i++) {
+				states[i] = new ToonBoomCharacterController.AnimState { index = i, speed = 1 };
+				total += i + 1;
+				weighted[i] = new TBAnimationController.AnimState(total) { index = i, speed = 1 };
+			}
+			var c = Anim.gameObject.AddComponent<ToonBoomAnimationController>();
+			c.anim = Anim;
+			c.stateGroups = new[] { new ToonBoomAnimationController.AnimStateList { states = states, name = "idle" } };
+			var w = Simple.gameObject.AddComponent<TBAnimationController>();
+			w.anim = Simple;
+			w.stateGroups = new[] { new TBAnimationController.AnimStateList { states = weighted, name = "idle", playMode = TBAnimationController.PlayMode.WeightedOnce } };
+			Anim.clearQueue();
+			Simple.clearQueue();
 		}
 
 		public override void AfterFrames(int frames)

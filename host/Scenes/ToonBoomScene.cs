@@ -23,7 +23,7 @@ namespace Host
 
 		public override string Commands
 		{
-			get { return "play <clip>, crossfade <clip>, pose <clip> <0..1>, event <frame> <id> (an event with its own sound), idle (idle controllers over every clip)"; }
+			get { return "play <clip>, crossfade <clip>, pose <clip> <0..1>, event <frame> <id> (an event with its own sound), idle (idle controllers over every clip), helper <clip> <dy> (play the clip and move the sheet object by dy after 6 pre-frames)"; }
 		}
 
 		public override void Build(string[] args)
@@ -120,6 +120,10 @@ namespace Host
 			case "idle":
 				Idle();
 				break;
+			case "helper":
+				Anim.playAnimationWithCorrectionY(Anim.transform, int.Parse(words[1]), 1, 6, 6, ToonBoomAnimationHelper.Axis.Y,
+					new Vector3(0, float.Parse(words[2], CultureInfo.InvariantCulture), 0));
+				break;
 			default:
 				return false;
 			}
@@ -159,7 +163,8 @@ namespace Host
 
 		private void show()
 		{
-			Console.WriteLine("t=" + Time.time.ToString("F3") + " sheet path: " + describe(Anim.currentState) + " time " + f(Anim.getTime())
+			Console.WriteLine("t=" + Time.time.ToString("F3") + " sheet path (object at y " + f(Anim.transform.localPosition.y) + "): "
+				+ describe(Anim.currentState) + " time " + f(Anim.getTime())
 				+ "; simple path: " + describe(Simple.currentState));
 			foreach (ToonBoomSprite s in Anim.allHierarchy) {
 				ToonBoomNode n = s as ToonBoomNode;

@@ -51,7 +51,6 @@ namespace UnityEngine
 		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
 		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
 		public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-		public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
@@ -119,7 +118,6 @@ namespace UnityEngine
 		{
 			return Translate(pos) * Rotate(q) * Scale(s);
 		}
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
 		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
 		{
@@ -176,14 +174,6 @@ namespace UnityEngine
 			}
 		}
 
-		public float determinant
-		{
-			get
-			{
-				float[] inv; float det; invert(out inv, out det); return det;
-			}
-		}
-
 		public Matrix4x4 inverse
 		{
 			get
@@ -197,8 +187,6 @@ namespace UnityEngine
 			}
 		}
 		public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
-
-		public bool isIdentity { get { return this == identity; } }
 
 		// cofactor expansion on the column-major array
 		private void invert(out float[] inv, out float det)

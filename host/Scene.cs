@@ -24,6 +24,9 @@ namespace Host
 		/// <summary>Printed after `frames N` (and after each command the scene handles).</summary>
 		public virtual void AfterFrames(int frames) { }
 
+		/// <summary>A number as the scenes print it: up to 3 decimals, with a decimal point.</summary>
+		protected static string f(float x) { return x.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture); }
+
 		/// <summary>The scene's own commands, for the help line.</summary>
 		public virtual string Commands { get { return ""; } }
 	}

@@ -128,7 +128,6 @@ namespace Host
 			foreach (Transform child in t) print(child, indent + "  ");
 		}
 
-		private static string f(float x) { return x.ToString("0.###", CultureInfo.InvariantCulture); }
 		private static string v(Vector3 p) { return "(" + f(p.x) + "," + f(p.y) + "," + f(p.z) + ")"; }
 		private static string c(Color k) { return f(k.r) + "," + f(k.g) + "," + f(k.b) + "," + f(k.a); }
 	}

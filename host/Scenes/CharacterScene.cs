@@ -204,7 +204,6 @@ namespace Host
 		}
 
 		private static float num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
-		private static string f(float x) { return x.ToString("0.###", CultureInfo.InvariantCulture); }
 		private static string v(Vector2 p) { return "(" + f(p.x) + ", " + f(p.y) + ")"; }
 		private static string v(Vector3 p) { return "(" + f(p.x) + ", " + f(p.y) + ", " + f(p.z) + ")"; }
 	}

@@ -195,6 +195,5 @@ namespace Host
 			return s == null ? "no clip" : s.mode + " " + s.startFrame + "-" + s.endFrame + " speed " + f(s.speed);
 		}
 
-		private static string f(float x) { return x.ToString("0.###", CultureInfo.InvariantCulture); }
 	}
 }

@@ -102,6 +102,7 @@ public sealed class TileMapCam : MonoBehaviour
         }
         else
         {
+            camOffset = Vector2.zero;
             Ray ray = mainCam.ScreenPointToRay(Vector3.zero);
             Vector3 dir = ray.direction;
             dir = mainCam.transform.InverseTransformDirection(dir);

@@ -167,13 +167,17 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ClonedTileSetKeepsItsGrid()
+		public void ClonedTileSetKeepsItsGridAndMaterial()
 		{
 			var s = Build(Block);
 			s.Set.Margin = 2;
 			s.Set.StartOffset = 1;
+			s.Set.renderQueue = 3005;
+			s.Set.MaterialType = MaterialType.Texture;
 			TileSet c = s.Set.clone();
 			Assert.Equal(new[] { 3, 3 }, new[] { c.Count2D.x, c.Count2D.y });
+			Assert.Equal("TileMap/Texture", c.Material.shader.name);
+			Assert.Equal(3005, c.Material.renderQueue);
 		}
 
 		[Fact]
@@ -200,6 +204,16 @@ namespace Tests
 			Assert.Equal(-360 / Mathf.Tan(30 * Mathf.Deg2Rad), cam.tr.localPosition.z, 2);
 			Rect r = cam.getKadraj(0);
 			Assert.Equal(new[] { -630f, -340f, 1280f, 720f }, new[] { r.x, r.y, r.width, r.height }.Select(f => (float)Math.Round(f, 2)));
+		}
+
+		[Fact]
+		public void PerspectiveCameraAfterOrthographicDropsTheOrthographicOffset()
+		{
+			var s = Build(Block);
+			s.Command(new[] { "camera", "ortho" });
+			s.Command(new[] { "camera", "persp" });
+			Assert.Equal(-360 / Mathf.Tan(30 * Mathf.Deg2Rad), TileMapCam.Shared.tr.localPosition.z, 2);
+			Assert.Equal(1280, TileMapCam.Shared.getKadraj(0).width, 2);
 		}
 
 		[Fact]

@@ -20,7 +20,7 @@ namespace Host
 		public int MeshIndex;
 		public bool OpenEdges;
 
-		public override string Commands { get { return "paint x y, resize w h, move left|right|up|down n, trim, camera [x y]"; } }
+		public override string Commands { get { return "paint x y, resize w h, move left|right|up|down n, trim, camera ortho|persp [x y]"; } }
 
 		public override void Build(string[] args)
 		{
@@ -88,7 +88,11 @@ namespace Host
 		public override bool Command(string[] w)
 		{
 			switch (w[0]) {
-			case "paint": Terrain.paintPoint(Layer, new int2(int.Parse(w[1]), int.Parse(w[2]))); break;
+			case "paint":
+				var cell = new int2(int.Parse(w[1]), int.Parse(w[2]));
+				if (!Layer.contains(cell)) { Console.WriteLine("cell " + cell.x + "," + cell.y + " is outside the layer"); return true; }
+				Terrain.paintPoint(Layer, cell);
+				break;
 			case "resize": Layer.LayerSize = new int2(int.Parse(w[1]), int.Parse(w[2])); break;
 			case "trim": Layer.trim(); break;
 			case "move":
@@ -103,10 +107,12 @@ namespace Host
 				break;
 			case "camera":
 				TileMapCam tmc = TileMapCam.Shared;
-				tmc.setPixelPerfecPosition(w.Length > 2 ? new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0) : Vector3.zero);
 				Camera c = Camera.main;
-				Console.WriteLine("camera " + (c.orthographic ? "orthographic size " + c.orthographicSize : "perspective fov " + c.fieldOfView)
-					+ " at " + tmc.tr.localPosition.ToString("0.##") + ", sees at z=0: " + Rect(tmc.getKadraj(0)));
+				if (w[1] != "ortho" && w[1] != "persp") throw new FormatException();
+				c.orthographic = w[1] == "ortho";
+				tmc.setPixelPerfecPosition(w.Length > 3 ? new Vector3(float.Parse(w[2]), float.Parse(w[3]), 0) : Vector3.zero);
+				Console.WriteLine("camera " + (c.orthographic ? "orthographic" : "perspective fov " + f(c.fieldOfView)) + ", orthographic size " + f(c.orthographicSize)
+					+ " at " + v3(tmc.tr.localPosition) + ", sees at z=0: " + Rect(tmc.getKadraj(0)));
 				return true;
 			default: return false;
 			}
@@ -114,9 +120,11 @@ namespace Host
 			return true;
 		}
 
+		private static string v3(Vector3 p) { return "(" + f(p.x) + ", " + f(p.y) + ", " + f(p.z) + ")"; }
+
 		private static string Rect(Rect r)
 		{
-			return "x " + r.x.ToString("0.##") + " y " + r.y.ToString("0.##") + " w " + r.width.ToString("0.##") + " h " + r.height.ToString("0.##");
+			return "x " + f(r.x) + " y " + f(r.y) + " w " + f(r.width) + " h " + f(r.height);
 		}
 
 		public void Print()
@@ -130,12 +138,12 @@ namespace Host
 			int[] tris = Mesh.triangles;
 			Console.WriteLine("mesh " + MeshIndex + ": " + v.Length + " vertices, " + uv.Length + " uvs, " + tris.Length / 3 + " triangles");
 			for (int i = 0; i + 3 < v.Length; i += 4)
-				Console.WriteLine("  quad " + i / 4 + ": v" + string.Concat(v.Skip(i).Take(4).Select(p => " " + ((Vector2)p).ToString("0.#")))
-					+ "  uv" + string.Concat(uv.Skip(i).Take(4).Select(p => " " + p.ToString("0.#"))));
+				Console.WriteLine("  quad " + i / 4 + ": v" + string.Concat(v.Skip(i).Take(4).Select(p => " (" + f(p.x) + ", " + f(p.y) + ")"))
+					+ "  uv" + string.Concat(uv.Skip(i).Take(4).Select(p => " (" + f(p.x) + ", " + f(p.y) + ")")));
 			Console.WriteLine("  triangles: " + string.Join(" ", tris));
 			IEnumerator<BoxCollider> cols = Layer.getColliders<BoxCollider>();
 			while (cols.MoveNext())
-				Console.WriteLine("collider at " + cols.Current.transform.localPosition.ToString("0.##") + " size " + cols.Current.size.ToString("0.##")
+				Console.WriteLine("collider at " + v3(cols.Current.transform.localPosition) + " size " + v3(cols.Current.size)
 					+ " layer " + cols.Current.gameObject.layer);
 		}
 	}

@@ -151,6 +151,8 @@ namespace TileMap1
         {
             TileSet res = new TileSet();
             res.id = tileSets.addElement(res);
+            res.renderQueue = renderQueue;
+            res.materialType = materialType;
             res.Tex = Tex;
             res.TileSize = TileSize.clone();
             res.Margin = Margin;

@@ -41,7 +41,12 @@ namespace Host
 				if (args.Length > 0) return 1;
 			}
 			Scene scene = args.Length == 0 ? new EmptyScene() : (Scene)Activator.CreateInstance(scenes[args[0]]);
-			scene.Build(args.Skip(1).ToArray());
+			try {
+				scene.Build(args.Skip(1).ToArray());
+			} catch (Exception e) when (BadArguments(e)) {
+				Console.WriteLine("usage: dotnet run --project host -- " + scene.GetType().GetCustomAttribute<SceneAttribute>().Usage);
+				return 1;
+			}
 			Console.WriteLine("commands: frames N, quit" + (scene.Commands == "" ? "" : ", " + scene.Commands));
 			Run(scene, Console.In);
 			return 0;
@@ -58,10 +63,16 @@ namespace Host
 				if (words[0] == "quit") break;
 				try {
 					if (!Execute(scene, words)) Console.WriteLine("unknown command: " + words[0]);
-				} catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) {
+				} catch (Exception e) when (BadArguments(e)) {
 					Console.WriteLine("bad arguments: " + line.Trim());
 				}
 			}
+		}
+
+		/// <summary>What a wrong word, number or file name on the command line or in a command throws.</summary>
+		private static bool BadArguments(Exception e)
+		{
+			return e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is System.IO.IOException;
 		}
 
 		/// <summary>Runs one command; false when neither the host nor the scene knows it.</summary>

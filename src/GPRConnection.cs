@@ -160,6 +160,7 @@ public class GPRConnection
         catch (Exception e)
         {
             Debug.Log(e);
+            _state = State.needToGetIPFromLink;
             sem.Release();
         }
     }

@@ -27,8 +27,11 @@ namespace Tests
 		{
 			var scene = new ActionsScene();
 			scene.Build(new[] { "0.5", "0.5", "0.25", "0.1" });
-			Program.Execute(scene, "frames", "60");
+			int finished = 0;
+			scene.Stoppable.onFinish += (s, e) => finished++;
+			Program.Execute(scene, "frames", "120");
 			Assert.True(scene.Stoppable.stopped);
+			Assert.Equal(0, finished);
 			Assert.Equal(90f, scene.Turned.localEulerAngles.z, 3);
 		}
 

@@ -128,8 +128,9 @@ namespace Tests
 				Frames(1);
 			}
 			string[] rates = GUI.Shown.Find(c => c.Key.StartsWith("TextField")).Value.Split('\n');
-			// Every frame takes at least 15 ms: at most 34 frames in half a second, 67 for the slowest.
-			Assert.InRange(int.Parse(rates[0]), 1, 68);
+			// The first frame starts the clock (almost no time), every later one takes at least 15 ms: at most
+			// 1 + 34 frames in the first half second (70 a second), 67 for the slowest frame.
+			Assert.InRange(int.Parse(rates[0]), 2, 70);
 			Assert.InRange(int.Parse(rates[1]), 1, 67);
 		}
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Collections;
+using StateMachine;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +26,18 @@ namespace Tests
 				Assert.False(centre.x > 1 && centre.y > 1, "no triangle over the notch");
 			}
 			Assert.Equal(3f, area, 4);
+		}
+
+		[Fact]
+		public void RemovingAStateDropsItsConnectionsAndRenumbersTheOthersTargets()
+		{
+			var m = new StateMachineData<State<Connection>, Connection>();
+			for (int i = 0; i < 4; i++) m.addState(new State<Connection>());
+			int[][] links = { new[] { 0, 2 }, new[] { 0, 3 }, new[] { 1, 3 }, new[] { 3, 0 }, new[] { 3, 2 } };
+			foreach (int[] l in links) Assert.True(m.addConnection(new Connection(), l[0], l[1]));
+			m.removeState(2);
+			var targets = Enumerable.Range(0, m.Count).Select(s => string.Join(",", Enumerable.Range(0, m[s].Count).Select(c => m[s][c].targetStateIndex)));
+			Assert.Equal(new[] { "2", "2", "0" }, targets);
 		}
 
 		[Fact]

@@ -62,8 +62,8 @@ namespace Tests
 			Assert.Equal(0.64f, hero.size.x, 5);
 			Assert.Contains("missing frame: nope.png", log.ToString());
 			Assert.Null(scene.Plain[1].Frame);
-			// hero, the trail sprite, two waving strips and two wavy quads; nothing for nope.png.
-			Assert.Equal(6, scene.Sheet.Count);
+			// hero, the trail sprite, four waving strips and two wavy quads; nothing for nope.png.
+			Assert.Equal(8, scene.Sheet.Count);
 		}
 
 		[Fact]
@@ -106,7 +106,7 @@ namespace Tests
 			var scene = new SpritesScene();
 			scene.Build(new[] { Atlas, "hero.png" });
 			Program.Execute(scene, "frames", "1");
-			Assert.Equal(6, scene.Sheet.Count);
+			Assert.Equal(8, scene.Sheet.Count);
 			Vector2[] uv = scene.Sheet.mesh.uv;
 			for (int i = 0; i < 4 * scene.Sheet.Count; i++) {
 				Assert.InRange(uv[i].x, 2f / 512, 66f / 512);

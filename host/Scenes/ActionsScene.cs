@@ -31,7 +31,8 @@ namespace Host
 			aa.onFinish += (s, e) => Console.WriteLine("onFinish: adapter(" + adapter + ") at t=" + Time.time.ToString("F3"));
 			aa.fire();
 
-			var stopped = new ActionEventAdapter(1f, (s, dt, prog, pocket) =>
+			// One second longer than the stop, so only stop() can keep it from finishing.
+			var stopped = new ActionEventAdapter(StopAt + 1f, (s, dt, prog, pocket) =>
 				Console.WriteLine("stoppable progress " + prog.ToString("F3")));
 			stopped.onFinish += (s, e) => Console.WriteLine("onFinish: stoppable (must not happen)");
 			stopped.fire();

@@ -25,7 +25,7 @@ namespace Host
 
 		public override string Commands
 		{
-			get { return "target X Y Z, shake, aspect A, mode AllEdges|RightOnly|TopOnly, destroy (the tracked target), click BUTTON (e.g. delete)"; }
+			get { return "target X Y Z, shake, aspect A, mode AllEdges|RightOnly|TopOnly, tracked X Y Z, destroy (the tracked target), click BUTTON (e.g. delete)"; }
 		}
 
 		public override void Build(string[] args)
@@ -85,6 +85,9 @@ namespace Host
 				break;
 			case "mode":
 				Tracker.mode = (OutScreenTracker.Mode)Enum.Parse(typeof(OutScreenTracker.Mode), words[1]);
+				break;
+			case "tracked":
+				Tracked.position = new Vector3(num(words[1]), num(words[2]), num(words[3]));
 				break;
 			case "destroy":
 				UnityEngine.Object.Destroy(Tracked.gameObject);

@@ -80,8 +80,12 @@ namespace Host
 					Console.WriteLine("level " + Level + " started");
 					return true;
 				case "add":
-					List.updateObjective(trigger(w[1], false), float.Parse(w[2]));
-					Console.WriteLine("trigger " + w[1] + " += " + w[2]);
+					int id = trigger(w[1], false);
+					List.updateObjective(id, float.Parse(w[2]));
+					string counted = "";
+					for (int i = 0; i < List.objectives.Length; i++)
+						if (Descriptions.descriptions[List.objectives[i].typeID].triggerId == id) counted += " " + i;
+					Console.WriteLine("trigger " + w[1] + (counted == "" ? ": no objective counts it" : " += " + w[2] + " for objective" + counted));
 					return true;
 				case "end":
 					List.levelCompleted(Progress, Level);

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Host
 {
 	/// <summary>A SpriteSheetManager and one SpriteSheet whose frames come from a Zwoptex plist; one
-	/// plain Sprite per named frame (2 units apart on x), a TrailSprite, a WavingSprite (2 strips) and
+	/// plain Sprite per named frame (2 units apart on x), a TrailSprite, a WavingSprite (4 strips) and
 	/// a WavyBackgroundSprite (3 dots), all with the first named frame. Each frame prints what the
 	/// sheet drew.</summary>
 	[Scene("sprites", "sprites <atlas.plist> <frame name>...")]
@@ -30,7 +30,7 @@ namespace Host
 			Trail.CopyCount = 3;
 			Waving = AddSprite<WavingSprite>(Sheet, first, new Vector3(0, 4, 0));
 			Waving.Reset();
-			Waving.Sampling = 2;
+			Waving.Sampling = 4;
 			Wavy = WavyBackgroundSprite.construct(Sheet.Index, Sheet.getFrame(first),
 				new[] { new Vector3(0, 1, 0), new Vector3(1, 1.5f, 0), new Vector3(2, 1, 0) });
 			Wavy.transform.position = new Vector3(0, -3, 1);

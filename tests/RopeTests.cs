@@ -64,6 +64,43 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LookRebuildsTheSkinAtTheNewWidthAndTextureScaleAndSetsMassesAndColliderWidths()
+		{
+			RopeScene s = scene("0,0", "0,-1.5");
+			Program.Execute(s, "look", "0.6", "2", "0.5", "0.3");
+			Mesh mesh = s.Rope.pieces[0].tr.GetComponent<SkinnedMeshRenderer>().sharedMesh;
+			Assert.All(mesh.vertices, v => Assert.Equal(0.3f, Math.Abs(v.x), 4));
+			Assert.Equal(0.4f, mesh.uv[1].x, 4);
+			Assert.All(s.Rope.pieces, p => { Assert.Equal(0.5f, p.rb.mass); Assert.Equal(0.3f, p.box.size.x, 4); });
+		}
+
+		[Fact]
+		public void FixHingesEachEndToABodyWhereItLiesUnderAnOutwardCap()
+		{
+			RopeScene s = scene("0,0", "0,-1.5");
+			var ends = new[] { (hinge: s.Fix(true, new Vector2(1, 1)), at: Vector2.zero, uvY: 0.5f), (hinge: s.Fix(false, new Vector2(2, -4)), at: new Vector2(0, -1.5f), uvY: 0f) };
+			foreach (var e in ends) {
+				Assert.True(((Vector2)e.hinge.transform.TransformPoint(e.hinge.anchor) - e.at).magnitude < 1e-4f);
+				Assert.True(((Vector2)e.hinge.connectedBody.transform.TransformPoint(e.hinge.connectedAnchor) - e.at).magnitude < 1e-4f);
+				var cap = e.hinge.connectedBody.GetComponentInChildren<MeshFilter>();
+				Assert.True(((Vector2)cap.transform.position - e.at).magnitude < 1e-4f);
+				Assert.True(Vector2.Dot(cap.transform.up, e.at - new Vector2(0, -0.75f)) > 0);
+				Assert.Equal(new Vector2(0.5f, e.uvY), new Vector2(cap.sharedMesh.uv.Min(u => u.x), cap.sharedMesh.uv.Min(u => u.y)));
+			}
+		}
+
+		[Fact]
+		public void RiverTextureScrollsByFlowSpeedEachSecond()
+		{
+			RopeScene s = scene("0,0", "0,-3");
+			Program.Execute(s, "river", "2");
+			Material material = s.River.pieces[0].tr.GetComponent<SkinnedMeshRenderer>().sharedMaterial;
+			float before = material.mainTextureOffset.y;
+			Program.Execute(s, "frames", "30");
+			Assert.Equal(1f, material.mainTextureOffset.y - before, 3);
+		}
+
+		[Fact]
 		public void WinchReelsInWhileNobodyClimbsAndOutWhileClimbed()
 		{
 			RopeScene s = scene("0,0", "0,-3");

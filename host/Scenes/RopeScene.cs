@@ -7,7 +7,8 @@ using UnityEngine;
 namespace Host
 {
 	/// <summary>Builds a rope over the anchors given, as the rope editor would (through MGRope's setters), hangs a
-	/// climbing character on one of its pieces, and on command builds the same anchors as a river or adds a winch.
+	/// climbing character on one of its pieces, and on command changes its look, fixes an end to a body, builds the same
+	/// anchors as a river or adds a winch.
 	/// Triggers are sent here as Box2D would send them.</summary>
 	[Scene("rope", "rope [x,y x,y ...] (rope anchors, default 0,0 0,-2 1,-3)")]
 	public class RopeScene : Scene
@@ -22,7 +23,7 @@ namespace Host
 
 		public override string Commands
 		{
-			get { return "input -1|0|1, touch [piece], river [flowSpeed=2] [flowPower=3] [piece], engine [limitForce=0] [maxPiece=5]"; }
+			get { return "input -1|0|1, touch [piece], look [width] [textureScale] [pieceMass] [colliderWidth], fix start|end <x> <y>, river [flowSpeed=2] [flowPower=3] [piece], engine [limitForce=0] [maxPiece=5]"; }
 		}
 
 		public override void Build(string[] args)
@@ -78,6 +79,7 @@ namespace Host
 			Mesh mesh = skin.sharedMesh;
 			Console.WriteLine("  skin on piece 0: " + mesh.vertexCount + " vertices, " + skin.bones.Length + " bones, " + mesh.triangles.Length / 3
 				+ " triangles, quality " + skin.quality + ", bind pose y offsets " + string.Join(" ", mesh.bindposes.Select(m => m.m13.ToString("F2"))));
+			Console.WriteLine("  skin vertex x " + string.Join(" ", mesh.vertices.Select(p => p.x.ToString("F3")).Distinct()) + ", uv " + mesh.uv[0].ToString("F3") + " to " + mesh.uv[mesh.uv.Length - 1].ToString("F3"));
 		}
 
 		/// <summary>Puts the character's hand on the middle of a piece and sends the piece's trigger stay.</summary>
@@ -89,6 +91,23 @@ namespace Host
 			Console.WriteLine("character touches piece " + index);
 			p.tr.gameObject.SendMessage("OnTriggerStay2D", CharacterBox, SendMessageOptions.DontRequireReceiver);
 			AfterFrames(0);
+		}
+
+		/// <summary>Puts a body at the point given and hinges the rope's start or end to it where that end lies, with its cap.</summary>
+		public HingeJoint2D Fix(bool start, Vector2 at)
+		{
+			var body = new GameObject("body").AddComponent<Rigidbody2D>();
+			body.transform.position = at;
+			int index = start ? 0 : Rope.pieces.Length - 1;
+			Vector2 anchor = body.transform.InverseTransformPoint(start ? Rope.getStartRealPos() : Rope.getEndRealPos());
+			if (start) Rope.addHingeToStart(body.transform, body, anchor);
+			else Rope.addHingeToEnd(body.transform, body, anchor);
+			HingeJoint2D hinge = Rope.pieces[index].tr.GetComponents<HingeJoint2D>().Last();
+			Console.WriteLine("piece " + index + " hinged at " + hinge.anchor.ToString("F2") + " to " + hinge.connectedBody.name + " at " + at.ToString("F2") + ", connected anchor " + hinge.connectedAnchor.ToString("F2"));
+			var cap = body.GetComponentInChildren<MeshFilter>();
+			Console.WriteLine("  cap at " + ((Vector2)cap.transform.position).ToString("F2") + " up " + ((Vector2)cap.transform.up).ToString("F2") + ", vertices " + string.Join(" ", cap.sharedMesh.vertices.Select(p => ((Vector2)p).ToString("F3")))
+				+ ", uv " + string.Join(" ", cap.sharedMesh.uv.Select(p => p.ToString("F2"))));
+			return hinge;
 		}
 
 		/// <summary>Builds the anchors again as a river and sends one piece's trigger stay for a floating body.</summary>
@@ -128,9 +147,19 @@ namespace Host
 				case "touch":
 					Touch(words.Length > 1 ? int.Parse(words[1]) : Rope.pieces.Length / 2);
 					return true;
+				case "look":
+					Rope.Width = arg(words, 1, Rope.Width);
+					Rope.TextureScale = arg(words, 2, Rope.TextureScale);
+					Rope.PieceMass = arg(words, 3, Rope.PieceMass);
+					Rope.ColliderWidth = arg(words, 4, Rope.ColliderWidth);
+					print(Rope);
+					return true;
+				case "fix":
+					Fix(words[1] == "start", new Vector2(arg(words, 2, 0f), arg(words, 3, 0f)));
+					return true;
 				case "river":
 					BuildRiver(arg(words, 1, 2f), arg(words, 2, 3f), (int)arg(words, 3, Rope.pieces.Length / 2));
-					return true;
+					break;
 				case "engine":
 					AddEngine(arg(words, 1, 0f), (int)arg(words, 2, 5f));
 					break;
@@ -146,6 +175,7 @@ namespace Host
 			var motor = Climber.HandTr.GetComponent<SliderJoint2D>().motor;
 			Console.WriteLine("t=" + Time.time.ToString("F3") + " climber: " + (Climber.climbing ? "climbing piece " + Climber.CurrentPieceIndex : "not climbing")
 				+ ", input " + Climber.input + ", motor speed " + motor.motorSpeed);
+			if (River != null) Console.WriteLine("  river texture offset " + River.pieces[0].tr.GetComponent<SkinnedMeshRenderer>().sharedMaterial.mainTextureOffset.ToString("F3") + ", flow speed " + River.flowSpeed);
 			if (Engine == null) return;
 			var spring = Engine.GetComponent<SpringJoint2D>();
 			object position = typeof(MGRopeEngine).GetMethod("getPosition", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Engine, null);

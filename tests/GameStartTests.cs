@@ -192,6 +192,8 @@ namespace Tests
 			Vector3 at = ball.tr.localPosition;
 			Run("press Pause", "frames 60");
 			Assert.True(scene.Pause.gameObject.activeSelf);
+			// The pause menu covers the HUD: its Pause button cannot be pressed again.
+			Assert.Contains("no button \"Pause\" on the screen", Run("press Pause"));
 			Assert.Equal(at, ball.tr.localPosition);
 			string toggled = Run("press Music", "press Sound");
 			Assert.Contains("Music (grey) | Sound (grey)", toggled);

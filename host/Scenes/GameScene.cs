@@ -67,7 +67,7 @@ namespace Host
 
 		public override void AfterFrames(int frames) { PrintState(); }
 
-		/// <summary>Clicks the visible button with that name or label (the topmost if several), then runs frames
+		/// <summary>Clicks the reachable button with that name or label (the topmost if several), then runs frames
 		/// until the screen settles: every screen change and popup fade is an ActionEventAdapter.</summary>
 		public void Press(string name)
 		{
@@ -92,7 +92,12 @@ namespace Host
 			else Console.WriteLine("nothing on the screen takes the touch");
 		}
 
-		public IEnumerable<UIButton> Buttons() { return UI.GetComponentsInChildren<UIButton>(); }
+		/// <summary>The buttons a touch can reach: those of the open popup, which covers the screen under it, else the screen's.</summary>
+		public IEnumerable<UIButton> Buttons()
+		{
+			Component popup = new Component[] { Pause, Warning, Options, Upgrade }.LastOrDefault(p => p.gameObject.activeSelf);
+			return (popup == null ? UI : popup.gameObject).GetComponentsInChildren<UIButton>();
+		}
 
 		private static IEnumerable<string> Texts(UIButton b)
 		{

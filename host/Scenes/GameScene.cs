@@ -43,7 +43,6 @@ namespace Host
 			// The scene loads: every object wakes, then the first frame starts them.
 			foreach (GameObject go in new[] { platform, music, UI }) go.SetActive(true);
 			Player.Step(Program.FrameTime);
-			Platform.bounds = new Rect(Vector2.zero, Platform.Layer.size);
 			PrintState();
 		}
 

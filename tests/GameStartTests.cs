@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The game as the host builds it, played by the host's commands (host/Data/game: challenge 1 has
-	/// balls at 0 s and 1.5 s, period 2; 100 coins to start; endless after 5 challenges).</summary>
+	/// balls at 0 s and 1.5 s, period 2; 100 coins to start; endless after 10 challenges).</summary>
 	public class GameStartTests : EngineTest
 	{
 		private readonly GameScene scene = new GameScene();
@@ -158,13 +158,15 @@ namespace Tests
 		{
 			Run("press Endless");
 			Assert.True(scene.Warning.gameObject.activeSelf);
-			Assert.Equal("You need to beat 5 challenges to unlock endless mode.", scene.Warning.texts[1].text);
+			Assert.Equal("You need to beat 10 challenges to unlock endless mode.", scene.Warning.texts[1].text);
 			Run("press OK");
 			Assert.False(scene.Warning.gameObject.activeSelf);
 			Assert.True(scene.MainMenu.Active);
 
-			TOProgress.UnlockedLevel = 5;
-			Assert.Contains("Endless [endless]", Run("press Challenges", "press Back"));
+			TOProgress.UnlockedLevel = 9;
+			Run("press Challenges", "press 10", "press Play");
+			PlayWell(9);
+			Assert.Contains("Endless [endless]", Run("press Menu", "press Back"));
 			Run("press Endless");
 			Assert.Equal("Endless", scene.Hud.powerupPopup.levelName.text);
 			Run("press Hard Mode", "press Play");

@@ -29,7 +29,6 @@ namespace Host
 			v.initialCoinCount = 100;
 			v.ballColors = new[] { Color.red, Color.green, Color.blue, Color.yellow };
 			v.slotCount = 3;
-			v.NecessaryLevelForSurvival = 5;
 			v.ShowAddOnceInGameOvers = 3;
 			v.slotTimeTolerance = 0.15f;
 			v.survivalParameters = new TOGameValues.SurvivalParameters();

@@ -252,6 +252,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void APurchaseGrantsPremiumAndAFreshStartStartsPremium()
+		{
+			Run("press Upgrade");
+			Assert.Contains("[Android dialog] Success: You have a premium account now.", GameTests.Output(() => OpenIABEventManager.purchaseSucceeded("premium")));
+			string granted = Run("frames 30");
+			Assert.False(scene.Upgrade.gameObject.activeSelf);
+			Assert.Contains("Premium Active (off) | Free Coins", granted);
+
+			GameTests.FreshStart();
+			Assert.Contains("Premium Active (off) | Free Coins", GameTests.Output(() => new GameScene().Build(new string[0])));
+			Assert.True(TOProgress.PremiumMode);
+		}
+
+		[Fact]
 		public void RestartDuringLifeLostStartsCleanAndWaitsForPlay()
 		{
 			Run("press Challenges", "press 1", "press Extra Life", "press Play", "touch 1000", "frames 100");

@@ -1,6 +1,7 @@
 // Stand-in for the OpenIAB billing plugin (namespace OnePF). There is no store on this machine, so
 // nothing is ever paid for: a purchase fails, and an inventory query succeeds with nothing bought.
-// The answers arrive through OpenIABEventManager's events, as the plugin's do.
+// The answers arrive through OpenIABEventManager's events, as the plugin's do. Only a test's own call
+// raises a successful purchase (OpenIABEventManager.purchaseSucceeded).
 using System;
 using System.Collections.Generic;
 
@@ -32,6 +33,8 @@ namespace OnePF
 	public class Purchase
 	{
 		public string Sku { get; private set; }
+
+		internal Purchase(string sku) { Sku = sku; }
 	}
 
 	public class Inventory

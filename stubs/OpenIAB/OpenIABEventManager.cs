@@ -21,6 +21,12 @@ public class OpenIABEventManager : MonoBehaviour
 		};
 	}
 
+	// stand-in: for tests only; the billing itself never calls it.
+	public static void purchaseSucceeded(string sku)
+	{
+		if (purchaseSucceededEvent != null) purchaseSucceededEvent(new Purchase(sku));
+	}
+
 	internal static void purchaseFailed(int code, string message)
 	{
 		if (purchaseFailedEvent != null) purchaseFailedEvent(code, message);

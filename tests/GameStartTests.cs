@@ -67,8 +67,10 @@ namespace Tests
 			Assert.Contains("buttons: 1 | 2 | 3 (highlighted) | 4 (off) | 5 (off)", Run("press Challenges"));
 			Assert.Contains("4 (off) does not respond", Run("press 4"));
 			Assert.True(scene.Challenges.Active);
+			Run("press Back");
+			Assert.True(scene.MainMenu.Active && !scene.Challenges.Active);
 
-			Run("press 3");
+			Run("press Challenges", "press 3");
 			Assert.True(scene.Hud.Active && scene.Hud.powerupPopup.gameObject.activeSelf && !scene.Challenges.Active);
 			Assert.Equal("Challenge: 3", scene.Hud.powerupPopup.levelName.text);
 			Assert.False(scene.Platform.enabled);

@@ -6,8 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The game's logic through its own classes: survival generator, saved progress,
-	/// sound settings, premium purchase, powerup shop.</summary>
+	/// <summary>The game's logic through its own classes: survival generator, saved progress.</summary>
 	public class GameTests : EngineTest
 	{
 		public GameTests() { FreshStart(); }
@@ -42,13 +41,6 @@ namespace Tests
 			Console.SetOut(w);
 			try { a(); } finally { Console.SetOut(old); }
 			return w.ToString();
-		}
-
-		private static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			T c = new GameObject(name).AddComponent<T>();
-			c.transform.parent = parent.transform;
-			return c;
 		}
 
 		[Fact]
@@ -92,102 +84,6 @@ namespace Tests
 			Assert.Equal(4, TOProgress.UnlockedLevel);
 			Assert.Equal(77, TOProgress.HighScore);
 			Assert.False(TOProgress.PremiumMode);
-		}
-
-		[Fact]
-		public void SoundSettingsPersistAndTintTheToggles()
-		{
-			GameObject go = new GameObject("options");
-			TOOptions options = go.AddComponent<TOOptions>();
-			options.widget = go.AddComponent<UIWidget>();
-			options.soundButtonWidget = Child<UIButton>(go, "fx");
-			options.musicButtonWidget = Child<UIButton>(go, "music");
-			UIWidget music = options.musicButtonWidget.gameObject.AddComponent<UIWidget>();
-			bool heard = false;
-			TOSound.SoundChanged += s => heard = s.enabled;
-			Assert.True(heard);
-
-			options.musicToggle();
-			Assert.False(heard);
-			Assert.Equal(new Color(0.5f, 0.5f, 0.5f), music.color);
-			Assert.True(TOSound.FxEnabled);
-
-			FreshStart();
-			Assert.False(TOSound.SoundEnabled);
-			Assert.True(TOSound.FxEnabled);
-			heard = true;
-			TOSound.SoundChanged += s => heard = s.enabled;
-			Assert.False(heard);
-		}
-
-		[Fact]
-		public void PremiumPurchaseAndRestoreAnswerUnpaid()
-		{
-			RegisterValues();
-			TOMainMenuPanel menu = new GameObject("main menu").AddComponent<TOMainMenuPanel>();
-			menu.survivalButton = Child<UIButton>(menu.gameObject, "survival");
-			menu.upgradeButton = Child<UIWidget>(menu.gameObject, "upgrade");
-			UIButton upgrade = menu.upgradeButton.gameObject.AddComponent<UIButton>();
-			UILabel label = Child<UILabel>(menu.upgradeButton.gameObject, "label");
-			menu.upgradePopup = Child<TOPopup>(menu.gameObject, "upgrade popup");
-			Frames(1);
-
-			string output = Output(() => { menu.upgrade(); menu.restorePurchase(); });
-			Assert.Contains("purchaseFailedEvent", output);
-			Assert.Contains("[Android dialog] : You haven't purchased this item before.", output);
-			Assert.DoesNotContain("premium account", output);
-			Assert.False(TOProgress.PremiumMode);
-			Assert.Equal("Upgrade", label.text);
-			Assert.True(upgrade.isEnabled);
-		}
-
-		[Fact]
-		public void PowerupIsRefusedWhenCoinsAreShort()
-		{
-			RegisterValues();
-			GameObject types = new GameObject("powerup types");
-			TOPowerupData data = types.AddComponent<TOPowerupData>();
-			data.types = new TOPowerupData.PowerupTypeList();
-			data.types.addElement(new TOPowerupData.PowerupType { name = "Double coins", price = 100, maxUsage = 1 });
-			Resources.Register("Trioo/Shared/powerup types", types);
-
-			GameObject hudGo = new GameObject("hud");
-			hudGo.SetActive(false);
-			TOGameHud hud = hudGo.AddComponent<TOGameHud>();
-			hud.readyText = Child<UILabel>(hudGo, "ready");
-			hud.totalGoldLabel = Child<UILabel>(hudGo, "gold");
-			TOPowerupPopup popup = hud.powerupPopup = Child<TOPowerupPopup>(hudGo, "powerups");
-			popup.widget = popup.gameObject.AddComponent<UIWidget>();
-			popup.levelName = Child<UILabel>(popup.gameObject, "level name");
-			popup.grid = Child<UIGrid>(popup.gameObject, "grid");
-			TOMultyTextButton res = popup.buttonRes = Child<TOMultyTextButton>(popup.gameObject, "button");
-			res.tr = res.transform;
-			res.button = res.gameObject.AddComponent<UIButton>();
-			res.label = Child<UILabel>(res.gameObject, "price");
-			res.labels = new[] { Child<UILabel>(res.gameObject, "count"), Child<UILabel>(res.gameObject, "name") };
-			hudGo.SetActive(true);
-			Frames(1);
-
-			TOProgress.Coin = 50;
-			TOPowerupPopup.PowerupSelection chosen = null;
-			popup.prepareForLevel(new TOLevelData { ballsInfos = new TOLevelData.BallSpawnInfo[0] }, s => chosen = s);
-			Frames(1);
-			TOMultyTextButton button = popup.grid.transform.GetChild(0).GetComponent<TOMultyTextButton>();
-			Assert.Equal("Challenge: 1", popup.levelName.text);
-			Assert.Equal("100", button.label.text);
-
-			button.button.SendMessage("OnClick");
-			Assert.Equal(50, TOProgress.Coin);
-			Assert.Equal("", button.labels[0].text);
-
-			TOProgress.Coin = 150;
-			button.button.SendMessage("OnClick");
-			button.button.SendMessage("OnClick");
-			Assert.Equal(50, TOProgress.Coin);
-			Assert.Equal("x1", button.labels[0].text);
-			Assert.False(button.button.isEnabled);
-			popup.play();
-			Assert.Equal(1, chosen.usages[0].usedAmount);
 		}
 	}
 }

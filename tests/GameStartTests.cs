@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The game as the host builds it, played by the host's commands (host/Data/game: challenge 1 has
-	/// balls at 0 s and 1.5 s, period 2; 100 coins to start; endless after 5 challenges).</summary>
+	/// balls at 0 s and 1.5 s, period 2; 100 coins to start; endless after 10 challenges).</summary>
 	public class GameStartTests : EngineTest
 	{
 		private readonly GameScene scene = new GameScene();
@@ -67,8 +67,10 @@ namespace Tests
 			Assert.Contains("buttons: 1 | 2 | 3 (highlighted) | 4 (off) | 5 (off)", Run("press Challenges"));
 			Assert.Contains("4 (off) does not respond", Run("press 4"));
 			Assert.True(scene.Challenges.Active);
+			Run("press Back");
+			Assert.True(scene.MainMenu.Active && !scene.Challenges.Active);
 
-			Run("press 3");
+			Run("press Challenges", "press 3");
 			Assert.True(scene.Hud.Active && scene.Hud.powerupPopup.gameObject.activeSelf && !scene.Challenges.Active);
 			Assert.Equal("Challenge: 3", scene.Hud.powerupPopup.levelName.text);
 			Assert.False(scene.Platform.enabled);
@@ -158,13 +160,15 @@ namespace Tests
 		{
 			Run("press Endless");
 			Assert.True(scene.Warning.gameObject.activeSelf);
-			Assert.Equal("You need to beat 5 challenges to unlock endless mode.", scene.Warning.texts[1].text);
+			Assert.Equal("You need to beat 10 challenges to unlock endless mode.", scene.Warning.texts[1].text);
 			Run("press OK");
 			Assert.False(scene.Warning.gameObject.activeSelf);
 			Assert.True(scene.MainMenu.Active);
 
-			TOProgress.UnlockedLevel = 5;
-			Assert.Contains("Endless [endless]", Run("press Challenges", "press Back"));
+			TOProgress.UnlockedLevel = 9;
+			Run("press Challenges", "press 10", "press Play");
+			PlayWell(9);
+			Assert.Contains("Endless [endless]", Run("press Menu", "press Back"));
 			Run("press Endless");
 			Assert.Equal("Endless", scene.Hud.powerupPopup.levelName.text);
 			Run("press Hard Mode", "press Play");
@@ -192,6 +196,8 @@ namespace Tests
 			Vector3 at = ball.tr.localPosition;
 			Run("press Pause", "frames 60");
 			Assert.True(scene.Pause.gameObject.activeSelf);
+			// The pause menu covers the HUD: its Pause button cannot be pressed again.
+			Assert.Contains("no button \"Pause\" on the screen", Run("press Pause"));
 			Assert.Equal(at, ball.tr.localPosition);
 			string toggled = Run("press Music", "press Sound");
 			Assert.Contains("Music (grey) | Sound (grey)", toggled);
@@ -245,6 +251,20 @@ namespace Tests
 			Assert.Equal("FAIL!", scene.Result.title.text);
 			Assert.Contains("[Ads] interstitial YOUR_AD_UNIT_ID shown", Run("press Retry", "press Play", "touch 1000", "frames 120"));
 			Assert.DoesNotContain("[Ads]", Run("press Retry", "press Play", "touch 1000", "frames 120"));
+		}
+
+		[Fact]
+		public void APurchaseGrantsPremiumAndAFreshStartStartsPremium()
+		{
+			Run("press Upgrade");
+			Assert.Contains("[Android dialog] Success: You have a premium account now.", GameTests.Output(() => OpenIABEventManager.purchaseSucceeded("premium")));
+			string granted = Run("frames 30");
+			Assert.False(scene.Upgrade.gameObject.activeSelf);
+			Assert.Contains("Premium Active (off) | Free Coins", granted);
+
+			GameTests.FreshStart();
+			Assert.Contains("Premium Active (off) | Free Coins", GameTests.Output(() => new GameScene().Build(new string[0])));
+			Assert.True(TOProgress.PremiumMode);
 		}
 
 		[Fact]

@@ -22,7 +22,7 @@ public class OpenIABEventManager : MonoBehaviour
 	}
 
 	// stand-in: for tests only; the billing itself never calls it.
-	public static void purchaseSucceeded(string sku)
+	internal static void purchaseSucceeded(string sku)
 	{
 		if (purchaseSucceededEvent != null) purchaseSucceededEvent(new Purchase(sku));
 	}

@@ -19,13 +19,15 @@ public class HoldableObject : MonoBehaviour {
 		// Update is called once per frame
 	void Update () {
 		if (obj.state==ButtonState.pressed) {
-			readyToRelease = true;
 			var mpos = Input.mousePosition;
 			// Z 10 sets the depth from the camera at which the mouse point is placed in the world.
 			mpos.z = 10;
 			tr.localPosition = Camera.main.ScreenToWorldPoint(mpos);
 			prevSpeed = speed;
 			speed = new Vector2(tr.localPosition.x, tr.localPosition.y);
+			// A hold starts with no movement, whatever the last hold left.
+			if (!readyToRelease) prevSpeed = speed;
+			readyToRelease = true;
 			Debug.Log("x speed = "+(speed.x-prevSpeed.x)+"   y Speed = "+(speed.y-prevSpeed.y));
 		}
 		

@@ -76,6 +76,7 @@ public class ToonBoomCharacterController:MonoBehaviour{
 
 		if(_state!=State.walking){
 			anim.clearQueue();
+			lastTurnTime=UnityEngine.Time.time;
 			updateWalk(!onGround);
 		}
 		else updateWalk(false);
@@ -210,7 +211,8 @@ public class ToonBoomCharacterController:MonoBehaviour{
 
 			float curTime=UnityEngine.Time.time;
 			// Turns around when stalled below a third of target speed or when nothing is below the
-			// force point, at most once per tolerance time.
+			// force point, at most once per tolerance time, and not within it after a walk starts or
+			// the body lands (the first push has not moved it yet).
 			if(returnIfEmpty && curTime -lastTurnTime>GROUND_TALERANCE_TIME){
 				bool turn;
 				if(walkSpeed<0){
@@ -229,6 +231,7 @@ public class ToonBoomCharacterController:MonoBehaviour{
 	
 		}
 		else {
+			lastTurnTime=UnityEngine.Time.time;
 			if(groundChanged && jumpStartAnim.index>=0) playAnim(new AnimState[]{jumpStartAnim}, 1);
 		}
 	}

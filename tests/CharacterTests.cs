@@ -87,6 +87,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void StillClickDoesNotThrowTheHeldObject()
+		{
+			CharacterScene s = scene();
+			run(s, "mouse 640 485 down");
+			Frames(1);
+			run(s, "mouse 640 485 up");
+			Frames(1);
+			Assert.Equal(Vector3.zero, s.Held.rigidbody.velocity);
+		}
+
+		[Fact]
 		public void CorrectionTurnsTheShortWayToTheTarget()
 		{
 			var rb = new GameObject("b").AddComponent<Rigidbody2D>();
@@ -103,17 +114,18 @@ namespace Tests
 		public void WalkerWalksTurnsAtTheLedgeAndPlaysIdleClipsWhenStopped()
 		{
 			CharacterScene s = scene();
+			Frames(60);
 			run(s, "walk 2");
 			Frames(40);
-			Assert.Equal(-1, s.Walker.tr.localScale.x);
-			Assert.True(s.Walker.rb.velocity.x < -1.5f);
-			float minX = 0;
-			for (int i = 0; i < 120 && s.Walker.tr.localScale.x < 0; i++) {
-				Frames(1);
-				minX = Mathf.Min(minX, s.Walker.rb.position.x);
-			}
 			Assert.Equal(1, s.Walker.tr.localScale.x);
-			Assert.InRange(minX, -5, -4.3f);
+			Assert.True(s.Walker.rb.velocity.x > 1.5f);
+			float maxX = 0;
+			for (int i = 0; i < 240 && s.Walker.tr.localScale.x > 0; i++) {
+				Frames(1);
+				maxX = Mathf.Max(maxX, s.Walker.rb.position.x);
+			}
+			Assert.Equal(-1, s.Walker.tr.localScale.x);
+			Assert.InRange(maxX, 4.3f, 5);
 			run(s, "walk 0");
 			Frames(30);
 			for (int i = 0; i < 60 && s.Anim.currentState == null; i++) Frames(1);
@@ -132,6 +144,7 @@ namespace Tests
 			Frames(5);
 			Assert.True(s.Anim.currentState.Equals(s.Anim[1]));
 			Assert.Equal(0.5f, s.Anim.currentState.speed);
+			Assert.Equal(-1, s.Walker.tr.localScale.x);
 		}
 
 		[Fact]

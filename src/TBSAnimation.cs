@@ -285,6 +285,8 @@ public class TBSAnimation : TBSNode, ITBAnimation
 			float myFrame= 0;
 			var state = stateQueue.Peek();
 			ToonBoomAnimation.State currentState = state;
+			// A finished clip leaves the queue and resets time; its events are searched at the time it ended.
+			float lastTime = time;
 
 			switch (state.mode) 
 			{
@@ -384,7 +386,7 @@ public class TBSAnimation : TBSNode, ITBAnimation
 				// its key frame lies between this tick and the next.
 				if (events.getLength()>0) {
 					
-					animEventForSearch.keyFrame = time + currentState.startFrame;
+					animEventForSearch.keyFrame = (stateQueue.Count > 0 && stateQueue.Peek() == state ? time : lastTime) + currentState.startFrame;
 					int animEventIdx = Array.BinarySearch(events, animEventForSearch);
 
 					if (animEventIdx >= 0) 

@@ -356,6 +356,9 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 	
 			State currentState=stateQueue.Peek();
 			State state=currentState;
+			// A finished clip leaves the queue and resets time; its events are searched at the time it
+			// ended.
+			float lastTime=time;
 			switch(currentState.mode){
 			case Mode.OnceNoInterpolate:
 				// Once-style modes finish at frameCount-1 and show the end frame on that last call
@@ -443,7 +446,7 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 
 				// A shared static probe avoids allocating per frame, so this search is not
 				// thread-safe across instances.
-				animEventForSearch.keyFrame=(time)+state.startFrame;
+				animEventForSearch.keyFrame=(stateQueue.Count>0&&stateQueue.Peek()==state?time:lastTime)+state.startFrame;
 
 				int eventIndex=Array.BinarySearch(events, animEventForSearch);
 				if(eventIndex>=0){

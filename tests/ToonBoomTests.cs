@@ -191,6 +191,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void OneShotClipFiresItsLastFrameEventOnceOnBothPaths()
+		{
+			ToonBoomScene s = scene("1", "4", "Once");
+			string sheet = "", simple = "";
+			s.Anim.onAnimEvent += id => sheet += id + " ";
+			s.Simple.onAnimEvent += id => simple += id + " ";
+			Program.Execute(s, "event", "1", "4");
+			Program.Execute(s, "event", "4", "8");
+			Program.Execute(s, "play", "0");
+			Program.Execute(s, "frames", "6");
+			Assert.Equal("4 8 ", sheet);
+			Assert.Equal("4 8 ", simple);
+		}
+
+		[Fact]
 		public void AttachedSpriteFollowsItsNode()
 		{
 			ToonBoomScene s = scene("0", "4", "Loop");

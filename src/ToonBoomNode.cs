@@ -100,7 +100,8 @@ public class ToonBoomNode : ToonBoomSprite
 			}
 			
 			if(nodeData.drawable){
-				addToSheet ();
+				// A node disabled by a modify node that took its image is drawn by that node.
+				if(enabled)addToSheet ();
 				
 				dkf.frame=ui.frame;
 				

@@ -206,17 +206,49 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AttachedSpriteFollowsItsNode()
+		public void ModifyNodeMovesTheNodeAndDrawsItsImageOnce()
 		{
 			ToonBoomScene s = scene("0", "4", "Loop");
-			ToonBoomSprite part = ToonBoomSprite.construct("part", s.Sheet.Index, s.Sheet.getFrame("arm-1.png"));
-			part.Parent = sheetNode(s, "Top/Arm");
-			part.Tr.localPosition = new Vector3(0, 1, 0);
+			Program.Execute(s, "play", "0");
+			Program.Execute(s, "modify", "Arm", "0", "1");
+			Program.Execute(s, "frames", "2");
+			Assert.Equal(1, s.Sheet.Count);
+			Vector3 moved = sheetNode(s, "Top/Arm").CurrentMatrix.MultiplyPoint3x4(new Vector3(0, 1, 0));
+			Vector3[] v = s.Sheet.mesh.vertices;
+			Assert.True(((v[0] + v[2]) / 2 - moved).magnitude < 1e-4f);
+		}
+
+		/// <summary>A part on Arm, one under an absolute node on Arm (whose Transform stays at the
+		/// origin), and a mesh part on Top.</summary>
+		[Fact]
+		public void AttachedPartsFollowTheirNodeOrTheAbsoluteNodeAndMeshesAreDrawn()
+		{
+			ToonBoomScene s = scene("0", "4", "Loop");
+			Program.Execute(s, "attach", "Arm", "arm-2.png");
+			Program.Execute(s, "attach", "Arm", "arm-1.png", "absolute");
+			Program.Execute(s, "attach", "Top", "box", "mesh");
 			Program.Execute(s, "play", "0");
 			Program.Execute(s, "frames", "2");
-			Assert.Equal(2, s.Sheet.Count);
-			Vector3 expected = sheetNode(s, "Top/Arm").CurrentMatrix.MultiplyPoint3x4(new Vector3(0, 1, 0));
-			Assert.True((expected - (Vector3)part.CurrentMatrix.GetColumn(3)).magnitude < 1e-5f);
+			Assert.Equal(3, s.Sheet.Count);
+			Assert.Equal(sheetNode(s, "Top/Arm").CurrentMatrix.GetColumn(3), s.Parts[0].CurrentMatrix.GetColumn(3));
+			Assert.Equal(new Vector4(0, 0, 0, 1), s.Parts[1].CurrentMatrix.GetColumn(3));
+			Assert.Equal(sheetNode(s, "Top").CurrentMatrix.GetColumn(3), Graphics.drawn.Find(d => d.mesh.name == "box").matrix.GetColumn(3));
+		}
+
+		/// <summary>host/Data/toonboom/matrices.txt: the identity, then a quarter turn moved to (2, 0.5).</summary>
+		[Fact]
+		public void TestScriptsPlayHalfSpeedWithoutInterpolationAndReadTheMatrices()
+		{
+			ToonBoomScene s = scene("0", "4", "Loop");
+			Program.Execute(s, "test", "0", data("matrices.txt"));
+			foreach (float x in new[] { 0, 0, 0.5f, 0.5f, 1 }) {
+				Frames(1);
+				Assert.Equal(x, sheetNode(s, "Top").CurrentMatrix.m03, 4);
+				Assert.Equal(x, simpleNode(s, "Top").localPosition.x, 4);
+			}
+			ToonBoomTest t = s.Anim.GetComponent<ToonBoomTest>();
+			Assert.Equal(2, t.matrices.Count);
+			Assert.Equal(new Vector4(0, -1, 0, 2), t.matrices[1].GetRow(0));
 		}
 
 		[Fact]

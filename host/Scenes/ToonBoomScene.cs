@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
@@ -20,10 +21,16 @@ namespace Host
 		public ToonBoomSound Sound;
 		public TBSSound SimpleSound;
 		public MGSData Sounds;
+		/// <summary>Parts added by `attach` and `modify`, printed with the nodes.</summary>
+		public List<ToonBoomSprite> Parts = new List<ToonBoomSprite>();
+		public ToonBoomTest Test;
 
 		public override string Commands
 		{
-			get { return "play <clip>, crossfade <clip>, pose <clip> <0..1>, event <frame> <id> (an event with its own sound), idle (idle controllers over every clip), helper <clip> <dy> (play the clip and move the sheet object by dy after 6 pre-frames)"; }
+			get { return "play <clip>, crossfade <clip>, pose <clip> <0..1>, event <frame> <id> (an event with its own sound), idle (idle controllers over every clip), helper <clip> <dy> (play the clip and move the sheet object by dy after 6 pre-frames), "
+				+ "attach <node> <frame name> [absolute|mesh] (a sheet-path part on the node; absolute: under an absolute-position node; mesh: a mesh of that name), "
+				+ "modify <node> <x> <y> [noimage] (a modify node under the node, at x y, that takes the node's image), "
+				+ "test <clip> <matrices file> (ToonBoomTest2 plays the clip on both paths, ToonBoomTest reads the file)"; }
 		}
 
 		public override void Build(string[] args)
@@ -124,11 +131,59 @@ namespace Host
 				Anim.playAnimationWithCorrectionY(Anim.transform, int.Parse(words[1]), 1, 6, 6, ToonBoomAnimationHelper.Axis.Y,
 					new Vector3(0, float.Parse(words[2], CultureInfo.InvariantCulture), 0));
 				break;
+			case "attach":
+				Attach(sheetNode(words[1]), words[2], words.Length > 3 ? words[3] : "");
+				break;
+			case "modify":
+				ToonBoomModifyNode m = ToonBoomModifyNode.replaceNode((ToonBoomNode)sheetNode(words[1]), words.Length < 5 || words[4] != "noimage");
+				m.Tr.localPosition = new Vector3(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+				Parts.Add(m);
+				break;
+			case "test":
+				ToonBoomTest2 t = Anim.gameObject.AddComponent<ToonBoomTest2>();
+				t.anim = Anim;
+				t.simpleAnim = Simple;
+				t.index = int.Parse(words[1]);
+				Test = Anim.gameObject.AddComponent<ToonBoomTest>();
+				Test.animData = new TextAsset(File.ReadAllText(words[2]));
+				break;
 			default:
 				return false;
 			}
 			show();
 			return true;
+		}
+
+		/// <summary>The sheet-path node (or part) of that name; an unknown name is a bad argument.</summary>
+		private ToonBoomSprite sheetNode(string name)
+		{
+			foreach (ToonBoomSprite s in Anim.allHierarchy) if (s.name == name) return s;
+			throw new FormatException();
+		}
+
+		/// <summary>Adds a part under the node as code would: a ToonBoomSprite of the sheet frame, or a
+		/// ToonBoomMeshSprite drawing an empty mesh of that name with the sheet's material; with
+		/// `absolute` the part sits under a TBAbsolutePosNode in absolute mode.</summary>
+		public void Attach(ToonBoomSprite node, string frame, string kind)
+		{
+			if (kind == "absolute") {
+				var a = new GameObject("absolute").AddComponent<TBAbsolutePosNode>();
+				a.children = new List<ToonBoomSprite>();
+				a.Parent = node;
+				a.AbsolutePosModeEnabled = true;
+				node = a;
+			}
+			ToonBoomSprite part;
+			if (kind == "mesh") {
+				var ms = new GameObject(frame).AddComponent<ToonBoomMeshSprite>();
+				ms.children = new List<ToonBoomSprite>();
+				ms.mesh = new Mesh { name = frame };
+				ms.material = Sheet.material;
+				part = ms;
+			}
+			else part = ToonBoomSprite.construct(frame, Sheet.Index, Sheet.getFrame(frame));
+			part.Parent = node;
+			Parts.Add(part);
 		}
 
 		/// <summary>Stops both paths and hands them to the idle controllers, whose idle group holds
@@ -175,13 +230,29 @@ namespace Host
 				if (n.nodeId >= 0)
 					node("simple", n.name, n.tr.localToWorldMatrix, n.nodeData, n.sprite ? Array.IndexOf(n.nodeData.unitySprites, n.sprite.sprite) : 0);
 			}
+			foreach (ToonBoomSprite p in Parts) Console.WriteLine("  part " + p.name + " on " + p.Parent.name + " at " + place(p.CurrentMatrix));
+			foreach (Graphics.DrawCall d in Graphics.drawn)
+				if (d.mesh != Sheet.mesh) Console.WriteLine("  mesh " + d.mesh.name + " drawn at " + place(d.matrix));
+			if (Test != null && Test.matrices != null) {
+				Console.WriteLine("ToonBoomTest read " + Test.matrices.Count + " matrices (rows):");
+				foreach (Matrix4x4 m in Test.matrices) {
+					string line = " ";
+					for (int i = 0; i < 16; i++) line += (i % 4 == 0 ? " |" : "") + " " + f(m[i / 4, i % 4]);
+					Console.WriteLine(line);
+				}
+				Test = null;
+			}
 		}
 
 		private static void node(string path, string name, Matrix4x4 m, TBData.NodeData nd, int drawingIndex)
 		{
-			Console.WriteLine("  " + path + " " + name + " at (" + f(m.m03) + ", " + f(m.m13) + ", " + f(m.m23) + ") angle "
-				+ f(Mathf.Atan2(m.m10, m.m00) * Mathf.Rad2Deg) + " scale (" + f(new Vector2(m.m00, m.m10).magnitude) + ", "
-				+ f(new Vector2(m.m01, m.m11).magnitude) + ")" + (nd.drawable ? " drawing " + drawing(nd, drawingIndex) : ""));
+			Console.WriteLine("  " + path + " " + name + " at " + place(m) + (nd.drawable ? " drawing " + drawing(nd, drawingIndex) : ""));
+		}
+
+		private static string place(Matrix4x4 m)
+		{
+			return "(" + f(m.m03) + ", " + f(m.m13) + ", " + f(m.m23) + ") angle " + f(Mathf.Atan2(m.m10, m.m00) * Mathf.Rad2Deg)
+				+ " scale (" + f(new Vector2(m.m00, m.m10).magnitude) + ", " + f(new Vector2(m.m01, m.m11).magnitude) + ")";
 		}
 
 		/// <summary>Index 0 of a node's drawings is "no drawing".</summary>

@@ -218,20 +218,21 @@ namespace Tests
 			Assert.True(((v[0] + v[2]) / 2 - moved).magnitude < 1e-4f);
 		}
 
-		/// <summary>A part on Arm, one under an absolute node on Arm (whose Transform stays at the
-		/// origin), and a mesh part on Top.</summary>
+		/// <summary>Under a modify node that lifts Top's subtree by 1 (and Arm's Transform with it): a part
+		/// on Arm, one under an absolute node on Arm, and a mesh part on Top.</summary>
 		[Fact]
 		public void AttachedPartsFollowTheirNodeOrTheAbsoluteNodeAndMeshesAreDrawn()
 		{
 			ToonBoomScene s = scene("0", "4", "Loop");
+			Program.Execute(s, "modify", "Top", "0", "1", "noimage");
 			Program.Execute(s, "attach", "Arm", "arm-2.png");
 			Program.Execute(s, "attach", "Arm", "arm-1.png", "absolute");
 			Program.Execute(s, "attach", "Top", "box", "mesh");
 			Program.Execute(s, "play", "0");
 			Program.Execute(s, "frames", "2");
 			Assert.Equal(3, s.Sheet.Count);
-			Assert.Equal(sheetNode(s, "Top/Arm").CurrentMatrix.GetColumn(3), s.Parts[0].CurrentMatrix.GetColumn(3));
-			Assert.Equal(new Vector4(0, 0, 0, 1), s.Parts[1].CurrentMatrix.GetColumn(3));
+			Assert.Equal(sheetNode(s, "Top/modify/Arm").CurrentMatrix.GetColumn(3), s.Parts[1].CurrentMatrix.GetColumn(3));
+			Assert.Equal(new Vector4(0, 1, 0, 1), s.Parts[2].CurrentMatrix.GetColumn(3));
 			Assert.Equal(sheetNode(s, "Top").CurrentMatrix.GetColumn(3), Graphics.drawn.Find(d => d.mesh.name == "box").matrix.GetColumn(3));
 		}
 

@@ -183,6 +183,7 @@ namespace Host
 			}
 			else part = ToonBoomSprite.construct(frame, Sheet.Index, Sheet.getFrame(frame));
 			part.Parent = node;
+			part.Tr.localPosition = Vector3.zero;
 			Parts.Add(part);
 		}
 

@@ -32,7 +32,6 @@ public class MGRiver : MGRope {
 					if(restOfVelocity>0) {
 						if(flowSpeed>0)
 							coll.attachedRigidbody.AddForce(lclDivection*flowPower);
-						else coll.attachedRigidbody.AddForce(lclDivection*flowPower);
 					}
 						else if(flowSpeed<0)coll.attachedRigidbody.AddForce(-lclDivection*flowPower);
 				}

@@ -55,12 +55,17 @@ namespace Tests
 		}
 
 		[Fact]
-		public void RiverPushesOnceAlongItsFlow()
+		public void RiverPushesOnceAlongItsFlowAndAStillRiverNotAtAll()
 		{
 			RopeScene s = scene("0,0", "0,-3");
 			s.BuildRiver(2f, 3f, 2);
 			Vector2 flow = -s.River.pieces[2].tr.up;
 			Assert.Equal(3f, Vector2.Dot(s.Floating.totalForce, flow), 4);
+
+			s.BuildRiver(0f, 3f, 2);
+			s.Floating.velocity = -flow;
+			s.River.pieces[2].tr.gameObject.SendMessage("OnTriggerStay2D", s.Floating.GetComponent<BoxCollider2D>());
+			Assert.Equal(Vector2.zero, s.Floating.totalForce);
 		}
 
 		[Fact]

@@ -269,7 +269,7 @@ public class MGRopeClimber : MonoBehaviour
 					else
 					{
 						this.connectToPiece(currentRope, currentPieceIndex+1);
-						setTranslation(currentTranslation + currentPiece.height);
+						setTranslation(currentTranslation + height);
 					}
 				}
 			}

@@ -203,7 +203,7 @@ public class MGRopeEngine : MonoBehaviour
 			// The fractional part places the anchor along the piece; 2.4 on a piece of height 0.5
 			// gives 0.2.
 			float pos = Mathf.Repeat(this.position, 1);
-			joint.anchor = new Vector2(0f, pos * pieceBefore.height);
+			joint.anchor = new Vector2(0f, pos * cur.height);
 		}
 	}
 

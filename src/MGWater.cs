@@ -326,7 +326,10 @@ public class MGWater : MonoBehaviour
 							splashParticles.startSpeed = -vy * 0.8f;
 							splashParticles.startLifetime = (-vy) * 0.2f;
 
-							spp.x = rb.getPosition().x;
+							if(rb)
+							{
+								spp.x = rb.getPosition().x;
+							}
 							splashParticlesTr.position = spp;
 							splashParticles.Play(true);
 						}
@@ -346,7 +349,10 @@ public class MGWater : MonoBehaviour
 					var action = new WaitSec(0.225f);
 					action.onFinish += (object s, ActionEventArgs a) =>
 					{
-						pos = rb.getPosition();
+						if(rb)
+						{
+							pos = rb.getPosition();
+						}
 						pos.y = thisy - 2f;
 						bubblesTr.position = pos;
 						bubbles.Emit(15);
@@ -543,7 +549,7 @@ public class MGWater : MonoBehaviour
 			for (int i = 0; i < between.boneWeights.Length; i += 2)
 			{
 				var be = boneWeights[i];
-				be.weight0 = 0.3f;
+				be.weight0 = 0.2f;
 				be.weight1 = 0.8f;
 				be.boneIndex1 = pieceCount;
 				boneWeights[i] = be;

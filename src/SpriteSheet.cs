@@ -77,7 +77,7 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
 
         initData();
 
-        t = material.mainTexture;
+        t = material != null ? material.mainTexture : null;
 
         Layer = layer;
 
@@ -330,7 +330,7 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
 
     public UnityEngine.Sprite getUnitySprite(string frameName) {
         Debug.Log(textureResourcePath + "/" + frameName);
-        return (UnityEngine.Sprite)Resources.Load(textureResourcePath + "/" + frameName);
+        return (UnityEngine.Sprite)Resources.Load(textureResourcePath + "/" + frameName, typeof(UnityEngine.Sprite));
     }
 
     public void initializeComponents() {
@@ -423,10 +423,11 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
             if (maxvert < mesh.vertexCount) {
                 maxvert = mesh.vertexCount;
             }
-            // Count keeps the last drawn picture total. count and list are emptied so sprites must
-            // register again each frame.
+            // Count keeps the last drawn picture total and oldList the drawn sprites, which setPath
+            // renames. count and list are emptied so sprites must register again each frame.
             Count = count;
             count = 0;
+            oldList = list.ToArray();
             list.Clear();
             
             Graphics.DrawMesh(mesh, new Vector3(0, 0, 0), Quaternion.identity, material, 0);
@@ -449,6 +450,9 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
             if (SpriteSheetManager.Singelton != null) {
                 removeIndex();
             }
+        }
+        if (mesh != null) {
+            DestroyImmediate(mesh);
         }
     }
     #endregion

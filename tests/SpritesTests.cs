@@ -161,5 +161,55 @@ namespace Tests
 			Assert.Same(r3, m.getSheet(20000));
 			Assert.Same(b, m.getOriginalSheet(20000));
 		}
+
+		[Fact]
+		public void ANewAtlasPathMovesTheSpritesThatDrewToTheNewFrames()
+		{
+			var scene = new SpritesScene();
+			scene.Build(new[] { Atlas, "hero.png", "white.png" });
+			Program.Execute(scene, "frames", "1");
+			Directory.CreateDirectory(DataPath);
+			string moved = Path.Combine(DataPath, "moved.plist");
+			File.WriteAllText(moved, File.ReadAllText(Atlas).Replace("<integer>70</integer>", "<integer>100</integer>"));
+			scene.Sheet.Path = moved;
+			Frame white = scene.Sheet.getFrame("white.png");
+			Assert.Equal(new Vector2(100, 2), white.topLeft);
+			Assert.Same(white, scene.Plain[1].Frame);
+			Assert.Same(scene.Sheet.getFrame("hero.png"), scene.Trail.Frame);
+		}
+
+		[Fact]
+		public void ASheetAddedBeforeItsMaterialDrawsOnceItHasOne()
+		{
+			new GameObject("sprite sheets").AddComponent<SpriteSheetManager>();
+			var log = new StringWriter();
+			TextWriter stdout = Console.Out;
+			Console.SetOut(log);
+			SpriteSheet s;
+			try {
+				s = new GameObject("sheet").AddComponent<SpriteSheet>();
+				s.Material = new Material(Shader.Find("Sprite Sheet")) { mainTexture = new Texture2D(512, 256) };
+				s.Path = Atlas;
+				s.register();
+				SpritesScene.AddSprite<Sprite>(s, "hero.png", Vector3.zero);
+				Frames(2);
+			} finally {
+				Console.SetOut(stdout);
+			}
+			Assert.DoesNotContain("Exception", log.ToString());
+			Assert.Equal(1, s.Count);
+		}
+
+		[Fact]
+		public void UnitySpriteIsTheSpriteOfATextureImportedAsSprites()
+		{
+			SpriteSheet s = SpritesScene.BuildSheet(Atlas);
+			s.textureResourcePath = "atlas";
+			var texture = new Texture2D(64, 32);
+			UnityEngine.Sprite hero = UnityEngine.Sprite.Create(texture, new Rect(0, 0, 64, 32), new Vector2(0.5f, 0.5f), 100);
+			Resources.Register("atlas/hero", texture);
+			Resources.RegisterSubAsset("atlas/hero", hero);
+			Assert.Same(hero, s.getUnitySprite("hero"));
+		}
 	}
 }

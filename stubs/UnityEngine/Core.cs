@@ -82,6 +82,7 @@ namespace UnityEngine
 	public static partial class Resources
 	{
 		private static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+		private static readonly List<KeyValuePair<string, Object>> subAssets = new List<KeyValuePair<string, Object>>();
 
 		// stand-in: what Unity finds in a Resources folder is registered here by the host or a test.
 		// A registered GameObject becomes a prefab: it leaves the scene and runs no scripts.
@@ -95,11 +96,19 @@ namespace UnityEngine
 			}
 		}
 
+		// stand-in: an asset stored inside the one registered at path (e.g. the sprite of a texture
+		// imported as a sprite): an untyped Load returns the main asset, a typed Load finds this one.
+		public static void RegisterSubAsset(string path, Object asset)
+		{
+			subAssets.Add(new KeyValuePair<string, Object>(path, asset));
+		}
+
 		internal static void clear()
 		{
 			// A reset scene forgets its assets, and whatever still holds one sees it destroyed.
 			foreach (Object o in assets.Values) if (!ReferenceEquals(o, null)) o.destroyNow();
 			assets.Clear();
+			subAssets.Clear();
 		}
 
 		public static Object Load(string path)
@@ -113,7 +122,7 @@ namespace UnityEngine
 			if (o == null) return null;
 			if (type.IsInstanceOfType(o)) return o;
 			if (o is GameObject && typeof(Component).IsAssignableFrom(type)) return ((GameObject)o).GetComponent(type);
-			return null;
+			return subAssets.Find(a => a.Key == path && type.IsInstanceOfType(a.Value)).Value;
 		}
 	}
 

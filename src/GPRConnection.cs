@@ -43,7 +43,7 @@ public class GPRConnection
         if (deviceInfo.name == null)
             deviceInfo.name = "unknown";
         deviceInfo.model = SystemInfo.deviceModel;
-        sem = new Semaphore(0, 10);
+        sem = new Semaphore(0, int.MaxValue);
         thread = new Thread(new ThreadStart(run));
         thread.IsBackground = true;
         thread.Start();
@@ -102,14 +102,16 @@ public class GPRConnection
     private void sendTestData()
     {
         TcpClient client = new TcpClient(ip, PORT);
-        BinaryWriter binW = new BinaryWriter(client.GetStream());
-        BinaryReader binR = new BinaryReader(client.GetStream());
-        binW.Write(C_TEST);
-        binW.Write("wfe");
-        binW.Flush();// write testing
+        using(client)
+        {
+            BinaryWriter binW = new BinaryWriter(client.GetStream());
+            BinaryReader binR = new BinaryReader(client.GetStream());
+            binW.Write(C_TEST);
+            binW.Write("wfe");
+            binW.Flush();// write testing
 
-        binR.ReadInt32();
-        client.Close();
+            binR.ReadInt32();
+        }
     }
 
     void doAsync(Action action, bool releaseOne = true)
@@ -224,6 +226,7 @@ public class GPRConnection
         }catch(Exception e)
         {
             Debug.Log(e);
+            gpl = null;
         }
         finally
         {
@@ -268,6 +271,7 @@ public class GPRConnection
         catch (Exception e)
         {
             Debug.Log(e);
+            gpi.Id = -1;
         }
         finally
         {
@@ -322,6 +326,7 @@ public class GPRConnection
         }
         catch
         {
+            list = null;
         }
         finally
         {
@@ -354,6 +359,7 @@ public class GPRConnection
             catch (Exception e)
             {
                 Debug.Log(e);
+                return;
             }
 
             int result = binR.ReadInt32();
@@ -391,9 +397,25 @@ public class GPRConnection
         memStream.Write(arrBytes, 0, arrBytes.Length);
         memStream.Seek(0, SeekOrigin.Begin);
         BinaryFormatter binForm = new BinaryFormatter();
+        binForm.Binder = new GamePlayBinder();
         Environment.SetEnvironmentVariable("MONO_REFLECTION_SERIALIZER", "yes");
         object obj = (object)binForm.Deserialize(memStream);
         return (T)obj;
+    }
+
+    // The bytes come from the network: only the record types that sendGameRecord writes may be built
+    // from them (event values that are strings, primitives or arrays of them need no binding).
+    sealed class GamePlayBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        static readonly Type[] allowed = { typeof(GPRecorder.GameData), typeof(GPRecorder.Event), typeof(List<GPRecorder.Event>) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            foreach (Type t in allowed)
+                if (t.FullName == typeName)
+                    return t;
+            throw new System.Runtime.Serialization.SerializationException("not a game-play record type: " + typeName);
+        }
     }
 
     [Serializable]

@@ -64,6 +64,20 @@ namespace Tests
 			});
 		}
 
+		[Fact]
+		public void AFetchedGameplayBuildsNoTypeButTheRecordsOwn()
+		{
+			withServer(server => {
+				var s = scene(server.Port, "record demo", "event start 1");
+				s.Recorder.addEvent("version", new System.Version(1, 2)); // a framework type, not a record type
+				run(s, "end", "record demo", "event start 2", "end", "fetch 1");
+				Assert.True(s.Answered);
+				Assert.Null(s.Play.gameData);
+				run(s, "fetch 2");
+				Assert.Equal("2", s.Play.gameData.events[0].data);
+			});
+		}
+
 		[Theory]
 		[InlineData("http://127.0.0.1:{0}/address")] // the address is read over HTTP first
 		[InlineData("127.0.0.1")] // a link that is no URL is taken as the host

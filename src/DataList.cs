@@ -71,17 +71,16 @@ public abstract class DataList<T> : ScriptableObject
 
     FileStream getFileStream(string filename)
     {
-        // OpenOrCreate makes an empty file when the name is new, so reading an unknown name
-        // creates that file.
+        // OpenOrCreate makes the file when a new name is saved.
         return new FileStream(Path.Combine(fullDirectoryPath, filename), FileMode.OpenOrCreate);
     }
 
     T getFromFile(string objectName)
     {
-        var stream = getFileStream(objectName);
-        T ret = read(stream);
-        stream.Close();
-        return ret;
+        using (var stream = getFileStream(objectName))
+        {
+            return read(stream);
+        }
     }
 
     /// <summary>
@@ -106,20 +105,21 @@ public abstract class DataList<T> : ScriptableObject
         }
         else
         {
-            return getFromFile(objectName);
+            return fileNames.ContainsKey(objectName) ? getFromFile(objectName) : defaultValue;
         }
     }
 
     /// <summary>
-    /// OpenOrCreate does not truncate, so writing less data than before leaves the old tail bytes
-    /// in the file.
+    /// Replaces what the file held before.
     /// </summary>
     public void saveObject(string objectName, T obj)
     {
         fileNames[objectName] = storeObjects ? obj : default(T);
-        var stream = getFileStream(objectName);
-        write(stream, obj);
-        stream.Close();
+        using (var stream = getFileStream(objectName))
+        {
+            stream.SetLength(0);
+            write(stream, obj);
+        }
     }
 
     /// <summary>

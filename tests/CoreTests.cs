@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Collections;
 using StateMachine;
@@ -69,6 +70,36 @@ namespace Tests
 			Assert.Same(first, again);
 			Assert.True(again.gameObject.activeSelf);
 			Assert.Equal(2, made);
+		}
+
+		[Fact]
+		public void IndexedComponentCashWithLimitZeroStillGeneratesForThatId()
+		{
+			var cash = new IndexedComponentCash(id => new GameObject("pooled").transform);
+			Component first = cash.generateObject(3);
+			cash.deleteObject(3, 0, first);
+			Component next = cash.generateObject(3);
+			Assert.NotSame(first, next);
+			Assert.True(next.gameObject.activeSelf);
+		}
+
+		/// <summary>A list of texts, one file each.</summary>
+		private class TextList : DataList<string>
+		{
+			protected override string read(Stream s) { return new StreamReader(s).ReadToEnd(); }
+			protected override void write(Stream s, string t) { var w = new StreamWriter(s); w.Write(t); w.Flush(); }
+		}
+
+		[Fact]
+		public void DataListReadsBackTheLastSaveAndTheDefaultForAnUnknownName()
+		{
+			var list = ScriptableObject.CreateInstance<TextList>();
+			list.setPath("texts");
+			list.saveObject("a", "a longer text");
+			list.saveObject("a", "short");
+			Assert.Equal("short", list.getObject("a"));
+			Assert.Equal("none", list.getObject("b", "none"));
+			Assert.Equal(new[] { "a" }, list.getAllObjects());
 		}
 
 		[Fact]

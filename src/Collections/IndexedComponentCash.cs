@@ -61,6 +61,9 @@ namespace Collections
 				set.comps.Push(c);
 			} else {
 				MonoBehaviourExtension.DestroyObj(c.gameObject);
+				if (set.comps.Count == 0){
+					storage.Remove(id);
+				}
 			}
 		}
 	}

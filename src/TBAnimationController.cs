@@ -139,12 +139,11 @@ public class TBAnimationController : MonoBehaviour, ITBAnimationOwner {
 	
 	internal void setCurrentGroup(int animIndex) {
 		if (animIndex != idleAnimIndex) {
-			// While idle is disabled, the queue is stopped and idleAnimIndex stays negative, so
-			// the new group is not stored.
+			this.idleAnimIndex = animIndex;
+			// A negative group disables idle: the queue is stopped and Update restarts nothing.
 			if (idleAnimIndex < 0) {
 				stopAnim();
 			} else {
-				this.idleAnimIndex = animIndex;
 				playAnim(stateGroups[idleAnimIndex], true);
 			}
 		}

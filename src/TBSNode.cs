@@ -143,7 +143,7 @@ public class TBSNode : MonoBehaviour
 			{
 				dkf.frame = ui.frame;
 				// Finds the last key frame at or before ui.frame; a frame before the first key
-				// gives index -1.
+				// gives index -1 and shows no drawing (index 0).
 				int frameInderx = Array.BinarySearch<ToonBoomNode.DrawingKeyFrame>(frs, dkf);
 				if (frameInderx<0) {
 					frameInderx = ~frameInderx;
@@ -151,7 +151,7 @@ public class TBSNode : MonoBehaviour
 				}
 
 
-				int index = frs[frameInderx].index;
+				int index = frameInderx<0 ? 0 : frs[frameInderx].index;
 				if (index>=sprs.Length || index<0) 
 				{
 				}

@@ -107,7 +107,8 @@ public class ToonBoomNode : ToonBoomSprite
 				
 				int ind=Array.BinarySearch(drawingKeyFrames,dkf);
 				if(ind<0){ind=~ind;ind--;}
-				int j=drawingKeyFrames[ind].index;
+				// A frame before the first key frame shows no drawing (index 0).
+				int j=ind<0?0:drawingKeyFrames[ind].index;
 				
 				if(j<frames.Length && j>=0){
 					this.frame= frames[j];	

@@ -276,6 +276,41 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ANegativeGroupStopsTheIdleControllerAndAGroupRestartsIt()
+		{
+			ToonBoomScene s = scene("0", "4", "Loop");
+			Program.Execute(s, "idle");
+			TBAnimationController c = s.Simple.GetComponent<TBAnimationController>();
+			Frames(2);
+			Assert.NotNull(s.Simple.currentState);
+			c.setCurrentGroup(-1);
+			Frames(3);
+			Assert.Null(s.Simple.currentState);
+			c.setCurrentGroup(0);
+			Assert.NotNull(s.Simple.currentState);
+		}
+
+		/// <summary>The export with Arm's first drawing key at frame 3 instead of 1.</summary>
+		[Fact]
+		public void ANodeShowsNoDrawingBeforeItsFirstKeyFrameOnBothPaths()
+		{
+			Directory.CreateDirectory(DataPath);
+			string export = Path.Combine(DataPath, "late.xml");
+			File.WriteAllText(export, File.ReadAllText(data("export.xml")).Replace("<time>1</time>", "<time>3</time>"));
+			var s = new ToonBoomScene();
+			s.Build(new[] { export, data("atlas.plist"), "0", "4", "Loop" });
+			Program.Execute(s, "play", "0");
+			Program.Execute(s, "frames", "1");
+			TBData.NodeData arm = s.Anim.animInfo.nodes[1];
+			Assert.Same(arm.frames[0], sheetNode(s, "Top/Arm").Frame);
+			Assert.Null(simpleNode(s, "Top/Arm").GetComponent<SpriteRenderer>().sprite);
+			Assert.Equal(1f, simpleNode(s, "Top/Arm").localPosition.x, 4);
+			Program.Execute(s, "frames", "2");
+			Assert.Same(arm.frames[1], sheetNode(s, "Top/Arm").Frame);
+			Assert.Same(arm.unitySprites[1], simpleNode(s, "Top/Arm").GetComponent<SpriteRenderer>().sprite);
+		}
+
+		[Fact]
 		public void HelperCrossFadesAndMovesTheObjectAfterThePreFrames()
 		{
 			ToonBoomScene s = scene("0", "4", "Loop");

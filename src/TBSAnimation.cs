@@ -366,7 +366,8 @@ public class TBSAnimation : TBSNode, ITBAnimation
 
 				case ToonBoomAnimation.Mode.PingPongLoop:
 					fireduEdge = currentState.frameCount - 1f;
-					time = time%(fireduEdge*2f);
+					// A single-frame clip has no round trip; % 0 would yield NaN.
+					time = fireduEdge>0 ? time%(fireduEdge*2f) : 0;
 					myFrame = time;
 					if (myFrame>fireduEdge) 
 					{
@@ -529,6 +530,7 @@ public class TBSAnimation : TBSNode, ITBAnimation
 	
 	private void OnDrawGizmos() 
 	{
-		update();
+		// While playing, Update already advances the animation.
+		if (!Application.isPlaying) update();
 	}
 }

@@ -12,13 +12,14 @@ public class TBSSound : MonoBehaviour
 	public SoundInfo[] infos;
 
 	static SoundInfo soundInfoToSearch = new SoundInfo();
+	Action<int> playSound;
 
 	/// <summary>
 	/// infos must be sorted by id; the search walks back to the first entry with the id.
 	/// </summary>
 	void Start()
 	{
-		anim.onAnimEvent += (int id) => {
+		anim.onAnimEvent += playSound = (int id) => {
 			soundInfoToSearch.id = id;
 			int index = Array.BinarySearch(infos, soundInfoToSearch);
 			if (index>=0) 
@@ -46,6 +47,12 @@ public class TBSSound : MonoBehaviour
 				audioSource.Play();
 			}
 		};
+	}
+
+	void OnDestroy()
+	{
+		// The animation may outlive this component; its event must not keep calling it.
+		if (anim != null) anim.onAnimEvent -= playSound;
 	}
 
 	public void sortInfos()

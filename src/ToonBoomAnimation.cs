@@ -119,6 +119,8 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 
 	
 	void OnDrawGizmos(){
+		// Nothing to preview before an animation id is set.
+		if(_animID<0) return;
 		if(animInfo !=null && animInfo.sheetIndex!=SheetIndex) {
 			SheetIndex=animInfo.sheetIndex;
 			foreach(ToonBoomSprite sprite in allHierarchy){
@@ -427,8 +429,8 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 				break;
 			case Mode.PingPongLoop:
 				float maxFrame2=state.frameCount-1;
-				// A single-frame clip makes maxFrame2 zero, and % 0 on floats yields NaN.
-				time = time % (maxFrame2*2) ;
+				// A single-frame clip makes maxFrame2 zero, and % 0 on floats would yield NaN.
+				time = maxFrame2>0 ? time % (maxFrame2*2) : 0;
 				frame=time;
 				if(frame>maxFrame2){
 					frame=2*maxFrame2-frame;

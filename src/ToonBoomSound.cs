@@ -11,6 +11,7 @@ public class ToonBoomSound : MonoBehaviour
 	/// One shared key object serves every lookup.
 	/// </summary>
 	static SoundInfo soundInfoToSearch=new SoundInfo();
+	Action<int> playSound;
 
 	[Serializable]
 	public class SoundInfo : IComparable<SoundInfo>
@@ -24,7 +25,7 @@ public class ToonBoomSound : MonoBehaviour
 	}
 
 	void Start(){
-		anim.onAnimEvent += delegate(int id) {
+		anim.onAnimEvent += playSound = delegate(int id) {
 			soundInfoToSearch.id=id;
 			// infos must be sorted by id (see sortInfos). An event id not in the list plays
 			// nothing.
@@ -35,6 +36,10 @@ public class ToonBoomSound : MonoBehaviour
 			}
 		};
 
+	}
+	void OnDestroy(){
+		// The animation may outlive this component; its event must not keep calling it.
+		if(anim!=null)anim.onAnimEvent -= playSound;
 	}
 	public void sortInfos(){
 		Array.Sort(infos);

@@ -326,9 +326,15 @@ namespace ToomBoomToUnity
 			// Without a resolver, external DTDs and entities are not fetched.
 			settings.XmlResolver=null;
 			XmlReader xmlReader=XmlReader.Create(reader,settings);
-			ToomBoomData tbd=(ToomBoomData)xs.Deserialize(xmlReader);
-			// The reader is closed here, so callers cannot reuse it.
-			reader.Close();
+			ToomBoomData tbd;
+			try{
+				tbd=(ToomBoomData)xs.Deserialize(xmlReader);
+			}finally{
+				// The reader is closed here, even when the text does not parse, so callers cannot
+				// reuse it.
+				xmlReader.Close();
+				reader.Close();
+			}
 			return tbd;	
 				
 		}

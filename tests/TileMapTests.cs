@@ -112,10 +112,12 @@ namespace Tests
 			Assert.Equal(new Vector3(64, 48, 60), Boxes(s).Single().size);
 		}
 
-		[Fact]
-		public void ColumnPassRestartsOnItsOwnAxis()
+		[Theory]
+		[InlineData("..XX../..XX../.XXXX./...X../.XXXX.")] // a restart read on the column's own axis
+		[InlineData("......./..X..../..XX.../.XXXX../..X.XX./.......")] // and grown the way that axis says
+		public void ColumnPassRestartsOnItsOwnAxis(string rows)
 		{
-			string[] grid = { "..XX..", "..XX..", ".XXXX.", "...X..", ".XXXX." };
+			string[] grid = rows.Split('/');
 			AssertBoxesCoverExactlyTheFilledCells(Build(ExactMarks(), grid), grid);
 		}
 

@@ -100,8 +100,9 @@ public class TileLayer : MonoBehaviour
     }
     
     /// <summary>
-    /// Setting this reapplies the material and, when locked with a texture present, pushes every
-    /// dirty part to the mesh. "Locked = Locked" is used elsewhere to flush pending changes.
+    /// Setting this reapplies the material and, when locked, pushes every dirty part to the mesh;
+    /// both only while the tile set exists and has a texture. "Locked = Locked" is used elsewhere
+    /// to flush pending changes.
     /// </summary>
     public bool Locked
     {
@@ -109,7 +110,10 @@ public class TileLayer : MonoBehaviour
         set 
         {
             locked = value;
-            mr.sharedMaterial = TileSet.Material;
+            if (hasUsableTileMap)
+            {
+                mr.sharedMaterial = TileSet.Material;
+            }
             if (locked && hasUsableTileMap)
             {
                 // Vertices go before triangles, because refreshVertices clears the triangles and
@@ -185,9 +189,7 @@ public class TileLayer : MonoBehaviour
         }
         else
         {
-            // Clearing with MaxValue ^ mask also leaves the sign bit untouched, so this overload
-            // only clears masks below the sign bit.
-            flags &= (short)(short.MaxValue ^ mask);
+            flags &= (short)~mask;
         }
         return flags;
     }
@@ -205,8 +207,7 @@ public class TileLayer : MonoBehaviour
         }
         else
         {
-            // Like the short overload, this XOR form never clears bit 31.
-            flags &= int.MaxValue ^ mask;
+            flags &= ~mask;
         }
         return flags;
     }
@@ -518,7 +519,10 @@ public class TileLayer : MonoBehaviour
     {
         ensureInit();
 
-        mr.sharedMaterial = TileSet.Material;
+        if (hasUsableTileMap)
+        {
+            mr.sharedMaterial = TileSet.Material;
+        }
         LayerMeshPair layerMeshLink;
 
         // Reuses a mesh cached in SharedData when one exists; otherwise a non-empty layer is
@@ -568,7 +572,10 @@ public class TileLayer : MonoBehaviour
                 mr = gameObject.AddComponent<MeshRenderer>();
             }
             
-            mr.sharedMaterial = TileSet.Material;
+            if (hasUsableTileMap)
+            {
+                mr.sharedMaterial = TileSet.Material;
+            }
             
             // Reading mesh creates the shared mesh if it is missing.
             mf.sharedMesh = mesh;

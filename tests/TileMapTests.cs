@@ -180,6 +180,34 @@ namespace Tests
 			Assert.Equal(new[] { 3, 3 }, new[] { c.Count2D.x, c.Count2D.y });
 			Assert.Equal("TileMap/Texture", c.Material.shader.name);
 			Assert.Equal(3005, c.Material.renderQueue);
+			TileTerrain t = TileTerrain.findOwner(c, 5);
+			Assert.Same(c, t.set);
+			Assert.Equal(s.Terrain[5].MarkData, t[5].MarkData);
+		}
+
+		[Fact]
+		public void TerrainWithAStaleCountFollowsTheSetsNewGrid()
+		{
+			var s = Build(Block);
+			s.Terrain.count = new int2(0, 0); // as a terrain saved without its count reads back
+			s.Set.Tex = new Texture2D(128, 64);
+			Assert.True(s.Terrain.ensureTiles());
+			Assert.Equal(0, s.Terrain[new int2(7, 3)].MarkData);
+		}
+
+		[Fact]
+		public void LayerWhoseTileSetIsGoneTakesEditsAndDrawsOnceASetHasItsId()
+		{
+			var s = Build(Block);
+			s.Set.destroy();
+			TileLayer added = new GameObject("new layer").AddComponent<TileLayer>();
+			Assert.NotNull(added.GetComponent<MeshFilter>().sharedMesh);
+			s.Layer.setValue(1, 1, -1);
+			TileSet back = s.Set.clone();
+			Assert.Equal(s.Layer.TileSetID, back.ID);
+			s.Layer.Locked = true;
+			Assert.Same(back.Material, s.Layer.GetComponent<MeshRenderer>().sharedMaterial);
+			Assert.Equal(11 * 6, s.Mesh.triangles.Length);
 		}
 
 		[Fact]

@@ -282,15 +282,15 @@ namespace TileMap1
         public bool ensureTiles(bool forceRecreate = true)
         {
             var newCount = set.Count2D;
-            // If the stored count disagrees with the array length it is resynced to the set first,
-            // so only a real size change triggers the rebuild below.
+            // If the stored count disagrees with the array length it is resynced to the set first;
+            // the array is still rebuilt below when its length does not fit the set's grid.
             if (count == null || ((tiles != null) && (count.area != tiles.Length)))
             {
                 count.x = newCount.x;
                 count.y = newCount.y;
             }
 
-            if (tiles == null || count.x != newCount.x || count.y != newCount.y)
+            if (tiles == null || tiles.Length != newCount.area || count.x != newCount.x || count.y != newCount.y)
             {
                 if (forceRecreate)
                 {
@@ -309,6 +309,22 @@ namespace TileMap1
             }
             return true;
         }
+
+        /// <summary>
+        /// A copy with its own marks, owned by the set with the given id (a clone of this one's set).
+        /// </summary>
+        public TileTerrain clone(int setId)
+        {
+            TileTerrain res = (TileTerrain)MemberwiseClone();
+            res.setId = setId;
+            res.count = count.clone();
+            res.tiles = new TerrainNode[tiles.Length];
+            for (int i = 0; i < tiles.Length; i++)
+            {
+                res.tiles[i] = tiles[i].clone();
+            }
+            return res;
+        }
     }
 
     [System.Serializable]
@@ -321,6 +337,11 @@ namespace TileMap1
         public TerrainNode()
         {
             markData = 0;
+        }
+
+        public TerrainNode clone()
+        {
+            return (TerrainNode)MemberwiseClone();
         }
 
         public int MarkData { get { return markData; } }

@@ -158,6 +158,10 @@ namespace TileMap1
             res.Margin = Margin;
             res.StartOffset = StartOffset;
             res.name = name;
+            foreach (TileTerrain terrain in terrains)
+            {
+                res.terrains.Add(terrain.clone(res.id));
+            }
 
             return res;
         }
@@ -224,7 +228,14 @@ namespace TileMap1
         public void setMatrialByType(MaterialType type)
         {
             materialType = type;
-            material = new Material(getMaterial(type));
+            if (material)
+            {
+                material.shader = getMaterial(type);
+            }
+            else
+            {
+                material = new Material(getMaterial(type));
+            }
             material.mainTexture = Tex;
             // Atlas UVs are in pixels, so scaling by 1/size maps them to 0..1. The negative y
             // flips rows, so tile row 0 is the top of the texture.

@@ -57,15 +57,15 @@ public class TOBackgroundMusic : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks the last group whose startLevel is at most p, assuming groups are sorted by
+    /// Picks the last group whose startLevel is at most levelIndex, assuming groups are sorted by
     /// startLevel; if none qualifies i ends at -1 and setBackground indexes out of range.
     /// </summary>
-    internal void setBackgroundForLevelIndex(int p)
+    internal void setBackgroundForLevelIndex(int levelIndex)
     {
         int i = groups.Length - 1;
         for (; i >= 0; i--)
         {
-            if (groups[i].startLevel <= p)
+            if (groups[i].startLevel <= levelIndex)
                 break;
         }
         setBackground(i);

@@ -55,11 +55,11 @@ public class TOBoard : MonoBehaviour
     public void recalculateSize(int slotCount)
     {
         float w = layer.size.x / slotCount;
-        float scl2 = w / bounds.width;
+        float scale = w / bounds.width;
 
-        tr.localScale = new Vector3(scl2, scl2, scl2);
-        posOffset = new Vector2(-bounds.center.x, -bounds.yMin) * scl2;
-        y = bounds.height * scl2;
+        tr.localScale = new Vector3(scale, scale, scale);
+        posOffset = new Vector2(-bounds.center.x, -bounds.yMin) * scale;
+        y = bounds.height * scale;
         int slot = _currentSlotIndex;
         _currentSlotIndex = -1;
         setSlot(slot);
@@ -131,9 +131,9 @@ public class TOBoard : MonoBehaviour
     /// <summary>
     /// Keeps the longer fill time so a shorter request never cuts an existing fill short.
     /// </summary>
-    internal void fillSlot(int slotIndex, float p)
+    internal void fillSlot(int slotIndex, float fillTime)
     {
-        slots[slotIndex].time = Mathf.Max(slots[slotIndex].time, p);
+        slots[slotIndex].time = Mathf.Max(slots[slotIndex].time, fillTime);
     }
 
     class slotData

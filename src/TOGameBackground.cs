@@ -12,13 +12,13 @@ public class TOGameBackground : MonoBehaviour
     /// Places the quad behind the layer at depth extraZ and scales it so perspective still covers
     /// the full view: the size grows by (extraZ + z) / z.
     /// </summary>
-    public void setLayer(Layer l, float extraZ)
+    public void setLayer(Layer layer, float extraZ)
     {
-        tr.parent = l.tr;
-        Vector2 offset = l.size * 0.5f / l.z;
+        tr.parent = layer.tr;
+        Vector2 offset = layer.size * 0.5f / layer.z;
         Vector3 localPos = new Vector3(-offset.x * extraZ, -offset.y * extraZ, extraZ);
 
-        Vector2 reqsize = l.size * ((extraZ + l.z) / l.z);
+        Vector2 reqsize = layer.size * ((extraZ + layer.z) / layer.z);
         Vector3 scale = new Vector3(reqsize.x / bounds.width, reqsize.y / bounds.height, 1);
         tr.localPosition = localPos + new Vector3(-bounds.xMin * scale.x, -bounds.yMin * scale.y);
         tr.localScale = scale;

@@ -66,8 +66,8 @@ public class TOGameHud : TOMenuPanel
     {
         if (!platform.CurrentLevel.isSurvival)
         {
-            int summ = TOProgress.UnlockedLevel;
-            if (summ < platform.CurrentLevel.levelID + 1)
+            int unlockedLevel = TOProgress.UnlockedLevel;
+            if (unlockedLevel < platform.CurrentLevel.levelID + 1)
                 TOProgress.UnlockedLevel = platform.CurrentLevel.levelID + 1;
         }
         manager.failMenu.prepareForSuccess();
@@ -315,16 +315,16 @@ public class TOGameHud : TOMenuPanel
         readyText.gameObject.SetActive(true);
         // Three seconds split into 4 phases: fade in "3", then "2", "1", "GO!". The phase is
         // clamped so progress 1 stays on the last phase.
-        ActionEventAdapter aa = new ActionEventAdapter(3, (s, e1, prog1, user) =>
+        ActionEventAdapter aa = new ActionEventAdapter(3, (s, dt, prog, poc) =>
         {
             const int phaseCount = countDownCount + 1;
             float step = 1f / phaseCount;
-            int phase = (int)(prog1 / step);
-            prog1 = prog1 * phaseCount - phase;
+            int phase = (int)(prog / step);
+            prog = prog * phaseCount - phase;
             phase = Mathf.Min(phaseCount - 1, phase);
             if (phase == 0)
             {
-                readyText.alpha = prog1;
+                readyText.alpha = prog;
                 readyText.text = "" + countDownCount;
             }
             else

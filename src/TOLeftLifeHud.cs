@@ -65,9 +65,9 @@ public class TOLeftLifeHud : MonoBehaviour {
         if (hearths == null || hearths.Count == 0) return false;
         else {
             int i=hearths.Count-1;
-            UIWidget iw = hearths[i];
+            UIWidget heart = hearths[i];
             hearths.RemoveAt(i);
-            this.DestroyObj(iw.gameObject);
+            this.DestroyObj(heart.gameObject);
             return true;
         }
     }

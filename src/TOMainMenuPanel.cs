@@ -102,8 +102,8 @@ public class TOMainMenuPanel : TOMenuPanel {
         // it.
         WaitSec ws = new WaitSec(1f);
         ws.onFinish += (s,a) => {
-            var levelManager = TOGameValues.Shared.defaultChallenges;
-            TOLevelData[] allLevels = levelManager.levels;
+            var levelList = TOGameValues.Shared.defaultChallenges;
+            TOLevelData[] allLevels = levelList.levels;
 
             // Random.Range with int arguments excludes the upper bound, so the index stays within
             // the level array.

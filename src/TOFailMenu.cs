@@ -83,7 +83,7 @@ public class TOFailMenu : TOMenuPanel
         this.openCount++;
         if (!TOProgress.PremiumMode)
         {
-            if (this.openCount + 1 >= TOGameValues.Shared.ShowAddOnceInGameOvers && showAdd())
+            if (this.openCount + 1 >= TOGameValues.Shared.ShowAddOnceInGameOvers && showAd())
             {
                 this.openCount = 0;
             }
@@ -95,7 +95,7 @@ public class TOFailMenu : TOMenuPanel
     /// Returns whether an ad was shown. An unloaded ad is destroyed and a fresh request starts, so
     /// a later game over may have one ready.
     /// </summary>
-    private bool showAdd()
+    private bool showAd()
     {
         if (interstitial == null)
         {

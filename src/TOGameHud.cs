@@ -112,7 +112,7 @@ public class TOGameHud : TOMenuPanel
     {
 
         // Touch handling is told whether the life-lost animation is showing.
-        platform.handleLashTouch(_gameState == GameState.ShowingHearthAnim);
+        platform.handleLastTouch(_gameState == GameState.ShowingHearthAnim);
     }
 
 
@@ -232,7 +232,7 @@ public class TOGameHud : TOMenuPanel
         doubleCoin = false;
         leftLifeHud.setCount(0);
         platform.hardMode = false;
-        platform.setStaticBoardHeath(0, 1);
+        platform.setStaticBoardHealth(0, 1);
     }
 
     /// <summary>
@@ -283,7 +283,7 @@ public class TOGameHud : TOMenuPanel
                     }
                 case 1:
                     {
-                        platform.setStaticBoardHeath(usage.usedAmount, usage.usedAmount);
+                        platform.setStaticBoardHealth(usage.usedAmount, usage.usedAmount);
                         break;
                     }
                 case 2:

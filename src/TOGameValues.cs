@@ -33,7 +33,7 @@ public class TOGameValues : MonoBehaviour
         /// Survival speed multiplier from elapsed time, growing logarithmically: at x = 40,
         /// log10(10) * 0.9 + 0.29 = 1.19. Hard mode acts as 60 s further in.
         /// </summary>
-        public float timeToMultiplayer(float x, bool hardMode = false)
+        public float timeToMultiplier(float x, bool hardMode = false)
         {
             if (hardMode)
                 x += hardModeTimeOffset;

@@ -121,7 +121,7 @@ public class TOLevelData
                 var param = TOGameValues.Shared.survivalParameters;
 
                 var newLevel = survivalSource.levels[UnityEngine.Random.Range(0, survivalSource.levels.Length)];
-                var speed = param.timeToMultiplayer(time, hardMode);
+                var speed = param.timeToMultiplier(time, hardMode);
 
                 // This assumes every survival base level has at least one ball.
                 var innerBallInfo = newLevel.ballsInfos[0];

@@ -82,7 +82,7 @@ public class TOPlatform : Button4
     /// Maps touch x to a slot. With 3 slots on a 900 px screen, x 450 gives 1.5 and truncates to
     /// slot 1; x 900 gives 3, clamped to 2.
     /// </summary>
-    public void handleLashTouch(bool doEvenDisable = false)
+    public void handleLastTouch(bool doEvenDisable = false)
     {
         if (!doEvenDisable && !enabled)
             return;
@@ -301,11 +301,11 @@ public class TOPlatform : Button4
             staticBoard = Cash.Instantiate.Trioo_Game_Prefabs__static_board_prefab_TOStaticBoard();
             staticBoard.Tr.parent = layer.tr;
             staticBoard.resize(layer.size.x / slotCount);
-            setStaticBoardHeath(0, 1);
+            setStaticBoardHealth(0, 1);
         }
     }
 
-    public void setStaticBoardHeath(int health, int maxHealth)
+    public void setStaticBoardHealth(int health, int maxHealth)
     {
         staticBoard.setHealth(health, maxHealth);
         // A random slot is chosen only when the board is visible. Its top is aligned to the

@@ -12,13 +12,11 @@ using UnityEngine;
 	/// </summary>
 	static AndroidJavaObject getCurrentActivity(){
 		AndroidJavaClass UnityPlayer = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-		return currentActivity;
+		return UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 	}
 		static string getImagesPath(){
 			AndroidJavaClass pluginClass = new AndroidJavaClass("com.evlalio.file.Paths");
-			string folder = pluginClass.CallStatic<string>("getImagesFile" );
-			return folder;
+			return pluginClass.CallStatic<string>("getImagesFile" );
 
 		}
 
@@ -33,8 +31,7 @@ using UnityEngine;
 
 		public static string getKeyHash(){
 			AndroidJavaClass pluginClass = new AndroidJavaClass("com.evlalio.file.Paths");
-			string hash = pluginClass.CallStatic<string>("getKeyHash" ,getCurrentActivity());
-			return hash;
+			return pluginClass.CallStatic<string>("getKeyHash" ,getCurrentActivity());
 		}
 
 		public static void hideSoftwareButtons(){

@@ -74,8 +74,7 @@ public class TOBoard : MonoBehaviour
         if (_currentSlotIndex != slot)
         {
             _currentSlotIndex = slot;
-            float t = _currentSlot.xPos;
-            tr.localPosition = new Vector2(t, 0) + posOffset;
+            tr.localPosition = new Vector2(_currentSlot.xPos, 0) + posOffset;
             _currentSlot.time = slotTimeTolerance;
         }
     }

@@ -34,7 +34,7 @@ public class TOChallengesMenu : TOMenuPanel
         for (int i = 0; i < pageCount; i++)
         {
             this.buttons[i] = new TOTextButton[itemCountPerPage];
-            UIGrid newGrid = instantiateInnerGrid(i, cellDims, this.buttons[i]);
+            instantiateInnerGrid(i, cellDims, this.buttons[i]);
         }
         grid.repositionNow = true;
         this.refreshEnableds();
@@ -162,8 +162,7 @@ public class TOChallengesMenu : TOMenuPanel
     {
         int index = (int)button.pocket;
         var gameMenu = manager.gameMenu;
-        TOLevelData levelData = levels.levels[index];
-        gameMenu.setLevel(levelData);
+        gameMenu.setLevel(levels.levels[index]);
         this.manager.openMenuWithBlackfade(gameMenu);
     }
 

@@ -222,7 +222,6 @@ public class TOGameHud : TOMenuPanel
         resetPowerups();
         totalGoldLabel.text = "" + TOProgress.Coin;
         _state = State.WaitingForStart;
-        _state = State.WaitingForStart;
         powerupPopup.prepareForLevel(platform.CurrentLevel, startGame);
         powerupPopup.setVisible(true, true);
     }

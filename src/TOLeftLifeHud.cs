@@ -27,8 +27,7 @@ public class TOLeftLifeHud : MonoBehaviour {
     public void setCount(int count) {
         clearHearths();
         for(int i=0; i<count; i++) {
-            var hw = instantiateHearth();
-            hearths.Add(hw);
+            hearths.Add(instantiateHearth());
         }
 
         grid.repositionNow = true;
@@ -40,8 +39,7 @@ public class TOLeftLifeHud : MonoBehaviour {
         if(hearths == null) hearths = new List<UIWidget>();
         else {
             for(int i=0; i<hearths.Count; i++) {
-                var w = hearths[i];
-                this.DestroyObj(w.gameObject);
+                this.DestroyObj(hearths[i].gameObject);
             }
             hearths.Clear();
         }

@@ -22,8 +22,7 @@ public class TOMainMenuPanel : TOMenuPanel {
         // survivalEnabled is refreshed on Start and on every opening, from UnlockedLevel against
         // NecessaryLevelForSurvival.
         if(survivalEnabled) {
-            var ld = TOLevelData.createSurvival();
-            manager.gameMenu.setLevel(ld);
+            manager.gameMenu.setLevel(TOLevelData.createSurvival());
             manager.openMenuWithCrossFade(manager.gameMenu);         
         }
         else {

@@ -64,7 +64,6 @@ public class TOPauseMenu : MonoBehaviour {
 
     public void home() {
         if(lastAction != null) return;
-        if(lastAction != null) return;
         // Black-fades back to the main menu only after the pause overlay has faded out.
         onResume = ()=> {
             manager.openMenuWithBlackfade(manager.mainMenu);

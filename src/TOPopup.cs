@@ -36,8 +36,7 @@ public class TOPopup : MonoBehaviour {
             }
             widget.alpha = start;
             var aea = new ActionEventAdapter(0.3f, (s,dt,prog,pk)=> {
-                var a = start + (end-start)*prog;
-                widget.alpha = a;
+                widget.alpha = start + (end-start)*prog;
             });
             aea.onFinish += (s,a) => {
                 gameObject.SetActive(visible);

@@ -135,8 +135,7 @@ public class TOPowerupPopup : MonoBehaviour {
         if (buttons == null) buttons = new List<TOTextButton>();
         else {
             for(int i=0; i<buttons.Count; i++) {
-                var w = buttons[i];
-                this.DestroyObj(w.gameObject);
+                this.DestroyObj(buttons[i].gameObject);
             }
             buttons.Clear();
         }
@@ -166,8 +165,7 @@ public class TOPowerupPopup : MonoBehaviour {
             }
             widget.gameObject.SetActive(true);
             var aea = new ActionEventAdapter(0.3f, (s,dt,prog,pk)=> {
-                   var a = start + (end-start)*prog;
-                   widget.alpha = a;
+                   widget.alpha = start + (end-start)*prog;
                });
             lastAction = aea;
             aea.onFinish += (s,a) => {

@@ -55,11 +55,11 @@ public class TOBoard : MonoBehaviour
     public void recalculateSize(int slotCount)
     {
         float w = layer.size.x / slotCount;
-        float scl2 = w / bounds.width;
+        float scale = w / bounds.width;
 
-        tr.localScale = new Vector3(scl2, scl2, scl2);
-        posOffset = new Vector2(-bounds.center.x, -bounds.yMin) * scl2;
-        y = bounds.height * scl2;
+        tr.localScale = new Vector3(scale, scale, scale);
+        posOffset = new Vector2(-bounds.center.x, -bounds.yMin) * scale;
+        y = bounds.height * scale;
         int slot = _currentSlotIndex;
         _currentSlotIndex = -1;
         setSlot(slot);
@@ -74,8 +74,7 @@ public class TOBoard : MonoBehaviour
         if (_currentSlotIndex != slot)
         {
             _currentSlotIndex = slot;
-            float t = _currentSlot.xPos;
-            tr.localPosition = new Vector2(t, 0) + posOffset;
+            tr.localPosition = new Vector2(_currentSlot.xPos, 0) + posOffset;
             _currentSlot.time = slotTimeTolerance;
         }
     }
@@ -131,9 +130,9 @@ public class TOBoard : MonoBehaviour
     /// <summary>
     /// Keeps the longer fill time so a shorter request never cuts an existing fill short.
     /// </summary>
-    internal void fillSlot(int slotIndex, float p)
+    internal void fillSlot(int slotIndex, float fillTime)
     {
-        slots[slotIndex].time = Mathf.Max(slots[slotIndex].time, p);
+        slots[slotIndex].time = Mathf.Max(slots[slotIndex].time, fillTime);
     }
 
     class slotData

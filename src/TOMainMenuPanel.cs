@@ -22,8 +22,7 @@ public class TOMainMenuPanel : TOMenuPanel {
         // survivalEnabled is refreshed on Start and on every opening, from UnlockedLevel against
         // NecessaryLevelForSurvival.
         if(survivalEnabled) {
-            var ld = TOLevelData.createSurvival();
-            manager.gameMenu.setLevel(ld);
+            manager.gameMenu.setLevel(TOLevelData.createSurvival());
             manager.openMenuWithCrossFade(manager.gameMenu);         
         }
         else {
@@ -102,8 +101,8 @@ public class TOMainMenuPanel : TOMenuPanel {
         // it.
         WaitSec ws = new WaitSec(1f);
         ws.onFinish += (s,a) => {
-            var levelManager = TOGameValues.Shared.defaultChallenges;
-            TOLevelData[] allLevels = levelManager.levels;
+            var levelList = TOGameValues.Shared.defaultChallenges;
+            TOLevelData[] allLevels = levelList.levels;
 
             // Random.Range with int arguments excludes the upper bound, so the index stays within
             // the level array.

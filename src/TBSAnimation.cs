@@ -24,7 +24,7 @@ public class TBSAnimation : TBSNode, ITBAnimation
 
 	[SerializeField] Color _color;
 
-	float time1;
+	float clipTime;
 
 	float fadeTotalTime;
 
@@ -94,7 +94,6 @@ public class TBSAnimation : TBSNode, ITBAnimation
 				_animID = value;
 				Tr.RemoveAllChildren();
 				var a = animInfo;
-				var t = TBData.shared;
 
 				
 				int sheetIndex = a.sheetIndex;
@@ -160,9 +159,8 @@ public class TBSAnimation : TBSNode, ITBAnimation
 
 	private void calculateIsVisible() 
 	{
-		var self = this;
 		Plane[] planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
-		Vector3 pos = self.Tr.position;
+		Vector3 pos = Tr.position;
 		float boundingsize = 10;
 		Bounds bounds = new Bounds(pos,  new Vector3(boundingsize,boundingsize,boundingsize));
 		visible = GeometryUtility.TestPlanesAABB(planes, bounds);
@@ -218,9 +216,7 @@ public class TBSAnimation : TBSNode, ITBAnimation
 		get {
 			if (stateQueue.Count > 0) 
 			{
-				var state = stateQueue.Peek();
-
-				return state;
+				return stateQueue.Peek();
 			} 
 			else 
 			{
@@ -250,19 +246,19 @@ public class TBSAnimation : TBSNode, ITBAnimation
 	/// </summary>
 	void update ()
 	{
-		float addTime = fadeTime;
+		float lastFadeTime = fadeTime;
 		fadeTime -= Time.deltaTime;
 		if (fadeTime > 0f)
 		{
 			float f01 = 1f - fadeTime / fadeTotalTime;
-			ui1 = getUpdateInfo(stateQueue, ui1, ref time1);
+			ui1 = getUpdateInfo(stateQueue, ui1, ref clipTime);
 			update(ui1, default(Vector2), f01, 0	, default(Vector2));
 		} else {
-			if (addTime > 0f)
+			if (lastFadeTime > 0f)
 			{
 				base.deleteCoordinates();
 			}
-			ui1 = getUpdateInfo(stateQueue, ui1, ref time1);
+			ui1 = getUpdateInfo(stateQueue, ui1, ref clipTime);
 			update(ui1, new Vector2(0,0), 1.1f, 0, default(Vector2));
 		}
 		
@@ -347,9 +343,9 @@ public class TBSAnimation : TBSNode, ITBAnimation
 					break;
 
 				case ToonBoomAnimation.Mode.PingPong:
-					float fireduEdge = currentState.frameCount-1f;
+					float maxFrame = currentState.frameCount-1f;
 					// A round trip is 2*(frameCount-1) frames; e.g. 11 frames run 0..10..0 in 20.
-					if (time >= fireduEdge*2f)
+					if (time >= maxFrame*2f)
 					{
 						nextState(stateQueue, ref time);
 						myFrame = currentState.startFrame;
@@ -357,21 +353,21 @@ public class TBSAnimation : TBSNode, ITBAnimation
 					else 
 					{
 						myFrame = time;
-						if (myFrame>fireduEdge) {
-							myFrame = 2f*fireduEdge-myFrame;
+						if (myFrame>maxFrame) {
+							myFrame = 2f*maxFrame-myFrame;
 						}
 						myFrame = myFrame + currentState.startFrame;
 					}
 					break;
 
 				case ToonBoomAnimation.Mode.PingPongLoop:
-					fireduEdge = currentState.frameCount - 1f;
+					maxFrame = currentState.frameCount - 1f;
 					// A single-frame clip has no round trip; % 0 would yield NaN.
-					time = fireduEdge>0 ? time%(fireduEdge*2f) : 0;
+					time = maxFrame>0 ? time%(maxFrame*2f) : 0;
 					myFrame = time;
-					if (myFrame>fireduEdge) 
+					if (myFrame>maxFrame) 
 					{
-						myFrame = 2f*fireduEdge-myFrame;
+						myFrame = 2f*maxFrame-myFrame;
 					}
 					myFrame = myFrame + currentState.startFrame;
 					break;
@@ -471,7 +467,7 @@ public class TBSAnimation : TBSNode, ITBAnimation
 
 	public void clearQueue() 
 	{
-		time1 = 0f;
+		clipTime = 0f;
 		stateQueue.Clear();		
 	}
 
@@ -496,20 +492,20 @@ public class TBSAnimation : TBSNode, ITBAnimation
 		return state;
 	}
 	
-	public ToonBoomAnimation.State replaceNext(int p) {
-		ToonBoomAnimation.Mode mode = this[p].mode;
+	public ToonBoomAnimation.State replaceNext(int index) {
+		ToonBoomAnimation.Mode mode = this[index].mode;
 
-		return replaceNext(p,mode);
+		return replaceNext(index,mode);
 	}
 	
 	/// <summary>
 	/// Keeps the playing state and replaces everything queued after it; throws on an empty queue.
 	/// </summary>
-	public ToonBoomAnimation.State replaceNext(int p, ToonBoomAnimation.Mode mode) {
+	public ToonBoomAnimation.State replaceNext(int index, ToonBoomAnimation.Mode mode) {
 		var head = stateQueue.Peek();
 		stateQueue.Clear();
 		stateQueue.Enqueue(head);
-		return addToQueue(p,mode);
+		return addToQueue(index,mode);
 	}
 
 	//editor

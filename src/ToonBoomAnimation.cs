@@ -13,7 +13,7 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 {
 	private Queue<State> stateQueue=new Queue<State>();
 	
-	private float time1;
+	private float clipTime;
 	float fadeTotalTime;
 	float fadeTime;
 
@@ -90,7 +90,7 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 	}
 
 	public void setTime(float value){
-		time1=value;
+		clipTime=value;
 	}
 
 	private struct QueueItem{
@@ -127,20 +127,20 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 				sprite.SheetIndex=animInfo.sheetIndex;
 			}
 		}
-		// Whole part of time1 is the frame, the fraction the blend; e.g. 12.25 gives frame 12,
+		// Whole part of clipTime is the frame, the fraction the blend; e.g. 12.25 gives frame 12,
 		// interpolate 0.25, mul 0.0625-0.25 = -0.1875.
-		int frame=(int)time1;
+		int frame=(int)clipTime;
 		ToonBoomSprite.updateInfo ui=new ToonBoomSprite.updateInfo();
 		ui.mat=transform.localToWorldMatrix;
 		ui.frame=frame;
-		float interpolation=time1-frame;
+		float interpolation=clipTime-frame;
 		ui.interpolate=interpolation;
 		ui.mul=interpolation*interpolation-interpolation;
 		editorUpdate(ui, ui.mat, Vector2.zero);
 	}
 
 	public float getTime(){
-		return time1;
+		return clipTime;
 	}
 
 
@@ -268,8 +268,7 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 	public State currentState{
 		get{
 			if(stateQueue.Count<=0) return null;
-			State state1=stateQueue.Peek();
-			return state1;
+			return stateQueue.Peek();
 		}
 
 
@@ -309,7 +308,7 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 	}
 
 	public virtual void editorUpdate(updateInfo ui, Matrix4x4 parent, Vector2 parentPivot){
-		time1=ui.frame;
+		clipTime=ui.frame;
 		base.update(ui, parent, parentPivot, 1.1f, extraZ, Vector2.zero);
 	}
 
@@ -335,14 +334,14 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 		if(fadeTime>0){
 			float fadeProgress=(1-fadeTime/fadeTotalTime);
 			
-			ui1=getUpdateInfo(stateQueue, ui1, ref time1);
+			ui1=getUpdateInfo(stateQueue, ui1, ref clipTime);
 
 			base.update(ui1, mat1, new Vector2(0, 0), fadeProgress, extraZ, Vector2.zero);
 		}
 		else{
 			// On the first frame after a fade ends, the saved coordinates are dropped.
 			if(lastFadeTime>0)base.deleteCoordinates();
-			ui1=getUpdateInfo(stateQueue, ui1, ref time1);
+			ui1=getUpdateInfo(stateQueue, ui1, ref clipTime);
 			base.update(ui1, mat1, new Vector2(0, 0), 1.1f, extraZ, Vector2.zero);
 		}
 	}
@@ -530,7 +529,7 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 		return addToQueue(index, mode);
 	}
 	public void clearQueue(){
-		time1=0;
+		clipTime=0;
 		stateQueue.Clear();
 	}
 	public State addToQueue(int index){
@@ -552,20 +551,20 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 
 	}
 
-	public State replaceNext(int p){
-		Mode mode=this[p].mode;
-		return replaceNext(p, mode);
+	public State replaceNext(int index){
+		Mode mode=this[index].mode;
+		return replaceNext(index, mode);
 	}
 
 
-	public State replaceNext(int p, Mode mode){
+	public State replaceNext(int index, Mode mode){
 		// Keeps the playing clip and replaces everything queued after it; throws on an empty
 		// queue.
 		State currentState=stateQueue.Peek();
 
 		stateQueue.Clear();
 		stateQueue.Enqueue(currentState);
-		return addToQueue(p, mode);
+		return addToQueue(index, mode);
 	}
 
 	public enum Mode{

@@ -131,12 +131,9 @@ public class TBSNode : MonoBehaviour
 			if (fadeProgress < 1.0f) 
 			{
 				CoordinatesStruct c00 = crds[ui.frame].lerped(crds[ui.frame+1], ui.interpolate);
-				Coordinates lastCoord = currentCoordinate;
-				CoordinatesStruct c01 = lastCoord.lerped(c00, fadeProgress);
-				c0 = c01;
+				c0 = currentCoordinate.lerped(c00, fadeProgress);
 			} else {
-				CoordinatesStruct c00 = crds[ui.frame].lerped(crds[ui.frame+1], ui.interpolate);
-				c0 = c00;
+				c0 = crds[ui.frame].lerped(crds[ui.frame+1], ui.interpolate);
 			}
 
 			if (nd.drawable) 
@@ -144,14 +141,14 @@ public class TBSNode : MonoBehaviour
 				dkf.frame = ui.frame;
 				// Finds the last key frame at or before ui.frame; a frame before the first key
 				// gives index -1 and shows no drawing (index 0).
-				int frameInderx = Array.BinarySearch<ToonBoomNode.DrawingKeyFrame>(frs, dkf);
-				if (frameInderx<0) {
-					frameInderx = ~frameInderx;
-					frameInderx--;
+				int keyFrameIndex = Array.BinarySearch<ToonBoomNode.DrawingKeyFrame>(frs, dkf);
+				if (keyFrameIndex<0) {
+					keyFrameIndex = ~keyFrameIndex;
+					keyFrameIndex--;
 				}
 
 
-				int index = frameInderx<0 ? 0 : frs[frameInderx].index;
+				int index = keyFrameIndex<0 ? 0 : frs[keyFrameIndex].index;
 				if (index>=sprs.Length || index<0) 
 				{
 				}

@@ -253,12 +253,12 @@ public class ToonBoomAnimation : ToonBoomNode, ITBAnimation
 
 	private void calculateIsVisible(){
 		Plane[] frustumPlanes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
-		Vector3 tr=this.Tr.position;
+		Vector3 pos=this.Tr.position;
 
 		// Visibility is a fixed 10-unit box around the transform, not the real sprite bounds.
 		Bounds bounds=new Bounds
 			(
-				tr,
+				pos,
 				new Vector3(10, 10, 10));
 		visible=GeometryUtility.TestPlanesAABB(frustumPlanes, bounds);
 	}

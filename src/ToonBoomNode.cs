@@ -87,9 +87,7 @@ public class ToonBoomNode : ToonBoomSprite
 			if(fadeProgress<1){
 				// last animation with fadein which first frame is greater then last animation last frame
 				CoordinatesStruct c1=coordinates[ui.frame].lerped(coordinates[ui.frame+1],ui.interpolate);
-				Coordinates curCoordinates=currentCoordinate;
-				CoordinatesStruct curMatrix=curCoordinates.lerped(c1,fadeProgress);
-				curMat=curMatrix.matrix;
+				curMat=currentCoordinate.lerped(c1,fadeProgress).matrix;
 			}else if (mul>=0) {
 				// Baked matrices are used when mul is non-negative. The linear part is scaled by 1
 				// - ui.mul*mul: ui.mul 1 and mul 0.5 give half size.
@@ -159,8 +157,7 @@ public class ToonBoomNode : ToonBoomSprite
 		// z comes from the local matrix, before the parent is applied.
 		this.z=-curMat.m23;
 		
-		Matrix4x4 cur=parent*curMat;
-		curmat =cur;
+		curmat =parent*curMat;
 		
 		
 		

@@ -131,12 +131,12 @@ public class ToonBoomSprite : Sprite
 		
 		curmat=parent*curMat;
 		
-		var temp=z;
+		var childZ=z;
 		for (var i=0; i<children.Count; i++) {
 			ToonBoomSprite child=children[i];
-			temp+=0.00001f;
+			childZ+=0.00001f;
 			if(child.gameObject.activeSelf)
-				child.update (ui, curmat, parentPivot, fadeProgress, temp,currentPivot);
+				child.update (ui, curmat, parentPivot, fadeProgress, childZ,currentPivot);
 		}
 	}
 	
@@ -166,21 +166,21 @@ public class ToonBoomSprite : Sprite
 		rd=Sheet.multiplyUv(rd);
 		
 		// Four vertices per sprite, so sprite 3 fills entries 12 to 15.
-		int index24=index*4;
+		int vertIndex=index*4;
 		
-		colors[index24]=this.color;
-		colors[index24+1]=this.color;
-		colors[index24+2]=this.color;
-		colors[index24+3]=this.color;
+		colors[vertIndex]=this.color;
+		colors[vertIndex+1]=this.color;
+		colors[vertIndex+2]=this.color;
+		colors[vertIndex+3]=this.color;
 		
 		float k=0.01f; // pixel per unit
 		
 		// Corners are in pixels. A corner at (-50,-50) becomes (-0.5,-0.5) before the matrix is
 		// applied.
-		verts[index24+3]=mat.MultiplyPoint3x4(new Vector3(bl.x,bl.y,0)*k);
-		verts[index24+2]=mat.MultiplyPoint3x4(new Vector3(tr.x,bl.y,0)*k);
-		verts[index24+1]=mat.MultiplyPoint3x4(new Vector3(tr.x,tr.y,0)*k);
-		verts[index24+0]=mat.MultiplyPoint3x4(new Vector3(bl.x,tr.y,0)*k);
+		verts[vertIndex+3]=mat.MultiplyPoint3x4(new Vector3(bl.x,bl.y,0)*k);
+		verts[vertIndex+2]=mat.MultiplyPoint3x4(new Vector3(tr.x,bl.y,0)*k);
+		verts[vertIndex+1]=mat.MultiplyPoint3x4(new Vector3(tr.x,tr.y,0)*k);
+		verts[vertIndex+0]=mat.MultiplyPoint3x4(new Vector3(bl.x,tr.y,0)*k);
 		
 		
 		fillUvs(uv,index*4, tl,rd);

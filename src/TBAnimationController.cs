@@ -89,7 +89,7 @@ public class TBAnimationController : MonoBehaviour, ITBAnimationOwner {
 	}
 	
 	void playAnim (AnimStateList g, bool crossFade = false) {
-		ToonBoomAnimation.Mode s = isOnce(g.playMode) ? ToonBoomAnimation.Mode.Once : ToonBoomAnimation.Mode.Loop;
+		ToonBoomAnimation.Mode mode = isOnce(g.playMode) ? ToonBoomAnimation.Mode.Once : ToonBoomAnimation.Mode.Loop;
 		AnimState state;
 		if (isWeighted(g.playMode)) {
 			// Weights must be cumulative and ascending; the last one is the total. With weights
@@ -104,9 +104,9 @@ public class TBAnimationController : MonoBehaviour, ITBAnimationOwner {
 			state = g.randomState;
 		}
 		if (crossFade) {
-			anim.crossFade(state.index, s, 0.15f).speed = state.speed;
+			anim.crossFade(state.index, mode, 0.15f).speed = state.speed;
 		} else {
-			anim.playAmination(state.index, s).speed = state.speed;
+			anim.playAmination(state.index, mode).speed = state.speed;
 		}
 	}
 	
@@ -119,8 +119,8 @@ public class TBAnimationController : MonoBehaviour, ITBAnimationOwner {
 		return (state.frameCount/(anim.FrameRate*state.speed));
 	}
 	
-	public void playOneTime (int p) {
-		var g = stateGroups[p];
+	public void playOneTime (int groupIndex) {
+		var g = stateGroups[groupIndex];
 		var state = g.randomState;
 		anim.crossFade(state.index, ToonBoomAnimation.Mode.Once, 0.15f).speed = state.speed;
 	}

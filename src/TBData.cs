@@ -225,7 +225,7 @@ public class TBData : ScriptableObject
 #endregion
 
 			//fuck it we build jank
-			int countAimbot = 0;
+			int bakedMatrices = 0;
 			int totalMatrices = 0;
 			foreach (var p in sdlookup) {
 				var sd = p.Value.data;
@@ -265,9 +265,8 @@ public class TBData : ScriptableObject
 					}
 					else
 					{
-						float multiLayer = (epsilon*epsilon*epsilon);
-						nd.multiplayers[i] = multiLayer;
-						countAimbot++;
+						nd.multiplayers[i] = epsilon*epsilon*epsilon;
+						bakedMatrices++;
 					}
 					totalMatrices++;
 					nd.matrices[i] = sd.coordinates[i].matrix;
@@ -282,7 +281,7 @@ public class TBData : ScriptableObject
 			initFrames();
 			updateRotations();
 			
-			Debug.Log((totalMatrices-countAimbot) + "/" + totalMatrices);
+			Debug.Log((totalMatrices-bakedMatrices) + "/" + totalMatrices);
 		}
 
 

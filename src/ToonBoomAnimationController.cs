@@ -49,8 +49,8 @@ public class ToonBoomAnimationController : MonoBehaviour
 		anim.clearQueue();
 	}
 
-	public void playOneTime(int p){
-		AnimStateList stateGroup=stateGroups[p];
+	public void playOneTime(int groupIndex){
+		AnimStateList stateGroup=stateGroups[groupIndex];
 		ToonBoomCharacterController.AnimState state=stateGroup.randomState;
 		anim.crossFade(state.index, ToonBoomAnimation.Mode.Once, 0.15f).speed=state.speed;
 	}

@@ -43,11 +43,11 @@ public static class ToonBoomAnimationHelper{
 	{
 		// Read before the null check, so a destroyed parent throws here.
 		Vector3 targetPos=targetDeltaPos+parent.localPosition;
-		AbstractAction aa=null;
+		AbstractAction moveAction=null;
 		if(parent){
-			if((axises & Axis.X)!=0) aa=new MoveX(1, parent, targetPos.x);
-			// With both axes set only the Y move is kept, since it overwrites aa.
-			if((axises & Axis.Y)!=0) aa=new MoveY(1, parent, targetPos.y);
+			if((axises & Axis.X)!=0) moveAction=new MoveX(1, parent, targetPos.x);
+			// With both axes set only the Y move is kept, since it overwrites moveAction.
+			if((axises & Axis.Y)!=0) moveAction=new MoveY(1, parent, targetPos.y);
 		}
 
 		playAnimationWithCorrectionY(
@@ -55,10 +55,10 @@ public static class ToonBoomAnimationHelper{
 			state,
 			speed,
 			preFrameCount,correctionFrameCount,
-			aa
+			moveAction
 			);
 
-		return aa;
+		return moveAction;
 	}
 
 	static void aas_onFinish (object sender, System.EventArgs e)

@@ -315,9 +315,7 @@ namespace ToomBoomToUnity
 		}
 		public static ToomBoomData parseString(string data)
 		{
-			TextReader tr=new StringReader(data);
-
-			return parse(tr);
+			return parse(new StringReader(data));
 		}
 		public static ToomBoomData parse(TextReader reader)
 		{

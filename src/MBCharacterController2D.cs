@@ -38,12 +38,12 @@ public class MBCharacterController2D : MonoBehaviour, ITBAnimationOwner {
     /// </summary>
     void Awake() {
         //default arg
-        if (!(bool)tr) {
+        if (!tr) {
             tr = transform;
         }
-        if (!(bool)rb) {
+        if (!rb) {
             var body = this.rigidbody2D;
-            if (!(bool)body) {
+            if (!body) {
                 body = gameObject.AddComponent<Rigidbody2D>();
             }
             this.rb = body;
@@ -59,13 +59,11 @@ public class MBCharacterController2D : MonoBehaviour, ITBAnimationOwner {
     /// The cast length is feetRadius scaled by local x scale only, so non-uniform scale is ignored.
     /// </summary>
     void updateIsOnGround() {
-        var lclScl = tr.localScale.x;
-        var radius = lclScl * feetRadius;
+        var radius = tr.localScale.x * feetRadius;
         var pos = (Vector2)tr.TransformPoint(feetPos);
         var dir = -tr.up;
-        var raycast = Physics2D.Raycast(pos, dir, radius, walkableLayerMask);
         // RaycastHit2D converts to true only when something was hit.
-        _onGround = raycast;
+        _onGround = Physics2D.Raycast(pos, dir, radius, walkableLayerMask);
     }
 	
 	#endregion

@@ -64,8 +64,7 @@ public class ToonBoomCharacterController:MonoBehaviour{
 	public bool isCurrentlyLookingRight{
 		get{
 			// Positive speed means moving right.
-			bool walkingLeft=walkSpeed>0;
-			return walkingLeft;
+			return walkSpeed>0;
 		}
 	}
 	public void walk(){
@@ -244,7 +243,7 @@ public class ToonBoomCharacterController:MonoBehaviour{
 		}
 	}
 
-	public void playAnim(AnimState[] states, float speedMultiplayer=1f, bool crossFade=false){
+	public void playAnim(AnimState[] states, float speedMultiplier=1f, bool crossFade=false){
 		AnimState state=(AnimState)states.RandomElement();
 		ToonBoomAnimation.State animBoomState;
 		if(crossFade){
@@ -253,7 +252,7 @@ public class ToonBoomCharacterController:MonoBehaviour{
 		else animBoomState = anim.playAmination(state.index, ToonBoomAnimation.Mode.Once);
 
 		// Floored at 0.01 to keep the clip advancing.
-		animBoomState.speed=Mathf.Max(0.01f, speedMultiplayer*state.speed);
+		animBoomState.speed=Mathf.Max(0.01f, speedMultiplier*state.speed);
 
 		lastAnimDefaultSpeed=state.speed;
 	}
@@ -286,7 +285,6 @@ public class ToonBoomCharacterController:MonoBehaviour{
 	{
 		ToonBoomAnimation.State state=anim.currentState;
 		if(state==null)return 0;
-		float time=state.frameCount/(anim.FrameRate*state.speed);
-		return time;
+		return state.frameCount/(anim.FrameRate*state.speed);
 	}
 }

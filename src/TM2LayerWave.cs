@@ -47,7 +47,7 @@ public class TM2LayerWave : TM2LayerExtension {
 		
 		for(int i = 0;i < bones.Count; i++) {
 			
-			var prop = bones[i];
+			var bone = bones[i];
 			
 			// Bone i follows point i, so bones must not outnumber Points.
 			var lp = layer.Points[i];
@@ -62,8 +62,8 @@ public class TM2LayerWave : TM2LayerExtension {
 			_p=lp.pos;
 			float ev = curve.Evaluate(d);
 			_p.x+=ev;
-			prop.tr.localPosition = _p;
-			prop.tr.localRotation = MonoBehaviourExtension.QuaternionFromZ(wavedata.colorCurve.Evaluate(ev));
+			bone.tr.localPosition = _p;
+			bone.tr.localRotation = MonoBehaviourExtension.QuaternionFromZ(wavedata.colorCurve.Evaluate(ev));
 		}
 		
 	}

@@ -197,7 +197,7 @@ namespace TileMap1
             // giving variation between equal tiles. With no marked tile the list is empty and the
             // indexing throws.
             int minDiffence = int.MaxValue;
-            List<int> diffValues = new List<int>();
+            List<int> bestTiles = new List<int>();
             int extras;
             for (int i = 0; i < tiles.Length; i++)
             {
@@ -207,16 +207,16 @@ namespace TileMap1
                     if (minDiffence > diff)
                     {
                         minDiffence = diff;
-                        diffValues.Clear();
-                        diffValues.Add(i);
+                        bestTiles.Clear();
+                        bestTiles.Add(i);
                     }
                     else if (diff == minDiffence)
                     {
-                        diffValues.Add(i);
+                        bestTiles.Add(i);
                     }
                 }
             }
-            int tileNum = diffValues[Random.Range(0, diffValues.Count)];
+            int tileNum = bestTiles[Random.Range(0, bestTiles.Count)];
             tl.setValue(point, tileNum);
             // Re-run only to get extras for the tile actually chosen.
             compare(tiles[tileNum].NarmalData, mask, out extras);
@@ -355,11 +355,11 @@ namespace TileMap1
             get
             {
                 int value = markData;
-                int left = value & 7;
-                int right = value & 448;
-                left = left << 6;
-                right = right >> 6;
-                return right | left | (value & 56);
+                int top = value & 7;
+                int bottom = value & 448;
+                top = top << 6;
+                bottom = bottom >> 6;
+                return bottom | top | (value & 56);
             }
         }
 

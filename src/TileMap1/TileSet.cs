@@ -211,7 +211,7 @@ namespace TileMap1
         }
         private static Shader[] sharedShaders;
 
-        public static Shader getMaterial(MaterialType type)
+        public static Shader getShader(MaterialType type)
         {
             // Loaded once and cached. A null first entry, for example after a reload, causes all
             // three to be loaded again.
@@ -230,11 +230,11 @@ namespace TileMap1
             materialType = type;
             if (material)
             {
-                material.shader = getMaterial(type);
+                material.shader = getShader(type);
             }
             else
             {
-                material = new Material(getMaterial(type));
+                material = new Material(getShader(type));
             }
             material.mainTexture = Tex;
             // Atlas UVs are in pixels, so scaling by 1/size maps them to 0..1. The negative y

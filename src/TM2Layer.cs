@@ -229,13 +229,13 @@ public class TM2Layer : MonoBehaviour {
 			if (value) {
 				if (!mrc) {
 					// The middle mesh lives on a child placed 0.001 behind the layer on local z.
-					var preTr = new GameObject("middle").transform;
-					preTr.parent =  tr;
-					preTr.localPosition = new Vector3(0, 0, 0.001f);
-					preTr.localRotation = Quaternion.identity;
-					preTr.localScale = new Vector3(1, 1, 1);
-					mrc = preTr.gameObject.AddComponent<MeshRenderer>();
-					mfc = preTr.gameObject.AddComponent<MeshFilter>();  
+					var middleTr = new GameObject("middle").transform;
+					middleTr.parent =  tr;
+					middleTr.localPosition = new Vector3(0, 0, 0.001f);
+					middleTr.localRotation = Quaternion.identity;
+					middleTr.localScale = new Vector3(1, 1, 1);
+					mrc = middleTr.gameObject.AddComponent<MeshRenderer>();
+					mfc = middleTr.gameObject.AddComponent<MeshFilter>();  
 				}
 				
 				mrc.sharedMaterial = value;

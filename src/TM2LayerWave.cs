@@ -52,17 +52,17 @@ public class TM2LayerWave : TM2LayerExtension {
 			// Bone i follows point i, so bones must not outnumber Points.
 			var lp = layer.Points[i];
 			
-			var _p = p+lp.pos;
+			var pos = p+lp.pos;
 			
 			// The phase lags with the point's world x and the layer's y, so the wave travels
 			// across the layer.
-			float d = t+(p.y*wavedata.ydelay-_p.x*wavedata.xdelay);
+			float d = t+(p.y*wavedata.ydelay-pos.x*wavedata.xdelay);
 			d*= wavedata.timeMultiplayer;
 			
-			_p=lp.pos;
+			pos=lp.pos;
 			float ev = curve.Evaluate(d);
-			_p.x+=ev;
-			bone.tr.localPosition = _p;
+			pos.x+=ev;
+			bone.tr.localPosition = pos;
 			bone.tr.localRotation = MonoBehaviourExtension.QuaternionFromZ(wavedata.colorCurve.Evaluate(ev));
 		}
 		

@@ -403,13 +403,13 @@ public class TileLayer : MonoBehaviour
             Locked = false;
             // A vertical shift by one row is a shift of width cells in the flat array, so rows
             // move as whole blocks.
-            int aux = amount * _layerSize.x;
+            int cellShift = amount * _layerSize.x;
             int size = tiles.Length;
             int index = size - 1;
             
-            for(;index >= aux; index--)
+            for(;index >= cellShift; index--)
             {
-                setValue(index, tiles[index - aux]);
+                setValue(index, tiles[index - cellShift]);
             }
             
             for(;index >= 0; index--)
@@ -429,15 +429,15 @@ public class TileLayer : MonoBehaviour
         if (amount > 0)
         {
             Locked = false;
-            int aux = amount * _layerSize.x;
+            int cellShift = amount * _layerSize.x;
             int size = tiles.Length;
             int index = 0;
             
             // Ascending order is needed here because the source index is larger than the target
             // index.
-            for(; index < size - aux; index++)
+            for(; index < size - cellShift; index++)
             {
-                setValue(index, tiles[index+aux]);
+                setValue(index, tiles[index+cellShift]);
             }
             
             for(; index < size; index++)

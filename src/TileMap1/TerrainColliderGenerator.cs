@@ -581,12 +581,12 @@ namespace TileMap1
             {
                 colliders.Add(generateCollider(tl, start, end, terrain, openEdges));
             }
-            int sim = 0;
+            int inset = 0;
             // Every tile inside the rectangle gains one coverage count. removeUnnecessaryColliders
             // relies on these counts to decide what can go.
-            for (int x = start.x + sim; x <= end.x - sim; x++)
+            for (int x = start.x + inset; x <= end.x - inset; x++)
             {
-                for (int y = start.y + sim; y <= end.y - sim; y++)
+                for (int y = start.y + inset; y <= end.y - inset; y++)
                 {
                     // This increments the element in the array itself. Copying the struct into a
                     // local first would lose the increment.
@@ -682,9 +682,9 @@ namespace TileMap1
             {
                 for (int x = 0; x < ths.GetLength(0); x++)
                 {
-                    int a = ths[x, y].handleCount;
-                    if (a != 0)
-                        stringBuilder.Append(string.Empty + a + "\t");
+                    int count = ths[x, y].handleCount;
+                    if (count != 0)
+                        stringBuilder.Append(string.Empty + count + "\t");
                     else
                         stringBuilder.Append("-\t");
                 }

@@ -228,18 +228,18 @@ namespace TileMap1
         /// filled cell the tile leaves empty costs 1, so missing neighbours are penalised more than
         /// extra ones.
         /// </summary>
-        private int compare(int mark1, int mark2, out int extras)
+        private int compare(int tileMarks, int mask, out int extras)
         {
             int tileScore = 0;
             extras = 0;
             for (int i = 0; i < 9; i++)
             {
                 int bit = (1 << i);
-                bool b2 = TileLayer.getBit(mark2, bit);
-                bool b1 = TileLayer.getBit(mark1, bit);
-                if (b2 != b1)
+                bool maskBit = TileLayer.getBit(mask, bit);
+                bool tileBit = TileLayer.getBit(tileMarks, bit);
+                if (maskBit != tileBit)
                 {
-                    if (b1)
+                    if (tileBit)
                     {
                         tileScore += 4;
                     }
@@ -250,7 +250,7 @@ namespace TileMap1
                 }
                 else
                 {
-                    if (b1)
+                    if (tileBit)
                     {
                         extras = TileLayer.setBit(extras, bit, true);
                     }

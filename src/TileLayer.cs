@@ -533,8 +533,7 @@ public class TileLayer : MonoBehaviour
             layerMeshLink.mesh
             )
         {
-            Mesh assetMesh = SharedData.shared.meshes[meshId].mesh;
-            mf.sharedMesh = assetMesh;
+            mf.sharedMesh = SharedData.shared.meshes[meshId].mesh;
             mf.sharedMesh.MarkDynamic();
             Locked = true;
         }
@@ -867,8 +866,7 @@ public class TileLayer : MonoBehaviour
         Vector3 cornerDimensions = (Vector3)LocalSize;
         cornerDimensions.x *= scl.x;
         cornerDimensions.y *= scl.y;
-        Bounds layerBounds = new Bounds(pos, cornerDimensions);
-        return layerBounds;
+        return new Bounds(pos, cornerDimensions);
     }
     public Bounds LocalBounds
     {

@@ -103,8 +103,7 @@ public sealed class TileMapCam : MonoBehaviour
         else
         {
             camOffset = Vector2.zero;
-            Ray ray = mainCam.ScreenPointToRay(Vector3.zero);
-            Vector3 dir = ray.direction;
+            Vector3 dir = mainCam.ScreenPointToRay(Vector3.zero).direction;
             dir = mainCam.transform.InverseTransformDirection(dir);
             // Slope of the ray through the screen corner: half the view width per unit of depth.
             camScale = new Vector2(-dir.x / dir.z, -dir.y / dir.z);

@@ -459,8 +459,7 @@ namespace TileMap1
                     // in that same terrain.
                     var val = tl.getValue(x, y);
                     var valNext = tl.getValue(x, y + 1);
-                    var th = ths[x, y];
-                    var terrain = th.terrain;
+                    var terrain = ths[x, y].terrain;
                     if (!terrain[val].top) { blocked = true; break; }
                     // A negative value marks a tile with no content. It stops growth before it is
                     // used as an index.
@@ -484,8 +483,7 @@ namespace TileMap1
                 {
                     var val = tl.getValue(x, y);
                     var valNext = tl.getValue(x, y - 1);
-                    var th = ths[x, y];
-                    var terrain = th.terrain;
+                    var terrain = ths[x, y].terrain;
                     if (!terrain[val].bottom) { blocked = true; break; }
                     if (valNext < 0 || terrain[valNext].MarkData == 0) { blocked = true; break; }
                 }
@@ -506,8 +504,7 @@ namespace TileMap1
                 {
                     var val = tl.getValue(x, y);
                     var valNext = tl.getValue(x - 1, y);
-                    var th = ths[x, y];
-                    var terrain = th.terrain;
+                    var terrain = ths[x, y].terrain;
                     if (terrain == null)
                     {
                         Debug.Log("sth is wrong");
@@ -533,8 +530,7 @@ namespace TileMap1
                 {
                     var val = tl.getValue(x, y);
                     var valNext = tl.getValue(x + 1, y);
-                    var th = ths[x, y];
-                    var terrain = th.terrain;
+                    var terrain = ths[x, y].terrain;
                     if (!terrain[val].right) { blocked = true; break; }
                     if (valNext < 0 || terrain[valNext].MarkData == 0) { blocked = true; break; }
                 }
@@ -663,8 +659,7 @@ namespace TileMap1
             tr.localPosition = (scaledStart + scaledEnd) * .5f + half;
             tr.localScale = new Vector3(1, 1, 1);
             var bc = hobj.AddComponent<BoxCollider>();
-            var scaledDif = scaledEnd - scaledStart;
-            Vector3 dif3 = scaledDif;
+            Vector3 dif3 = scaledEnd - scaledStart;
             // The depth is fixed at 60 units whatever the tile size.
             dif3.z = 60;
             bc.size = dif3;

@@ -184,8 +184,7 @@ namespace TileMap1
                     // terrains' tiles read as empty.
                     if (tileIndex >= 0)
                     {
-                        TerrainNode node = tiles[tileIndex];
-                        mask = TileLayer.setBit(mask, TerrainNode.getMask(relative), node.MarkData != 0);
+                        mask = TileLayer.setBit(mask, TerrainNode.getMask(relative), tiles[tileIndex].MarkData != 0);
                     }
                     else
                     {
@@ -368,8 +367,7 @@ namespace TileMap1
             get
             {
                 int mask = getMask(index);
-                bool ret = TileLayer.getBit(markData, mask);
-                return ret;
+                return TileLayer.getBit(markData, mask);
             }
             set
             {
@@ -382,8 +380,7 @@ namespace TileMap1
         /// </summary>
         public static int getMask(int2 index)
         {
-            ushort mask = (ushort)(1 << (index.x + index.y * 3));
-            return mask;
+            return (ushort)(1 << (index.x + index.y * 3));
         }
         public bool top
         {

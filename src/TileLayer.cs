@@ -403,13 +403,13 @@ public class TileLayer : MonoBehaviour
             Locked = false;
             // A vertical shift by one row is a shift of width cells in the flat array, so rows
             // move as whole blocks.
-            int aux = amount * _layerSize.x;
+            int cellShift = amount * _layerSize.x;
             int size = tiles.Length;
             int index = size - 1;
             
-            for(;index >= aux; index--)
+            for(;index >= cellShift; index--)
             {
-                setValue(index, tiles[index - aux]);
+                setValue(index, tiles[index - cellShift]);
             }
             
             for(;index >= 0; index--)
@@ -429,15 +429,15 @@ public class TileLayer : MonoBehaviour
         if (amount > 0)
         {
             Locked = false;
-            int aux = amount * _layerSize.x;
+            int cellShift = amount * _layerSize.x;
             int size = tiles.Length;
             int index = 0;
             
             // Ascending order is needed here because the source index is larger than the target
             // index.
-            for(; index < size - aux; index++)
+            for(; index < size - cellShift; index++)
             {
-                setValue(index, tiles[index+aux]);
+                setValue(index, tiles[index+cellShift]);
             }
             
             for(; index < size; index++)
@@ -533,8 +533,7 @@ public class TileLayer : MonoBehaviour
             layerMeshLink.mesh
             )
         {
-            Mesh assetMesh = SharedData.shared.meshes[meshId].mesh;
-            mf.sharedMesh = assetMesh;
+            mf.sharedMesh = SharedData.shared.meshes[meshId].mesh;
             mf.sharedMesh.MarkDynamic();
             Locked = true;
         }
@@ -867,8 +866,7 @@ public class TileLayer : MonoBehaviour
         Vector3 cornerDimensions = (Vector3)LocalSize;
         cornerDimensions.x *= scl.x;
         cornerDimensions.y *= scl.y;
-        Bounds layerBounds = new Bounds(pos, cornerDimensions);
-        return layerBounds;
+        return new Bounds(pos, cornerDimensions);
     }
     public Bounds LocalBounds
     {

@@ -184,8 +184,7 @@ namespace TileMap1
                     // terrains' tiles read as empty.
                     if (tileIndex >= 0)
                     {
-                        TerrainNode node = tiles[tileIndex];
-                        mask = TileLayer.setBit(mask, TerrainNode.getMask(relative), node.MarkData != 0);
+                        mask = TileLayer.setBit(mask, TerrainNode.getMask(relative), tiles[tileIndex].MarkData != 0);
                     }
                     else
                     {
@@ -197,7 +196,7 @@ namespace TileMap1
             // giving variation between equal tiles. With no marked tile the list is empty and the
             // indexing throws.
             int minDiffence = int.MaxValue;
-            List<int> diffValues = new List<int>();
+            List<int> bestTiles = new List<int>();
             int extras;
             for (int i = 0; i < tiles.Length; i++)
             {
@@ -207,16 +206,16 @@ namespace TileMap1
                     if (minDiffence > diff)
                     {
                         minDiffence = diff;
-                        diffValues.Clear();
-                        diffValues.Add(i);
+                        bestTiles.Clear();
+                        bestTiles.Add(i);
                     }
                     else if (diff == minDiffence)
                     {
-                        diffValues.Add(i);
+                        bestTiles.Add(i);
                     }
                 }
             }
-            int tileNum = diffValues[Random.Range(0, diffValues.Count)];
+            int tileNum = bestTiles[Random.Range(0, bestTiles.Count)];
             tl.setValue(point, tileNum);
             // Re-run only to get extras for the tile actually chosen.
             compare(tiles[tileNum].NarmalData, mask, out extras);
@@ -228,18 +227,18 @@ namespace TileMap1
         /// filled cell the tile leaves empty costs 1, so missing neighbours are penalised more than
         /// extra ones.
         /// </summary>
-        private int compare(int mark1, int mark2, out int extras)
+        private int compare(int tileMarks, int mask, out int extras)
         {
             int tileScore = 0;
             extras = 0;
             for (int i = 0; i < 9; i++)
             {
                 int bit = (1 << i);
-                bool b2 = TileLayer.getBit(mark2, bit);
-                bool b1 = TileLayer.getBit(mark1, bit);
-                if (b2 != b1)
+                bool maskBit = TileLayer.getBit(mask, bit);
+                bool tileBit = TileLayer.getBit(tileMarks, bit);
+                if (maskBit != tileBit)
                 {
-                    if (b1)
+                    if (tileBit)
                     {
                         tileScore += 4;
                     }
@@ -250,7 +249,7 @@ namespace TileMap1
                 }
                 else
                 {
-                    if (b1)
+                    if (tileBit)
                     {
                         extras = TileLayer.setBit(extras, bit, true);
                     }
@@ -355,11 +354,11 @@ namespace TileMap1
             get
             {
                 int value = markData;
-                int left = value & 7;
-                int right = value & 448;
-                left = left << 6;
-                right = right >> 6;
-                return right | left | (value & 56);
+                int top = value & 7;
+                int bottom = value & 448;
+                top = top << 6;
+                bottom = bottom >> 6;
+                return bottom | top | (value & 56);
             }
         }
 
@@ -368,8 +367,7 @@ namespace TileMap1
             get
             {
                 int mask = getMask(index);
-                bool ret = TileLayer.getBit(markData, mask);
-                return ret;
+                return TileLayer.getBit(markData, mask);
             }
             set
             {
@@ -382,8 +380,7 @@ namespace TileMap1
         /// </summary>
         public static int getMask(int2 index)
         {
-            ushort mask = (ushort)(1 << (index.x + index.y * 3));
-            return mask;
+            return (ushort)(1 << (index.x + index.y * 3));
         }
         public bool top
         {

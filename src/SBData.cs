@@ -104,16 +104,14 @@ public class SBData : ScriptableObject
                 if(resourceList != null && resourceList.tryGetElement(item.id, out res))
                 {
                     // The resource must implement SBItemInterface or the cast throws.
-                    SBItemInterface i = (SBItemInterface)Instantiate(res);
-                    return i;
+                    return (SBItemInterface)Instantiate(res);
                 }
             }else
             {
                 ItemGeneratorResource res;
-                if(resourceGeneratorList != null && resourceGeneratorList.tryGetElement((int)(item.id - maxResourceItemCount), out res))
+                if(resourceGeneratorList != null && resourceGeneratorList.tryGetElement(item.id - maxResourceItemCount, out res))
                 {
-                    SBItemInterface i = res.generator.generateItem(res.itemIndex);
-                    return i;
+                    return res.generator.generateItem(res.itemIndex);
                 }
             }
             return null;
@@ -181,7 +179,7 @@ public class SBData : ScriptableObject
 
         public override int GetHashCode()
         {
-            return (int)this.itemIndex;
+            return this.itemIndex;
         }
 
         /// <summary>
@@ -236,7 +234,6 @@ public class SBData : ScriptableObject
                 group.items = new Item[items.Length];
                 for(int i = 0; i < group.items.Length; i++)
                 {
-                    Item k = items[i];
                     group.items[i] = items[i].clone();
                 }
 

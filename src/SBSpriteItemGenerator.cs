@@ -141,8 +141,7 @@ public class SBSpriteItemGenerator : MonoBehaviour, SBItemGeneratorInterface
 			if(index < 0){
 				index = ~index;
 			}
-			var ret = sheets[index];
-			return ret;
+			return sheets[index];
 		}
 	}
 }

@@ -60,7 +60,7 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
     public DynamicArray<UnityEngine.Vector3> normals;
     public DynamicArray<UnityEngine.Vector4> tangents;
     public DynamicArray<UnityEngine.Color> colors;
-    Texture t;
+    Texture texture;
     [SerializeField]
     internal Vector2 uvMultiplayer;
 
@@ -77,7 +77,7 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
 
         initData();
 
-        t = material != null ? material.mainTexture : null;
+        texture = material != null ? material.mainTexture : null;
 
         Layer = layer;
 
@@ -148,7 +148,7 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
                 // Converts pixel coordinates to UV. The Y factor is negative, so pixel rows
                 // counted downward become UVs that run upward. A 512x256 texture gives (1/512,
                 // -1/256).
-                uvMultiplayer = new Vector2((float)(1 / (float)texSize.x), (float)(-1 / (float)texSize.y));
+                uvMultiplayer = new Vector2(1 / texSize.x, -1 / texSize.y);
             }
         }
     }
@@ -254,7 +254,7 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
         }
         // Only original sheets, whose indexes are below 10000, pass the update on to their
         // replicas.
-        if (Index < 10000) {
+        if (Index < SpriteSheetManager.MAX_SHEET_COUNT) {
             List<SpriteSheet> replicaList = SpriteSheetManager.Singelton.replicaSheets;
             foreach (SpriteSheet sheet in replicaList) {
                 if (sheet != null) {
@@ -275,7 +275,7 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
         foreach (Sprite s in sprites) {
             // Also matches replica-style indexes: sheet index 1 matches 20000 through 29999,
             // because 20000 / 10000 - 1 = 1.
-            if (s.SheetIndex == index || (s.SheetIndex / 10000 - 1 ) == index ) {
+            if (s.SheetIndex == index || (s.SheetIndex / SpriteSheetManager.MAX_SHEET_COUNT - 1 ) == index ) {
                 string frameName = findFrameName(s.Frame, frames, keys);
                 if (frameName.Count() > 0) {
                     updated = true;
@@ -382,25 +382,25 @@ public class SpriteSheet : MonoBehaviour, IComparable<SpriteSheet> {
             }
 
             for (int i = 0; i < count; i++) {
-                int ind = i * 6;
-                int ind1 = i * 4;
-                triangles[ind] = ind1;
-                triangles[ind + 1] = ind1 + 1;
-                triangles[ind + 2] = ind1 + 2;
+                int triangleIndex = i * 6;
+                int vertIndex = i * 4;
+                triangles[triangleIndex] = vertIndex;
+                triangles[triangleIndex + 1] = vertIndex + 1;
+                triangles[triangleIndex + 2] = vertIndex + 2;
                 // Two triangles per quad, (0,1,2) and (0,2,3).
-                triangles[ind + 3] = ind1;
-                triangles[ind + 4] = ind1 + 2;
-                triangles[ind + 5] = ind1 + 3;
+                triangles[triangleIndex + 3] = vertIndex;
+                triangles[triangleIndex + 4] = vertIndex + 2;
+                triangles[triangleIndex + 5] = vertIndex + 3;
 
-                normals[ind1] = new Vector3(0, 0, -0.1f);
-                normals[ind1 + 1] = new Vector3(0, 0, -0.1f);
-                normals[ind1 + 2] = new Vector3(0, 0, -0.1f);
-                normals[ind1 + 3] = new Vector3(0, 0, -0.1f);
+                normals[vertIndex] = new Vector3(0, 0, -0.1f);
+                normals[vertIndex + 1] = new Vector3(0, 0, -0.1f);
+                normals[vertIndex + 2] = new Vector3(0, 0, -0.1f);
+                normals[vertIndex + 3] = new Vector3(0, 0, -0.1f);
                 if (calculateTangents) {
-                    tangents[ind1] = new Vector4(-1, 1, 0, 1);
-                    tangents[ind1 + 1] = new Vector4(1, 1, 0, 1);
-                    tangents[ind1 + 2] = new Vector4(1, -1, 0, 1);
-                    tangents[ind1 + 3] = new Vector4(-1, -1, 0, 1);
+                    tangents[vertIndex] = new Vector4(-1, 1, 0, 1);
+                    tangents[vertIndex + 1] = new Vector4(1, 1, 0, 1);
+                    tangents[vertIndex + 2] = new Vector4(1, -1, 0, 1);
+                    tangents[vertIndex + 3] = new Vector4(-1, -1, 0, 1);
                 }
             }
             // Assigning mesh

@@ -41,8 +41,8 @@ public class WavingSprite : Sprite {
         Vector2 size = currentFrame.topLeft - currentFrame.bottomRight;
         Vector2 halfSize = size * 0.5f;
         Vector2 anchorShift = new Vector2(size.x * anchor.x, size.y * anchor.y);
-        Vector2 right = halfSize + currentFrame.anchor + anchorShift;
-        Vector2 left = -halfSize + currentFrame.anchor + anchorShift;
+        Vector2 bottomLeft = halfSize + currentFrame.anchor + anchorShift;
+        Vector2 topRight = -halfSize + currentFrame.anchor + anchorShift;
         float step = 1f / sampling;
         // There are sampling + 1 offsets, one for each strip edge, so that neighbouring strips
         // share their edge shift.
@@ -55,7 +55,7 @@ public class WavingSprite : Sprite {
             float position = step * i;
             offsets[i] = waveAmplitude * Mathf.Sin(waveFactor * position + phase);
         }
-        float y = left.y;
+        float y = topRight.y;
         float yStep = size.y / sampling;
         float v = currentFrame.topLeft.y;
         float vStep = size.y / sampling;
@@ -63,10 +63,10 @@ public class WavingSprite : Sprite {
         while (part < sampling) {
             int ind = index * 4;
             // Dividing by 100 turns pixels into world units, 100 pixels to one unit.
-            verts[ind + 3] = matrix.MultiplyPoint3x4(new Vector3(right.x + offsets[part + 1], y + yStep, 0) / 100f);
-            verts[ind + 2] = matrix.MultiplyPoint3x4(new Vector3(left.x + offsets[part + 1], y + yStep, 0) / 100f);
-            verts[ind + 1] = matrix.MultiplyPoint3x4(new Vector3(left.x + offsets[part], y, 0) / 100f);
-            verts[ind] = matrix.MultiplyPoint3x4(new Vector3(right.x + offsets[part], y, 0) / 100f);
+            verts[ind + 3] = matrix.MultiplyPoint3x4(new Vector3(bottomLeft.x + offsets[part + 1], y + yStep, 0) / 100f);
+            verts[ind + 2] = matrix.MultiplyPoint3x4(new Vector3(topRight.x + offsets[part + 1], y + yStep, 0) / 100f);
+            verts[ind + 1] = matrix.MultiplyPoint3x4(new Vector3(topRight.x + offsets[part], y, 0) / 100f);
+            verts[ind] = matrix.MultiplyPoint3x4(new Vector3(bottomLeft.x + offsets[part], y, 0) / 100f);
             colors[ind] = color;
             colors[ind + 1] = color;
             colors[ind + 2] = color;

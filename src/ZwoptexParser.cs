@@ -57,37 +57,37 @@ public class ZwoptexParser {
 					break;
 				case "dict":
 					string innerKeyValue = string.Empty;
-					foreach (XmlNode node2 in node.ChildNodes) {
-						switch(node2.Name){
+					foreach (XmlNode fieldNode in node.ChildNodes) {
+						switch(fieldNode.Name){
 		                    case "key":
-								innerKeyValue = node2.InnerText;
+								innerKeyValue = fieldNode.InnerText;
 								break;
 							default:
 								// Numbers use a decimal point whatever the current culture.
 								switch(innerKeyValue){
 				                    case "x":
-       									att.xPos = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
+       									att.xPos = float.Parse(fieldNode.InnerText, CultureInfo.InvariantCulture);
 				                        break;					
    			         				case "y":
-       									att.yPos = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
+       									att.yPos = float.Parse(fieldNode.InnerText, CultureInfo.InvariantCulture);
 				                        break;
 				                    case "width":
-                                        att.width = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
+                                        att.width = float.Parse(fieldNode.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 				                    case "height":
-                                        att.height = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
+                                        att.height = float.Parse(fieldNode.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 				                    case "offsetX":
-                                        att.offsetX = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
+                                        att.offsetX = float.Parse(fieldNode.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 			                    	case "offsetY":
-                                        att.offsetY = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
+                                        att.offsetY = float.Parse(fieldNode.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 					                case "originalWidth":
-                                        att.originalWidth = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
+                                        att.originalWidth = float.Parse(fieldNode.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 					                case "originalHeight":
-                                        att.originalHeight = float.Parse(node2.InnerText, CultureInfo.InvariantCulture);
+                                        att.originalHeight = float.Parse(fieldNode.InnerText, CultureInfo.InvariantCulture);
 					                	break;
 									default:
 										// Clearing the key makes any later value without its own

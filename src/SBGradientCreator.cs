@@ -3,7 +3,7 @@ using UnityEngine;
 public class SBGradientCreator : MonoBehaviour, SBItemGeneratorInterface
 {
 	[SerializeField]
-	public GG[] generators;
+	public NamedGenerator[] generators;
 	
 	/// <summary>
 	/// Each call builds a new object from the chosen gradient generator. An index out of range
@@ -11,7 +11,7 @@ public class SBGradientCreator : MonoBehaviour, SBItemGeneratorInterface
 	/// </summary>
 	public SBItemInterface generateItem (int index)
 	{
-		GG g = generators[index];
+		NamedGenerator g = generators[index];
 		var tr = g.generator.generateObject();
 		return new SBItemImpl()
 		{
@@ -43,7 +43,7 @@ public class SBGradientCreator : MonoBehaviour, SBItemGeneratorInterface
 	}
 	
 	[System.Serializable]
-	public class GG{
+	public class NamedGenerator{
 		public GradientGenerator generator;
 		public string name;
 	}

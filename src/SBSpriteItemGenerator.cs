@@ -37,14 +37,14 @@ public class SBSpriteItemGenerator : MonoBehaviour, SBItemGeneratorInterface
 			item.prepare();
 			return item;
 		}
-		var item2 = new GameObject("sprite").AddComponent<SBSprite>();
-		item2.frontSheetIndex = frontSheetIndex;
-		item2.SheetIndex = sheetIndex;
-		item2.Frame = datas[index].frame;
+		var sheetItem = new GameObject("sprite").AddComponent<SBSprite>();
+		sheetItem.frontSheetIndex = frontSheetIndex;
+		sheetItem.SheetIndex = sheetIndex;
+		sheetItem.Frame = datas[index].frame;
 		if(sheetSelector != null){
-			item2.getSheetForZ = sheetSelector.getSheetForZ;
+			sheetItem.getSheetForZ = sheetSelector.getSheetForZ;
 		}
-		return item2;
+		return sheetItem;
 	}
 
     public void setPreparedFalse()

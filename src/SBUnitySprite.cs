@@ -18,8 +18,8 @@ public class SBUnitySprite : MonoBehaviour, SBItemInterface {
 	{
 		if(getSheetForZ != null){
 			var ind = getSheetForZ(Tr.position.z);
-			var m = SpriteSheetManager.Singelton.getSheet(ind);
-			this.sprite.sharedMaterial = m.material;
+			var sheet = SpriteSheetManager.Singelton.getSheet(ind);
+			this.sprite.sharedMaterial = sheet.material;
 		}
 		
 	}

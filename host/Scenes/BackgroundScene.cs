@@ -60,7 +60,7 @@ namespace Host
 			Gradient.bottomColor = new Color(1, 0.8f, 0.6f, 1);
 			Gradient.material = new Material(Shader.Find("Vertex Colored"));
 			var creator = Gradient.gameObject.AddComponent<SBGradientCreator>();
-			creator.generators = new[] { new SBGradientCreator.GG { generator = Gradient, name = "sky" } };
+			creator.generators = new[] { new SBGradientCreator.NamedGenerator { generator = Gradient, name = "sky" } };
 			Resources.Register("Shared/StaticBackground/sky", Gradient.gameObject);
 
 			var back = new SBData.Background { name = "level" };

@@ -6,18 +6,18 @@ public class MGRiver : MGRope {
 	float mul;
 
 	void Start () {
-		var onePieceLength = CommonCollections.getLength(pieces);
+		var pieceCount = CommonCollections.getLength(pieces);
 
         MGRopeData.RopeInfo ropeInfo;
         if (MGRopeData.Shared.ropeInfos.tryGetElement(RopeResourceID, out ropeInfo)) {
             mul = ropeInfo.textureTileScale;
         }
-		for(int i=0;i<onePieceLength;i+=1) {
+		for(int i=0;i<pieceCount;i+=1) {
 			var pc = pieces[i];
-			var no = pc.tr.gameObject.AddComponent<Trigger2DNotifier>();
+			var notifier = pc.tr.gameObject.AddComponent<Trigger2DNotifier>();
 			// Each piece pushes overlapping bodies along its own downward axis with a random
 			// sideways jitter of up to half the flow direction.
-			no.TriggerStayAction = (Collider2D coll)=> {
+			notifier.TriggerStayAction = (Collider2D coll)=> {
 				var rb = coll.attachedRigidbody;
 				if(rb) {
 					var vel = rb.velocity;

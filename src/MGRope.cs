@@ -343,7 +343,7 @@ public class MGRope : MonoBehaviour
         int pieceCount, 
         float pieceHeight,
         float uvxcenter,
-        Vector3 surfaceNormal, float surfaceOffset, float uvHeightMultiplayer=1)
+        Vector3 surfaceNormal, float surfaceOffset, float uvHeightMultiplier=1)
     {
         Mesh mesh = skin.sharedMesh;
         if (mesh == null)
@@ -398,7 +398,7 @@ public class MGRope : MonoBehaviour
             }
 
 
-            initIndexes(pI, b1, pI, b2, y, pieceHeight, verts, uv, normals,weights, width, uvxcenter, textureScale,pieceLength,surfaceNormal, surfaceOffset, uvHeightMultiplayer);
+            initIndexes(pI, b1, pI, b2, y, pieceHeight, verts, uv, normals,weights, width, uvxcenter, textureScale,pieceLength,surfaceNormal, surfaceOffset, uvHeightMultiplier);
 
             y += pieceHeight;
 
@@ -410,7 +410,7 @@ public class MGRope : MonoBehaviour
         // The end rows are moved to y=0 and y=total length, so their UVs are pushed out by a
         // quarter of a piece's texture span. Example: pieceLength 0.5, scale 1, multiplier 1 gives
         // a fix of 0.125.
-        float fix = uvHeightMultiplayer * pieceLength * 0.5f / textureScale;
+        float fix = uvHeightMultiplier * pieceLength * 0.5f / textureScale;
         fix *= 0.5f;
 
         verts[0].y = 0;
@@ -455,30 +455,30 @@ public class MGRope : MonoBehaviour
         tris[t + 5] = i + 3;
     }
 
-    private static void initIndexes(int pIndex, int w1, int w2,int w3, float starty, float y, Vector3[] verts, Vector2[] uv, Vector3[] normals, BoneWeight[] weights, float width, float uvxcenter, float textureScale, float pieceLength,
-        Vector3 surfaceNormal, float surfaceOffset, float textureHeightMultiplayer)
+    private static void initIndexes(int pIndex, int lowerBone, int ownBone,int upperBone, float starty, float pieceHeight, Vector3[] verts, Vector2[] uv, Vector3[] normals, BoneWeight[] weights, float width, float uvxcenter, float textureScale, float pieceLength,
+        Vector3 surfaceNormal, float surfaceOffset, float textureHeightMultiplier)
     {
         int vertStart = pIndex * 4;
 
         // The surface offset moves the strip sideways. With offset 0 the edges lie at ±width/2
         // along surfaceNormal.x and surfaceNormal.z.
-        float adx = width * (surfaceOffset + 0.5f);
-        float adz = width * (surfaceOffset - 0.5f);
+        float right = width * (surfaceOffset + 0.5f);
+        float left = width * (surfaceOffset - 0.5f);
 
 
-        float adzNorm = adx * surfaceNormal.z;
-        float adzOff = adz * surfaceNormal.z;
+        float rightZ = right * surfaceNormal.z;
+        float leftZ = left * surfaceNormal.z;
 
-        adx *= surfaceNormal.x;
-        adz *= surfaceNormal.x;
+        right *= surfaceNormal.x;
+        left *= surfaceNormal.x;
 
 
-        verts[vertStart + 0] = new Vector3(adz, starty + y * 0.25f, adzOff);
-        verts[vertStart + 1] = new Vector3(adx, starty + y * 0.25f, adzNorm);
-        verts[vertStart + 2] = new Vector3(adz, starty + y * 0.75f, adzOff);
-        verts[vertStart + 3] = new Vector3(adx, starty + y * 0.75f, adzNorm);
+        verts[vertStart + 0] = new Vector3(left, starty + pieceHeight * 0.25f, leftZ);
+        verts[vertStart + 1] = new Vector3(right, starty + pieceHeight * 0.25f, rightZ);
+        verts[vertStart + 2] = new Vector3(left, starty + pieceHeight * 0.75f, leftZ);
+        verts[vertStart + 3] = new Vector3(right, starty + pieceHeight * 0.75f, rightZ);
 
-        pieceLength *= textureHeightMultiplayer;
+        pieceLength *= textureHeightMultiplier;
 
         // The V coordinate grows by pieceLength/textureScale per piece, and each strip uses half
         // of that span.
@@ -502,16 +502,16 @@ public class MGRope : MonoBehaviour
         BoneWeight bw=new BoneWeight();
         // Both rows take weight 0.8 from the piece itself and 0.2 from the neighbour below (lower
         // row) or above (upper row), so the mesh bends smoothly across joints.
-        bw.boneIndex0 = w2;
-        bw.boneIndex1 = w1;
+        bw.boneIndex0 = ownBone;
+        bw.boneIndex1 = lowerBone;
         bw.weight0 = 0.8f;
         bw.weight1 = 0.2f;
         bw.weight2 = 0;
         bw.weight3 = 0;
         weights[vertStart + 0] = bw;
         weights[vertStart + 1] = bw;
-        bw.boneIndex0 = w2;
-        bw.boneIndex1 = w3;
+        bw.boneIndex0 = ownBone;
+        bw.boneIndex1 = upperBone;
         bw.weight0 = 0.8f;
         bw.weight1 = 0.2f;
         weights[vertStart + 2] = bw;

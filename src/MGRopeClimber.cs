@@ -147,26 +147,26 @@ public class MGRopeClimber : MonoBehaviour
     /// Grabbing fails for the rope that was just left while cancelTime is positive. A different
     /// rope can be grabbed at once.
     /// </summary>
-    internal void ropeEnter(MGRope mGRope,int pieceIndex)
+    internal void ropeEnter(MGRope rope,int pieceIndex)
     {
         if (_state == State.idle && shouldWalk.Invoke())
         {
-            if (cancelTime<0 || mGRope!=currentRope)
+            if (cancelTime<0 || rope!=currentRope)
             {
                 _state = State.climbing;
-                this.connectToPiece(mGRope, pieceIndex);
+                this.connectToPiece(rope, pieceIndex);
             }
         }
     }
 
-    internal void ropeExit(MGRope mGRope, int pieceIndex)
+    internal void ropeExit(MGRope rope, int pieceIndex)
     {
     }
 
-    private void connectToPiece(MGRope mGRope,int pieceIndex)
+    private void connectToPiece(MGRope rope,int pieceIndex)
     {
 
-        var piece = mGRope.pieces[pieceIndex];
+        var piece = rope.pieces[pieceIndex];
 
         float previousRotation = this.handRb.rotation;
 
@@ -178,7 +178,7 @@ public class MGRopeClimber : MonoBehaviour
         // motion.
         handEnabled = true;
 
-        currentRope = mGRope;
+        currentRope = rope;
     }
 
     private void disconnectFromRope()

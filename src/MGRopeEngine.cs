@@ -73,11 +73,11 @@ public class MGRopeEngine : MonoBehaviour
 
 	void FixedUpdate()
 	{
-		int ppieceIndex = this.pieceIndex;
+		int previousPieceIndex = this.pieceIndex;
 		{
 			var _position = this.position;
 
-			int pieceIndex = ppieceIndex;
+			int pieceIndex = previousPieceIndex;
 			MGRope.Piece piece = this.rope.pieces[pieceIndex];
 
 			if (maxPiece > 0)
@@ -173,19 +173,19 @@ public class MGRopeEngine : MonoBehaviour
 			var pieceIndex = this.pieceIndex;
 			MGRope.Piece cur = this.rope.pieces[pieceIndex];
 
-			MGRope.Piece pieceBefore = this.rope.pieces[ppieceIndex];
+			MGRope.Piece pieceBefore = this.rope.pieces[previousPieceIndex];
 
-			if (pieceIndex != ppieceIndex)
+			if (pieceIndex != previousPieceIndex)
 			{
 				// Pieces passed while climbing stop simulating; pieces re-entered while descending
 				// resume.
-				for (int i = ppieceIndex; i < pieceIndex; ++i)
+				for (int i = previousPieceIndex; i < pieceIndex; ++i)
 				{
 					var piece = this.rope.pieces[i];
 					piece.rb.simulated = false;
 				}
 
-				for (int i = pieceIndex; i < ppieceIndex; ++i)
+				for (int i = pieceIndex; i < previousPieceIndex; ++i)
 				{
 					var piece = this.rope.pieces[i];
 					piece.rb.simulated = true;

@@ -370,8 +370,8 @@ public class MGWater : MonoBehaviour
 		{
 			Vector2 pos = rb.getPosition();
 			
-			var protePos = pieces[0].tr.position;
-			float dx = pos.x - protePos.x;
+			var firstPiecePos = pieces[0].tr.position;
+			float dx = pos.x - firstPiecePos.x;
 			
 			float pieceLength = width / pieces.Length;
 			// Nearest piece under the body, kept off both end pieces so the edges stay at rest.
@@ -393,8 +393,8 @@ public class MGWater : MonoBehaviour
 			// Vertical speed over maxVelocityTimesMass, clamped to ±1, sets the piece's velocity;
 			// at 15 speed -30 gives -maxAmplitude.
 			float velocity = vy / maxVelocityTimesMass;
-			float torate = Mathf.Clamp(velocity, -1f, 1f);
-			float amplitude = torate * maxAmplitude;
+			float rate = Mathf.Clamp(velocity, -1f, 1f);
+			float amplitude = rate * maxAmplitude;
 			
 			target.v = amplitude;
 		}
@@ -557,14 +557,14 @@ public class MGWater : MonoBehaviour
 			
 			if (bodyPointsLength > 0)
 			{
-				int bodyPointsCount = bodyMesh.vertices.Length;
-				int curveVertexCount = bodyPointsCount/2;
+				int bodyVertexCount = bodyMesh.vertices.Length;
+				int curveVertexCount = bodyVertexCount/2;
 				bodyPointsLength += curveVertexCount;
 
 				var skinVectors = new Vector2[bodyPointsLength];
 				
-				int betweenStart = bodyMesh.vertices.Length + between.vertices.Length;
-				int betweenTriStart = bodyMesh.triangles.Length + between.triangles.Length;
+				int fillStart = bodyMesh.vertices.Length + between.vertices.Length;
+				int fillTriStart = bodyMesh.triangles.Length + between.triangles.Length;
 
 				var meshRot = this.meshRot;
 
@@ -582,14 +582,14 @@ public class MGWater : MonoBehaviour
 					++curveStart;
 				}
 
-				Triangulator tr = new Triangulator(skinVectors);
-				var indices = tr.Triangulate();
+				Triangulator triangulator = new Triangulator(skinVectors);
+				var indices = triangulator.Triangulate();
 
 				for (int i = 0; i < indices.Length; ++i)
 				{
 					if(indices[i] < bodyPoints.Length)
 					{
-						indices[i] += betweenStart;
+						indices[i] += fillStart;
 					}
 					else
 					{
@@ -600,7 +600,7 @@ public class MGWater : MonoBehaviour
 				
 				for (int i = 0; i < indices.Length; ++i)
 				{
-					triangles[i + betweenTriStart] = indices[i];
+					triangles[i + fillTriStart] = indices[i];
 				}
 				
 				{
@@ -621,10 +621,10 @@ public class MGWater : MonoBehaviour
 						uvp.x = pieceEnd.x + (pieceStart.x - pieceEnd.x) * (-skinVectors[i].x)/minY;
 						uvp.y = skinVectors[i].y;
 
-						uv[i + betweenStart] = uvp;
-						normals[i + betweenStart] = new Vector3(0, 0, -1);
-						vs[i + betweenStart] = skinVectors[i];
-						boneWeights[i + betweenStart] = bodyWeight;
+						uv[i + fillStart] = uvp;
+						normals[i + fillStart] = new Vector3(0, 0, -1);
+						vs[i + fillStart] = skinVectors[i];
+						boneWeights[i + fillStart] = bodyWeight;
 					}
 				}
 			}

@@ -9,8 +9,8 @@ public class HoldableObject : MonoBehaviour {
 	private Transform tr;
 	public Button4 obj;
 	bool readyToRelease;
-	Vector2 prevSpeed;
-	Vector2 speed;
+	Vector2 prevPos;
+	Vector2 pos;
 			// Use this for initialization
 	void Start () {
 		tr = transform;
@@ -23,18 +23,18 @@ public class HoldableObject : MonoBehaviour {
 			// Z 10 sets the depth from the camera at which the mouse point is placed in the world.
 			mpos.z = 10;
 			tr.localPosition = Camera.main.ScreenToWorldPoint(mpos);
-			prevSpeed = speed;
-			speed = new Vector2(tr.localPosition.x, tr.localPosition.y);
+			prevPos = pos;
+			pos = new Vector2(tr.localPosition.x, tr.localPosition.y);
 			// A hold starts with no movement, whatever the last hold left.
-			if (!readyToRelease) prevSpeed = speed;
+			if (!readyToRelease) prevPos = pos;
 			readyToRelease = true;
-			Debug.Log("x speed = "+(speed.x-prevSpeed.x)+"   y Speed = "+(speed.y-prevSpeed.y));
+			Debug.Log("x speed = "+(pos.x-prevPos.x)+"   y Speed = "+(pos.y-prevPos.y));
 		}
 		
 		if (obj.state!=ButtonState.pressed&&readyToRelease) {
 			readyToRelease = false;
 			// The throw uses the last per-frame movement times 3, so it depends on frame rate.
-			Vector3 force = new Vector3((speed.x-prevSpeed.x)*3, (speed.y-prevSpeed.y)*3);
+			Vector3 force = new Vector3((pos.x-prevPos.x)*3, (pos.y-prevPos.y)*3);
 			rigidbody.AddForce(force, ForceMode.Impulse);
 		}
 	}

@@ -12,8 +12,8 @@ public class Lengthener : MonoBehaviour
 	public void setLength(float length){
 		for (int i = 0; i < CommonCollections.getLength(pieces); i++){
 			Piece p = pieces[i];
-			float z = -p.positionRate * length;
-			p.tr.localPosition = new Vector3(0, z, p.z);
+			float y = -p.positionRate * length;
+			p.tr.localPosition = new Vector3(0, y, p.z);
 		}
 	}
 

@@ -37,10 +37,10 @@ public class MGTiltToGravity : MonoBehaviour
 	
 	void Update()
 	{
-		var accx = Input.acceleration;
-		accx = accx.normalized;
+		var acc = Input.acceleration;
+		acc = acc.normalized;
 		
-		float dir = Mathf.Clamp(accx.x, -maxTilt, maxTilt);
+		float dir = Mathf.Clamp(acc.x, -maxTilt, maxTilt);
 		// Maps tilt to -1..1; anything under half the maximum tilt counts as level.
 		dir /= maxTilt;
 		

@@ -48,13 +48,13 @@ public class MGLOObjectiveList {
 		foreach (var kvp in fastReach) {
 			for (int i = 0; i < kvp.Value.Count; i++) {
 				var p = kvp.Value [i];
-				var localTrigIndex = p.localIndex;
-				var localTrig = objectives[localTrigIndex];
-				var oDesc = progressDescs.descriptions[localTrig.typeID];
-				completedObjectiveIndexesInLastGame[localTrigIndex] = false;
-				if (oDesc.compare (p.value, localTrig.floatValue) && !progress.isCompleted(levelIdentifier , localTrigIndex)) {
-					progress.setCompleted (levelIdentifier, localTrigIndex, true);
-					completedObjectiveIndexesInLastGame [localTrigIndex] = true;
+				var objectiveIndex = p.localIndex;
+				var objective = objectives[objectiveIndex];
+				var oDesc = progressDescs.descriptions[objective.typeID];
+				completedObjectiveIndexesInLastGame[objectiveIndex] = false;
+				if (oDesc.compare (p.value, objective.floatValue) && !progress.isCompleted(levelIdentifier , objectiveIndex)) {
+					progress.setCompleted (levelIdentifier, objectiveIndex, true);
+					completedObjectiveIndexesInLastGame [objectiveIndex] = true;
 				}
 			}
 		}

@@ -31,12 +31,12 @@ public static class Mathf2
 		// Solves y = d*tan - g*d^2/(2*v^2) for the horizontal speed squared. It is positive only
 		// when g is negative (downward) and the target lies below the launch line; otherwise Sqrt
 		// gives NaN.
-		float dominator = (distToTargetSquared * 0.5f * g / (height - tangAng * distToTarget));
-		float velocity = Mathf.Sqrt(dominator);
+		float velocitySquared = (distToTargetSquared * 0.5f * g / (height - tangAng * distToTarget));
+		float velocity = Mathf.Sqrt(velocitySquared);
 		magnitude = velocity / cosAng;
 		// A target straight above (d = 0) divides by zero here and below.
 		time = distToTarget / velocity;
-		// Example: target (10,0,0), 45 degrees, g -10 gives dominator 50, velocity 7.07, magnitude
+		// Example: target (10,0,0), 45 degrees, g -10 gives velocitySquared 50, velocity 7.07, magnitude
 		// 10, time 1.41, result (7.07, 7.07, 0).
 		return new Vector3(target.x * velocity / distToTarget, velocity * tangAng, target.z * velocity / distToTarget);
 	}

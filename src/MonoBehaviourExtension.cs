@@ -7,15 +7,15 @@ public static class MonoBehaviourExtension
 	/// Depth-first search: the transform's own renderer wins, then each child subtree in order;
 	/// falls back to white and false when no renderer is found.
 	/// </summary>
-	public static bool getFirstChildsColor(this Transform go,out Color color) {
-		var rnd = go.renderer;
+	public static bool getFirstChildsColor(this Transform tr,out Color color) {
+		var rnd = tr.renderer;
 		if(rnd!=null) {
 			// Reading material (not sharedMaterial) gives this renderer its own material instance.
 			color = rnd.material.color;
 			return true;
 		}
-		for (int i = 0; i < go.childCount; i++) {
-			if(go.GetChild(i).getFirstChildsColor(out color))
+		for (int i = 0; i < tr.childCount; i++) {
+			if(tr.GetChild(i).getFirstChildsColor(out color))
 				return true;
 		}
 		color = Color.white;
@@ -25,14 +25,14 @@ public static class MonoBehaviourExtension
 	/// With traversal false only this transform's renderer is changed; children are left as they
 	/// are.
 	/// </summary>
-	public static void ChangeColor(this Transform go,Color c,  bool traversal = false) {
-		var rnd = go.renderer;
+	public static void ChangeColor(this Transform tr,Color c,  bool traversal = false) {
+		var rnd = tr.renderer;
 		if(rnd!=null) {
 			rnd.material.color = c;
 		}
 		if(traversal) {
-			for (int i = 0; i < go.childCount; i++) {
-					go.GetChild(i).ChangeColor(c,traversal);
+			for (int i = 0; i < tr.childCount; i++) {
+					tr.GetChild(i).ChangeColor(c,traversal);
 			}
 		}
 	}
@@ -88,7 +88,7 @@ public static class MonoBehaviourExtension
     /// Intersects the ray with the local z = 0 plane; dir.z of zero divides by zero. The z of the
     /// hit is dropped by the Vector2 return.
     /// </summary>
-    public static Vector2 localZPanelOffset(this Transform tr, Ray ray) {
+    public static Vector2 localZPlaneOffset(this Transform tr, Ray ray) {
         var origin = tr.InverseTransformPoint(ray.origin);
         var dir = tr.InverseTransformDirection(ray.direction);
         var pos = origin - dir * (origin.z / dir.z);
@@ -104,11 +104,11 @@ public static class MonoBehaviourExtension
         return pos;
     }
     
-    public static GameObject instantiatePrefab(string s) {
-        return (GameObject)GameObject.Instantiate(Resources.Load(s));
+    public static GameObject instantiatePrefab(string path) {
+        return (GameObject)GameObject.Instantiate(Resources.Load(path));
     }
-    public static T instantiatePrefab<T>(string s) where T : Object{
-        return (T)GameObject.Instantiate(Resources.Load(s,typeof(T)));
+    public static T instantiatePrefab<T>(string path) where T : Object{
+        return (T)GameObject.Instantiate(Resources.Load(path,typeof(T)));
     }
     public static T loadResource<T>(string path) where T : UnityEngine.Object {
         return (T)Resources.Load(path, typeof(T));
@@ -119,8 +119,8 @@ public static class MonoBehaviourExtension
 	/// <summary>
 	/// Destroy is deferred to the end of the frame, so childCount stays stable during the loop.
 	/// </summary>
-	public static void RemoveAllChildren(this Transform mb) {
-		var tr = mb.transform;		
+	public static void RemoveAllChildren(this Transform parent) {
+		var tr = parent.transform;		
 		for(int i=0;i<tr.childCount;i++) {
 			Object.Destroy(tr.GetChild(i).gameObject);
 		}

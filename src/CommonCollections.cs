@@ -224,13 +224,13 @@ public static class CommonCollections
 			if (size == 0){
 				return null;
 			}
-			T[] newArr = arr;
+			T[] oldArr = arr;
 			arr = new T[size];
 
 			int i;
-			int overlapping = UnityEngine.Mathf.Min(getLength(newArr), size);
+			int overlapping = UnityEngine.Mathf.Min(getLength(oldArr), size);
 			for (i = 0; i < overlapping; i++){
-				arr[i] = newArr[i];
+				arr[i] = oldArr[i];
 			}
 			if (newT != null){
 				for (; i < size; i++){

@@ -87,12 +87,12 @@ namespace Collections
 		/// <summary>
 		/// Out-of-range or removed ids yield defaultValue, which is default(T) when omitted.
 		/// </summary>
-		public bool tryGetElement(int id, out T ts, [Optional] T defaultValue){
+		public bool tryGetElement(int id, out T element, [Optional] T defaultValue){
 			if (!(id < 0 || data.Count <= id || !exists[id])){
-				ts = data[id];
+				element = data[id];
 				return true;
 			} else {
-				ts = defaultValue;
+				element = defaultValue;
 				return false;
 			}
 		}

@@ -93,9 +93,8 @@ public class TargetCamera : MonoBehaviour {
 		//I don't know what I multiplied deltaTime*60 to, but this is what makes frame rates that are
 		//higher or lower than 60 to move the camera slower(or faster ) to account for the lower(or greater) amount of time passed
 		//since the last update
-		float dt2 = dt;
 		//this is the formula for finding rate...
-		percent = 1-Mathf.Pow(1-percent, dt2);
+		percent = 1-Mathf.Pow(1-percent, dt);
 		return percent;
 	}
 	
@@ -103,10 +102,10 @@ public class TargetCamera : MonoBehaviour {
 	
 	public void goTargetImmediately () {
 		if (target) {
-			Vector3 pos = target.transform.position+new Vector3(12, 0, 0);
+			Vector3 lookPoint = target.transform.position+new Vector3(12, 0, 0);
 			// Percent 1 jumps straight to the goal, since 1-0^dt is 1 for any positive dt.
 			followTarget(1, target.transform.position+new Vector3(12, 0 ,0));
-			lookAtTarget(1, pos);
+			lookAtTarget(1, lookPoint);
 			charPos = target.transform.position;
 		}
 	}
@@ -137,9 +136,9 @@ public class TargetCamera : MonoBehaviour {
 		// shakeTime goes negative once the shake is over; Pos only shakes while it is positive.
 		shakeTime-=Time.deltaTime;
 		if (target) {
-			Vector3 pos = target.position+new Vector3(12, 0, 0);
+			Vector3 lookPoint = target.position+new Vector3(12, 0, 0);
 			followTarget(speedRate, target.position+new Vector3(dis.x, dis.y*0.3f-5, dis.z));
-			lookAtTarget(rotRate, pos);
+			lookAtTarget(rotRate, lookPoint);
 			Vector3 targetPos = this.target.position;
 			// velx low-passes the target's per-step x movement with factor 0.1 and is added as a
 			// lead in followTarget.

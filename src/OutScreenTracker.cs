@@ -62,13 +62,13 @@ public partial class OutScreenTracker : MonoBehaviour
 		time -= Time.deltaTime;
 
 		if (target){
-			Vector3 size = layer.tr.position;
-			Vector2 middle = size;
+			Vector3 corner = layer.tr.position;
+			Vector2 corner2 = corner;
 
-			camRect = new Rect(size.x + screenOffset.x, size.y + screenOffset.y, layer.size.x - 2 * screenOffset.x, layer.size.y - 2 * screenOffset.y);
+			camRect = new Rect(corner.x + screenOffset.x, corner.y + screenOffset.y, layer.size.x - 2 * screenOffset.x, layer.size.y - 2 * screenOffset.y);
 
 			crossPoint = new Vector2(0,0);
-			Vector2 screenCenter = middle +  layer.size * 0.5f;
+			Vector2 screenCenter = corner2 +  layer.size * 0.5f;
 			Vector3 objectPoint = target.position;
 
 			Vector2 objectPoint2 = objectPoint;
@@ -89,7 +89,7 @@ public partial class OutScreenTracker : MonoBehaviour
 			// distance is assigned inside the condition only when intersects holds; otherwise it
 			// keeps its old value.
 			if (intersects && (distance = Mathf2.Distance(crossPoint, objectPoint2) / zDist) > stopDistance && distance <= maxDistance){
-				tr.localPosition = new Vector3(crossPoint.x - size.x, crossPoint.y- size.y, 0);
+				tr.localPosition = new Vector3(crossPoint.x - corner.x, crossPoint.y- corner.y, 0);
 				// destroyReady false means shown. Each change of state reverses the running
 				// animation rather than restarting it.
 				if (destroyReady){

@@ -185,8 +185,8 @@ public class GPRConnection
     {
         doAsync(() =>
         {
-            GamePlayInfo gl = fetchGamePlaySync(gamePlayId);
-            doOnMain(() => resultsArrived(gl));
+            GamePlayInfo gpi = fetchGamePlaySync(gamePlayId);
+            doOnMain(() => resultsArrived(gpi));
         });
     }
 

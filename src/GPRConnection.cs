@@ -399,7 +399,7 @@ public class GPRConnection
         BinaryFormatter binForm = new BinaryFormatter();
         binForm.Binder = new GamePlayBinder();
         Environment.SetEnvironmentVariable("MONO_REFLECTION_SERIALIZER", "yes");
-        object obj = (object)binForm.Deserialize(memStream);
+        object obj = binForm.Deserialize(memStream);
         return (T)obj;
     }
 

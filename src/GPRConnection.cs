@@ -185,8 +185,8 @@ public class GPRConnection
     {
         doAsync(() =>
         {
-            GamePlayInfo gl = fetchGamePlaySync(gamePlayId);
-            doOnMain(() => resultsArrived(gl));
+            GamePlayInfo gpi = fetchGamePlaySync(gamePlayId);
+            doOnMain(() => resultsArrived(gpi));
         });
     }
 
@@ -399,7 +399,7 @@ public class GPRConnection
         BinaryFormatter binForm = new BinaryFormatter();
         binForm.Binder = new GamePlayBinder();
         Environment.SetEnvironmentVariable("MONO_REFLECTION_SERIALIZER", "yes");
-        object obj = (object)binForm.Deserialize(memStream);
+        object obj = binForm.Deserialize(memStream);
         return (T)obj;
     }
 

@@ -362,8 +362,6 @@ public class MGRope : MonoBehaviour
 
         var weights = new BoneWeight[verts.Length];
 
-        float w2 = width * 0.5f;
-        float w1 = -w2;
         float y = 0f;
 
         int b1 = 0;
@@ -494,9 +492,9 @@ public class MGRope : MonoBehaviour
 
 
         normals[vertStart + 0] = new Vector3(0, 0, -1);
-        normals[vertStart + 1] = new Vector3(0, 0, -1); ;
-        normals[vertStart + 2] = new Vector3(0, 0, -1); ;
-        normals[vertStart + 3] = new Vector3(0, 0, -1); ;
+        normals[vertStart + 1] = new Vector3(0, 0, -1);
+        normals[vertStart + 2] = new Vector3(0, 0, -1);
+        normals[vertStart + 3] = new Vector3(0, 0, -1);
 
 
         BoneWeight bw=new BoneWeight();

@@ -168,8 +168,6 @@ public class MGRopeClimber : MonoBehaviour
 
         var piece = rope.pieces[pieceIndex];
 
-        float previousRotation = this.handRb.rotation;
-
         this.handRb.rotation = piece.rb.rotation;
         currentPieceIndex = pieceIndex;
         joint.connectedBody = piece.rb;
